@@ -1,0 +1,6 @@
+using System.Security.Principal;
+using Selvinex.Foreign.PdfFileWriter;
+
+namespace Selvinex.Foreign
+{
+}

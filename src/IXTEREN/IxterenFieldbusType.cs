@@ -1,0 +1,29 @@
+/*
+ * Fieldbus kinds numbered 0 to 7 by order; only Unknown has display texts.
+ */
+using Selvinex.Common;
+
+namespace Selvinex.IXTEREN
+{
+	public enum IxterenFieldbusType
+	{
+		[Localizer(
+			"Unknown",
+			"Unbekannt")]
+		Unknown,
+
+		Profinet,
+
+		EtherNetIP,
+
+		EtherCAT,
+
+		ModbusTCP,
+
+		CommonEthernet,
+
+		IOLink,
+
+		ModbusRTU
+	}
+}

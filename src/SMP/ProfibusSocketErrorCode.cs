@@ -1,0 +1,13 @@
+namespace Selvinex.SMP
+{
+    /// <summary>
+    /// Ordinals 0 to 2 follow declaration order; appending new members leaves the existing values
+    /// unchanged.
+    /// </summary>
+    internal enum ProfibusSocketErrorCode
+    {
+        NoSlaves,
+        UnknownSlave,
+        NoAcknowledge
+    }
+}

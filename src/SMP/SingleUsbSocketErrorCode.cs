@@ -1,0 +1,12 @@
+namespace Selvinex.SMP
+{
+    /// <summary>
+    /// Ordinals 0 and 1 follow declaration order; appending new members leaves the existing values
+    /// unchanged.
+    /// </summary>
+    internal enum SingleUsbSocketErrorCode
+    {
+        WrongIdentifier,
+        UnknownIdentifier
+    }
+}

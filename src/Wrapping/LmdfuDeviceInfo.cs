@@ -1,0 +1,23 @@
+/*
+ * USB DFU device description filled by native code, so its layout must match field for field.
+ */
+using System.Runtime.InteropServices;
+namespace Selvinex.Wrapping
+{
+    [StructLayout(LayoutKind.Sequential)]
+    public struct LmdfuDeviceInfo
+    {
+        public ushort VendorIdentifier, ProductIdentifier, DeviceIndex, DetachTimeout, TransferSize;
+        public byte DfuAttributes;
+        public byte ManufacturerStringIndex, ProductStringIndex, SerialStringIndex, DfuInterfaceStringIndex;
+        /// <summary>
+        /// Each bool marshals as a 4-byte Win32 BOOL by default, and the native layout must match
+        /// that.
+        /// </summary>
+        public bool SupportStellarisExtensions, DfuMode;
+        public uint PartNumber;
+        public byte RevisionMajor, RevisionMinor;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 10)]
+        public byte[] Reserved;
+    }
+}
