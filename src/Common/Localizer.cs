@@ -251,9 +251,9 @@ namespace Selvinex.Common
                 if (group == null) groups.Add(group = new LocalizerGroup(entry.GetType(), culture));
             }
 
-            // The Hashtable indexer yields null for a missing key, so the pattern fails and the
-            // member name is returned unformatted.
-            if (group.Table[entry.ToString()] is not string value) return entry.ToString();
+            // The Hashtable indexer yields null for a missing key; then the member's Localizer
+            // attribute is read, and without one the member name is returned unformatted.
+            if ((group.Table[entry.ToString()] as string ?? LocalizerAttribute.Find(entry, culture)) is not string value) return entry.ToString();
             // Without arguments the text is returned as is, so literal braces in a translation are
             // not treated as placeholders.
             if (args == null || args.Length == 0) return value;
