@@ -63,7 +63,7 @@ namespace Selvinex.IO
 			Buffer.BlockCopy(data, offset, Data, 0, length);
 		}
 
-		public CanFrame(uint identifier, byte[] data)
+		public CanFrame(uint identifier, params byte[] data)
 			:	this(identifier, data, 0, data.Length)
 		{}
 

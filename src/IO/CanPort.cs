@@ -24,6 +24,10 @@ namespace Selvinex.IO
 		/// </summary>
 		protected const string BAUD_PREFIX = "@";
 		/// <summary>
+		/// Data bytes in one full CAN frame.
+		/// </summary>
+		public const int CAN_FRAME_SIZE = CanFrame.MAX_LENGTH;
+		/// <summary>
 		/// Last known bus state, shared by OpenPort, which resets it, and Receive, which passes it
 		/// by reference to ReceiveFrame.
 		/// </summary>

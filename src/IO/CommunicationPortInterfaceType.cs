@@ -12,6 +12,9 @@ namespace Selvinex.IO
         USB,
         TCP,
         IOLink,
-        Ethernet
+        Ethernet,
+        EtherCAT,
+        EtherNetIP,
+        Modbus
     }
 }

@@ -17,6 +17,7 @@ namespace Selvinex.IO
         Siemens,
         TMG,
         IQ2,
-        Simulation
+        Simulation,
+        RTU
     }
 }

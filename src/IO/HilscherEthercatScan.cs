@@ -28,11 +28,11 @@ namespace Selvinex.IO
 			List<byte> result = new List<byte>();
 			// Nothing here throws: a driver that does not open gives an empty array, and a card
 			// whose channel query fails is skipped. Once the driver is open, it is always closed.
-			if (Cifx32dll.xDriverOpen(out IntPtr handle) == Cifx32dllReturnCode.DevNoError)
+			if (Cifx32dll.xDriverOpen(out IntPtr handle) == Cifx32dllReturnCode.Ok)
 			{
-				if (Cifx32dll.xDriverGetInformation(handle, Marshal.SizeOf(typeof(Cifx32dllDriverInfo)), out Cifx32dllDriverInfo info) == Cifx32dllReturnCode.DevNoError)
+				if (Cifx32dll.xDriverGetInformation(handle, Marshal.SizeOf(typeof(Cifx32dllDriverInfo)), out Cifx32dllDriverInfo info) == Cifx32dllReturnCode.Ok)
 					for (byte card = 0; card < info.BoardCount; ++card)
-						if (Cifx32dll.xDriverEnumChannels(handle, card, 0, Marshal.SizeOf(typeof(Cifx32dllChannelInfo)), out Cifx32dllChannelInfo cinfo) == Cifx32dllReturnCode.DevNoError)
+						if (Cifx32dll.xDriverEnumChannels(handle, card, 0, Marshal.SizeOf(typeof(Cifx32dllChannelInfo)), out Cifx32dllChannelInfo cinfo) == Cifx32dllReturnCode.Ok)
 							if (cinfo.FirmwareName.Contains("EtherCAT Master"))
 								result.Add(card);
 				Cifx32dll.xDriverClose(handle);

@@ -36,7 +36,7 @@ namespace Selvinex.IO
                     foreach (ManagementObject item in collection)
                     {
                         // A caption containing "(COM4)" matches port COM4 and adds 4.
-                        Array.ForEach(Array.FindAll(SerialPort.GetPortNames(), i => item["Caption"].ToString().Contains("(" + i + ")")), i => result.Add(byte.Parse(i.Substring(IxxatSimplyCan.COM_PREFIX.Length))));
+                        Array.ForEach(Array.FindAll(System.IO.Ports.SerialPort.GetPortNames(), i => item["Caption"].ToString().Contains("(" + i + ")")), i => result.Add(byte.Parse(i.Substring(IxxatSimplyCan.COM_PREFIX.Length))));
                     }
                 }
             }

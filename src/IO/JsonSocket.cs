@@ -549,7 +549,7 @@ namespace Selvinex.IO
         /// </summary>
         public static void AssertResultCode(JsonSocketResultCode code)
         {
-            if (code != JsonSocketResultCode.Success)
+            if (code != JsonSocketResultCode.Ok)
             {
                 throw new ErrorInfo(Localizer.GetString(code));
             }

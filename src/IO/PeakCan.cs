@@ -132,7 +132,7 @@ namespace Selvinex.IO
             frame = null;
 
             PcanbasicReturnCode code = Pcanbasic.CAN_Read(Device, out PcanbasicCanMessage message, out PcanbasicCanTimestamp timestamp);
-            if (code == PcanbasicReturnCode.None)
+            if (code == PcanbasicReturnCode.Ok)
             {
                 // The reported length is clamped twice, to 8 and to 15, so a length of 12 passes 8
                 // and 12 as the two arguments.
@@ -140,7 +140,7 @@ namespace Selvinex.IO
             }
             else if (code == PcanbasicReturnCode.ReceiveQueueEmpty)
             {
-                if (state == CanPortBusState.Warning && Pcanbasic.CAN_GetStatus(Device) == PcanbasicReturnCode.None)
+                if (state == CanPortBusState.Warning && Pcanbasic.CAN_GetStatus(Device) == PcanbasicReturnCode.Ok)
                     state = CanPortBusState.Active;
             }
             else if (code == PcanbasicReturnCode.BusLoadLight)

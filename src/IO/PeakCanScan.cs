@@ -26,7 +26,7 @@ namespace Selvinex.IO
             List<PcanbasicCanDevice> devices = new List<PcanbasicCanDevice>();
             foreach (PcanbasicCanDevice device in Enum.GetValues(typeof(PcanbasicCanDevice)))
             {
-                if (Pcanbasic.CAN_GetValue(device, PcanbasicParameterType.DeviceCondition, out uint value, 4) == PcanbasicReturnCode.None && value != 0)
+                if (Pcanbasic.CAN_GetValue(device, PcanbasicParameterType.DeviceCondition, out uint value, 4) == PcanbasicReturnCode.Ok && value != 0)
                     devices.Add(device);
             }
             return devices.ToArray();

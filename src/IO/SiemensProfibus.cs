@@ -192,7 +192,7 @@ namespace Selvinex.IO
                     {
                         buffer.Address = slave.Address;
                         buffer.Length = 255;
-                        if ((short)Dplib.dpn_in_slv(ref buffer) == (short)DplibErrorCommon.Ok)
+                        if ((short)Dplib.dpn_in_slv(ref buffer) == (short)DplibReturnCode.Ok)
                             slave.Input = Bytes.Extract(buffer.Data, slave.InputLength);
                     }
             }
@@ -210,7 +210,7 @@ namespace Selvinex.IO
                 // checks offset 426034.
                 for (byte i = 0; i < 127; i++)
                     if (Marshal.ReadInt16(pointer, 425986 + (16 * i)) != 0)
-                        if ((int)Dpbase.DP_read_slv_par(handle, i, 1, out ushort result, input, out DpbaseErrorInfo readInfo) == (int)DpbaseErrorCommon.Ok)
+                        if ((int)Dpbase.DP_read_slv_par(handle, i, 1, out ushort result, input, out DpbaseErrorInfo readInfo) == (int)DpbaseErrorClass.Ok)
                         {
                             // Fetches the access reference that WriteData and ReadData later put
                             // into their acyclic messages for this slave.

@@ -25,11 +25,11 @@ namespace Selvinex.IO
 
       // Driver errors yield an empty or partial list instead of throwing. The driver is closed
       // whenever it was opened.
-      if (Vxlapi.xlOpenDriver() == VxlapiReturnValue.Ok)
+      if (Vxlapi.xlOpenDriver() == VxlapiReturnCode.Ok)
       {
         var configuration = new VxlapiDriverConfiguration();
 
-        if (Vxlapi.xlGetDriverConfig(ref configuration) == VxlapiReturnValue.Ok)
+        if (Vxlapi.xlGetDriverConfig(ref configuration) == VxlapiReturnCode.Ok)
         {
           foreach (var entry in configuration.Channels)
           {

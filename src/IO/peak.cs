@@ -741,7 +741,7 @@ namespace Selvinex.IO
 			var result = new List<string>();
 			// The Windows Management Instrumentation query runs only when the native driver lists
 			// at least one device.
-			if ((Ftd2xx.FT_CreateDeviceInfoList(out uint number) == Ftd2xx.FT_STATUS.FT_OK) && (number > 0))
+			if ((Ftd2xx.FT_CreateDeviceInfoList(out uint number) == Ftd2xxReturnCode.OK) && (number > 0))
 			{
 				using (var searcher = new System.Management.ManagementObjectSearcher("SELECT * FROM Win32_PnPEntity WHERE Manufacturer LIKE 'FTDI' AND Caption LIKE 'USB Serial Port (COM%)' AND DeviceID LIKE '%PID_6015%'"))
 				{
@@ -750,7 +750,7 @@ namespace Selvinex.IO
 						// Matches each COM name in parentheses, so "(COM1)" does not match a
 						// caption that contains "(COM10)"; a caption "USB Serial Port (COM5)" adds
 						// "COM5".
-						Array.ForEach(Array.FindAll(SerialPort.GetPortNames(), i => o["Caption"].ToString().Contains("(" + i + ")")), i => result.Add(i));
+						Array.ForEach(Array.FindAll(System.IO.Ports.SerialPort.GetPortNames(), i => o["Caption"].ToString().Contains("(" + i + ")")), i => result.Add(i));
 					}
 				}
 			}

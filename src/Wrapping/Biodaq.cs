@@ -110,6 +110,27 @@ namespace Selvinex.Wrapping {
 			return Biodaq.AdxPropertyWrite(handle, property, 4, &value, 0);
 		}
 
+		public static unsafe BiodaqReturnCode GetProperty(
+			IntPtr handle,
+			BiodaqDeviceProperty property,
+			out Int32 value) {
+			// An int property is 4 bytes.
+			fixed (Int32* buffer = &value) {
+				return Biodaq.AdxPropertyRead(handle, property, 4, buffer, null, null);
+			}
+		}
+
+		public static unsafe BiodaqReturnCode SetProperty(
+			IntPtr handle,
+			BiodaqDeviceProperty property,
+			int count,
+			Int32[] values) {
+			// An array of count ints is count * 4 bytes.
+			fixed (Int32* buffer = values) {
+				return Biodaq.AdxPropertyWrite(handle, property, count * 4, buffer, 0);
+			}
+		}
+
 		public static unsafe BiodaqReturnCode SetProperty(
 			IntPtr handle,
 			BiodaqDeviceProperty property,

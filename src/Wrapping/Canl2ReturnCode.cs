@@ -7,6 +7,12 @@ namespace Selvinex.Wrapping
 	{
 		Ok = 0,
 
+		/// <summary>
+		/// Positive results of CANL2_read_ac: a data frame, or a change of bus state.
+		/// </summary>
+		DataIsAvailable = 1,
+		BusStatus = 5,
+
 		FunctionFailed = -1,
 		BoardNotInitialized = -99,
 		WrongParameter = -102,

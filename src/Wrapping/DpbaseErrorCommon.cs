@@ -40,6 +40,7 @@ public enum DpbaseErrorCommon: int
   /// </summary>
   ParLengthInvalid  = 0x20012, // Invalid length within service primitives
   SlaveNotInData    = 0x2020E, // DP slave stated in service primitive is not configured to exchange data with the DP master
+  ExchangeDllAlreadDpStarted = 0x00803001, // The CP was already started
 }
 
 }

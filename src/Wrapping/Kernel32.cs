@@ -14,6 +14,22 @@ namespace Selvinex.Wrapping
     public static class Kernel32
     {
         public const string DLL_NAME = "kernel32.dll";
+        public const uint GENERIC_READ = 0x80000000;
+        public const uint GENERIC_WRITE = 0x40000000;
+        public const uint OPEN_EXISTING = 3;
+        public const uint FILE_FLAG_OVERLAPPED = 0x40000000;
+        public const int INVALID_HANDLE_VALUE = -1;
+        public const int ERROR_IO_PENDING = 997;
+        public const uint EV_RXCHAR = 0x0001;
+        public const uint PURGE_TXABORT = 0x0001;
+        public const uint PURGE_RXABORT = 0x0002;
+        public const uint PURGE_TXCLEAR = 0x0004;
+        public const uint PURGE_RXCLEAR = 0x0008;
+        public const uint PURGE_ALL = PURGE_TXABORT | PURGE_RXABORT | PURGE_TXCLEAR | PURGE_RXCLEAR;
+        /// <summary>
+        /// fBinary, bit 0 of Kernel32Dcb.Flags.
+        /// </summary>
+        public const uint FLAG_BINARY = 0x0001;
         /// <summary>
         /// No CharSet is given, so string parameters here, in CreateEvent and in LoadLibrary
         /// marshal as ANSI and the A export is bound. On failure CreateFile returns the handle

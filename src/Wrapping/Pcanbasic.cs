@@ -54,7 +54,7 @@ namespace Selvinex.Wrapping
         /// </summary>
         public static void Assert(PcanbasicReturnCode code)
         {
-            if (code != PcanbasicReturnCode.OK)
+            if (code != PcanbasicReturnCode.Ok)
                 throw new ErrorInfo(Localizer.GetString(code), new string[0]);
         }
     }

@@ -113,7 +113,7 @@ namespace Selvinex.Wrapping
             // Any return code other than VCI_OK is treated as failure and thrown as an ErrorInfo
             // carrying the localized text for that code, so callers can wrap every native call in
             // Assert instead of checking codes by hand.
-            if (VcinplReturnCode.VCI_OK != code)
+            if (VcinplReturnCode.Ok != code)
                 throw new ErrorInfo(Localizer.GetString(code));
         }
 

@@ -289,7 +289,7 @@ namespace Selvinex.Wrapping
             // Every code other than SUCCESS throws, with the message taken from the localized text
             // for that code. This lets callers wrap each DLL call in Assert instead of checking
             // return values one by one.
-            if (code != VxlapiReturnCode.SUCCESS)
+            if (code != VxlapiReturnCode.Ok)
             {
                 throw new ErrorInfo(
                     Localizer.GetString(code));

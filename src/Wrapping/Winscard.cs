@@ -83,7 +83,7 @@ namespace Selvinex.Wrapping
         /// </summary>
         public static void Assert(WinscardReturnCode code)
         {
-            if (code != WinscardReturnCode.Success)
+            if (code != WinscardReturnCode.Ok)
                 throw new ErrorInfo(Localizer.GetString(code));
         }
     }
