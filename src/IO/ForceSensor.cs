@@ -6,6 +6,7 @@
  * its reply.
  */
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Xml.Serialization;
@@ -86,10 +87,9 @@ namespace Selvinex.IO
 			const string command = "72";
 			for (byte counter = 3; counter > 0; counter--) // Wertanfrage, Wertrückgabe(im Falle einer Exponentialzahl jedoch Errorstring) oder nach drei Fehlversuchen zur Fehlerbehandlung weiter.
 			{
-				// The reply is cut at the first 'N', ".." is turned into "0." and dots into
-				// commas. For example, "..25N" becomes "0,25", so parsing expects a current
-				// culture whose decimal separator is a comma.
-				if (double.TryParse((response = GetResponse(command)).Split('N')[0].Replace("..", "0.").Replace('.', ','), out double result))
+				// The reply is cut at the first 'N' and ".." is turned into "0.". For example,
+				// "..25N" becomes "0.25", parsed with the dot as decimal separator in any culture.
+				if (double.TryParse((response = GetResponse(command)).Split('N')[0].Replace("..", "0."), NumberStyles.Float, CultureInfo.InvariantCulture, out double result))
 					return result;
 				// response keeps the last reply so that the error after the third failure can show
 				// it.
@@ -127,14 +127,14 @@ namespace Selvinex.IO
 			string response;
 			const string command = "69";
 			// Splits on 'N' and ',' with empty entries removed and takes the second segment. For
-			// example, "1,..5N" gives "1" and "..5", and the second becomes "0,5".
+			// example, "1,..5N" gives "1" and "..5", and the second becomes "0.5".
 			var segments = (response = GetResponse(command)).Split(new char [] {'N', ','}, StringSplitOptions.RemoveEmptyEntries);
 			if (segments.Length < 2)
 				throw new ErrorInfo(Localizer.GetString(TEXT_INCORRECT_RESPONSE_WITH, Port.Channel, response),
 					Localizer.GetString(TEXT_INVALID_RESPONSE_AFTER_COMMAND, command));
 			// Same conversion as in RequestForce, but a failed parse throws at once without a
 			// retry.
-			if (!double.TryParse(segments[1].Replace("..", "0.").Replace('.', ','), out double result))
+			if (!double.TryParse(segments[1].Replace("..", "0."), NumberStyles.Float, CultureInfo.InvariantCulture, out double result))
 				throw new ErrorInfo(Localizer.GetString(TEXT_INCORRECT_RESPONSE_WITH, Port.Channel, response),
 					Localizer.GetString(TEXT_RESPONSE_NOT_EXPOTENTIAL_NUMBER, command));
 			return result;

@@ -102,7 +102,7 @@ namespace Selvinex.IO
             // The port is opened, stopped, initialized and then started, so initialization happens
             // while the controller is stopped. A failing step aborts through Assert before the
             // later steps run.
-            Simplycan.Assert(Simplycan.simply_open(Encoding.ASCII.GetBytes( this.Channel)));
+            Simplycan.Assert(Simplycan.simply_open(Encoding.ASCII.GetBytes( this.Channel + "\0")));
             Simplycan.Assert(Simplycan.simply_stop_can());
             // The rate's numeric value is divided by 1000 and cut to ushort, so a rate whose value
             // is 500000 is passed as 500.

@@ -50,10 +50,10 @@ namespace Selvinex.IO
                 for (byte card = 1; card <= 2; card++)
                 {
                     // Only cards 1 and 2 are tried; a card counts when DP_start_cp succeeds or its
-                    // code has the already-started flag set, else the legacy library is tried, and
+                    // code says it was already started, else the legacy library is tried, and
                     // a successful dpn_init counts the card and is undone with dpn_reset.
                     Dpbase.DP_start_cp($"CP_L2_{card}:", null, out DpbaseErrorInfo info);
-                    if (info.Class == DpbaseErrorClass.Ok || (info.Code & DpbaseErrorCommon.ExchangeDllAlreadDpStarted) != 0)
+                    if (info.Class == DpbaseErrorClass.Ok || info.Code == DpbaseErrorCommon.ExchangeDllAlreadDpStarted)
                         cards.Add(card);
                     else
                     {

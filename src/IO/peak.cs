@@ -827,7 +827,8 @@ namespace Selvinex.IO
 			}
 			// The filter is set before the controller starts; the channel is then opened,
 			// initialized and activated, and the controller is started last.
-			Vcinpl.Assert(Vcinpl.canControlSetAccFilter(controller, false, 0u, 0u));
+			// The acceptance filter lets nothing pass: AcceptRange adds the identifiers wanted.
+			Vcinpl.Assert(Vcinpl.canControlSetAccFilter(controller, false, 0x80000000u, 0xFFFFFFFFu));
 			Vcinpl.Assert(Vcinpl.canChannelOpen(device, 0, false, out channel));
 			Vcinpl.Assert(Vcinpl.canChannelInitialize(channel, 1000, 1, 1, 1));
 			Vcinpl.Assert(Vcinpl.canChannelActivate(channel, true));
@@ -836,7 +837,7 @@ namespace Selvinex.IO
 
 		/// <summary>
 		/// Undoes the open steps in reverse order: stops the controller, deactivates and closes the
-		/// channel, then closes the controller.
+		/// channel, then closes the controller and the device.
 		/// </summary>
 		protected override void ClosePort()
 		{
@@ -844,6 +845,7 @@ namespace Selvinex.IO
 			Vcinpl.Assert(Vcinpl.canChannelActivate(channel, false));
 			Vcinpl.Assert(Vcinpl.canChannelClose(channel));
 			Vcinpl.Assert(Vcinpl.canControlClose(controller));
+			Vcinpl.Assert(Vcinpl.vciDeviceClose(device));
 		}
 
 		/// <summary>
@@ -931,10 +933,22 @@ namespace Selvinex.IO
 		}
 
 		/// <summary>
-		/// Does nothing; the acceptance filter set in OpenCan is left as it is.
+		/// The mask gathers every bit that differs between first and any id up to last. For
+		/// example, 0x100..0x103 gives mask 3, so ids 0x100 through 0x103 pass. An unaligned range
+		/// can admit ids outside it.
 		/// </summary>
 		protected override void AcceptRange(uint first, uint last)
 		{
+			uint mask = 0;
+			for (var i = first + 1; i <= last; ++i)
+			{
+				mask |= first ^ i;
+			}
+			// The controller is stopped around the filter change and then restarted. Id and mask
+			// are shifted by one bit; the |1 makes the lowest bit of the filter always compared.
+			Vcinpl.Assert(Vcinpl.canControlStart(controller, false));
+			Vcinpl.Assert(Vcinpl.canControlAddFilterIds(controller, false, first << 1, ~mask | 1));
+			Vcinpl.Assert(Vcinpl.canControlStart(controller, true));
 		}
 
 		/// <summary>

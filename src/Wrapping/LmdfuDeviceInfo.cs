@@ -11,9 +11,9 @@ namespace Selvinex.Wrapping
         public byte DfuAttributes;
         public byte ManufacturerStringIndex, ProductStringIndex, SerialStringIndex, DfuInterfaceStringIndex;
         /// <summary>
-        /// Each bool marshals as a 4-byte Win32 BOOL by default, and the native layout must match
-        /// that.
+        /// The header declares these as one-byte bools.
         /// </summary>
+        [MarshalAs(UnmanagedType.I1)]
         public bool SupportStellarisExtensions, DfuMode;
         public uint PartNumber;
         public byte RevisionMajor, RevisionMinor;
