@@ -12,6 +12,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
+using WpfExtendedButtonColorScheme = Selvinex.WPF.WpfButtonColorScheme;
 
 namespace Selvinex.WPF
 {

@@ -42,7 +42,7 @@ namespace Selvinex.WPF
         {
             if (task.Running)
             {
-                task.Terminate();
+                task.Terminate(0);
             }
         }
 
@@ -106,6 +106,11 @@ namespace Selvinex.WPF
         private void OnClick(WpfButtonClick e)
         {
             DialogResult = true;
+        }
+
+        private void OnCancel(WpfButtonClick e)
+        {
+            DialogResult = false;
         }
 
         #region PUBLIC STATIC

@@ -1,0 +1,40 @@
+/*
+ * Push button whose caption is Text and whose click is raised as WpfButtonClick. It wraps a WPF
+ * Button, so the Click event can take an Action<WpfButtonClick> handler, from XAML as well as
+ * from code. Tag and IsEnabled are those of the control itself.
+ */
+using System;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Selvinex.WPF
+{
+    /// <summary>
+    /// Push button with a caption
+    /// </summary>
+    public class WpfButton : UserControl
+    {
+        private readonly Button button = new Button();
+
+        public WpfButton()
+        {
+            button.Click += (sender, e) => Click?.Invoke(new WpfButtonClick(this));
+            Content = button;
+        }
+
+        [Description("Displayed caption of the button")]
+        public string Text
+        {
+            get { return (string)GetValue(TextProperty); }
+            set { SetValue(TextProperty, value); }
+        }
+        public static readonly DependencyProperty TextProperty =
+            DependencyProperty.Register("Text", typeof(string), typeof(WpfButton), new PropertyMetadata(null, (d, e) => ((WpfButton)d).button.Content = e.NewValue));
+
+        /// <summary>
+        /// Occurs when the button is clicked
+        /// </summary>
+        public event Action<WpfButtonClick> Click;
+    }
+}
