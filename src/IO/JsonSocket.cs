@@ -290,7 +290,7 @@ namespace Selvinex.IO
                 // Version cannot parse throws and is wrapped below.
                 result.FirmwareVersion = node["fwvertext"] != null ? new Version((string)node["fwvertext"]) : new Version();
 
-                result.UptimeMilliseconds = node["uptime"][0].AsInt | node["uptime"][1].AsInt;
+                result.UptimeMilliseconds = ((long)node["uptime"][0].AsInt << 32) | (uint)node["uptime"][1].AsInt;
 
                 // A missing networktype becomes network type 0.
                 result.NetworkType = (JsonSocketNetworkType)(node["networktype"] != null ? node["networktype"].AsInt : 0);
