@@ -84,7 +84,7 @@ class Module:
 def main():
     parser = argparse.ArgumentParser()
     parser.add_argument("--mac", required=True)
-    parser.add_argument("--name", default="Anybus X-gateway")
+    parser.add_argument("--name", default="Gateway EIP")
     parser.add_argument("--version", default="3.02.1")
     parser.add_argument("--ip", default="0.0.0.0")
     parser.add_argument("--mask", default="0.0.0.0")

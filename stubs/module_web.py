@@ -8,12 +8,12 @@ import argparse, json, struct, sys, time
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import urlsplit, parse_qs
 
-# ABCC data types and their sizes in bytes (CHAR and OCTET are one byte per sub-element).
+# Data types (JsonSocketDataType numbers) and their sizes in bytes (CHAR and OCTET are one byte per sub-element).
 SIZES = {0: 1, 1: 1, 2: 2, 3: 4, 4: 1, 5: 2, 6: 4, 7: 1, 8: 1, 9: 1, 10: 2, 11: 4, 12: 1, 16: 8, 17: 8, 18: 4}
 FORMATS = {1: "b", 2: "h", 3: "i", 4: "B", 5: "H", 6: "I", 8: "B", 16: "q", 17: "Q", 18: "f"}
 GET, SET = 1, 2  # access descriptor bits
 
-MODULE = {"modulename": "ABCC40-EIP", "serial": "A01B2C3D", "fwvertext": "1.37.2", "networktype": 155,
+MODULE = {"modulename": "GW-EIP-2", "serial": "A01B2C3D", "fwvertext": "1.37.2", "networktype": 155,
           "mac": "02-30-11-0A-0B-0C", "comm1": [1, 1, 1], "comm2": [0, 0, 0]}
 
 
@@ -79,7 +79,7 @@ def data(entry):
 
 
 def update(query):
-    """Writes value (hex) into the whole ADI or into element elem; answers an ABCC result code."""
+    """Writes value (hex) into the whole ADI or into element elem; answers a result code (JsonSocketResultCode)."""
     entry = find(int(query.get("inst", ["-1"])[0]))
     if entry is None:
         return 4
