@@ -1,6 +1,6 @@
 # Stand-in for a module's FTP server: pyftpdlib (Debian python3-pyftpdlib) with an anonymous user who may write one folder.
 """Usage: /usr/bin/python3 stubs/ftp_server.py --root DIR [--host 127.0.0.1] [--port 21]
-Prints "ready <port>" on stdout once it listens; stops on SIGTERM/SIGINT.
+Prints "ready <port>" on stdout once it listens; runs until killed.
 """
 import argparse, warnings
 from pyftpdlib.authorizers import DummyAuthorizer
@@ -29,10 +29,7 @@ def main():
     Handler.authorizer.add_anonymous(args.root, perm="elradfmw")
     server = FTPServer((args.host, args.port), Handler)
     print("ready", server.address[1], flush=True)
-    try:
-        server.serve_forever()
-    except KeyboardInterrupt:
-        pass
+    server.serve_forever()
 
 
 if __name__ == "__main__":

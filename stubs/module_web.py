@@ -2,7 +2,7 @@
 """Answers the GET paths JsonSocket asks for from the module state below; adi/update.json writes into the table.
 
 Usage: python3 stubs/module_web.py [--host 127.0.0.1] [--port 80] [--uptime MS]
-Prints "ready <port>" on stdout once it listens; stops on SIGTERM/SIGINT.
+Prints "ready <port>" on stdout once it listens; runs until killed.
 """
 import argparse, json, struct, sys, time
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
@@ -160,10 +160,7 @@ def main():
     UPTIME = args.uptime
     server = ThreadingHTTPServer((args.host, args.port), Handler)
     print("ready", server.server_address[1], flush=True)
-    try:
-        server.serve_forever()
-    except KeyboardInterrupt:
-        pass
+    server.serve_forever()
 
 
 if __name__ == "__main__":
