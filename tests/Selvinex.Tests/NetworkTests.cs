@@ -274,7 +274,7 @@ namespace Selvinex.Tests
             {
                 var end = DateTime.Now.AddMilliseconds(milliseconds);
                 while (lines.TryTake(out var line, Math.Max(0, (int)(end - DateTime.Now).TotalMilliseconds)) && line != End)
-                    if (line.Contains(text))
+                    if (line.StartsWith(text))
                         return true;
                 return false;
             }
