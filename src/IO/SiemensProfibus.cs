@@ -210,7 +210,10 @@ namespace Selvinex.IO
                 // checks offset 426034.
                 for (byte i = 0; i < 127; i++)
                     if (Marshal.ReadInt16(pointer, 425986 + (16 * i)) != 0)
-                        if ((int)Dpbase.DP_read_slv_par(handle, i, 1, out ushort result, input, out DpbaseErrorInfo readInfo) == (int)DpbaseErrorClass.Ok)
+                    {
+                        // The length goes in as the buffer size and comes back as the bytes read.
+                        ushort result = (ushort)input.Length;
+                        if ((int)Dpbase.DP_read_slv_par(handle, i, 1, ref result, input, out DpbaseErrorInfo readInfo) == (int)DpbaseErrorClass.Ok)
                         {
                             // Fetches the access reference that WriteData and ReadData later put
                             // into their acyclic messages for this slave.
@@ -221,6 +224,7 @@ namespace Selvinex.IO
                             // checked word of the same 16-byte entry.
                             slaves.Add(new SiemensProfibusSlave(i, (ushort)((input[4] << 8) | input[5]), (byte)Marshal.ReadInt16(pointer, 425988 + (16 * i)), (byte)Marshal.ReadInt16(pointer, 425990 + (16 * i)), Marshal.ReadInt16(pointer, 360694 + (256 * i)), reference));
                         }
+                    }
                 // Brings the master to Operate, passing through intermediate modes as SetMode
                 // requires, and throws if a mode is not reached within two seconds.
                 SetMode(DpbaseDpMode.Operate);

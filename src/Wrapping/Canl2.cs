@@ -71,10 +71,10 @@ namespace Selvinex.Wrapping
     public class Canl2InitializationSettings
     {
         /// <summary>
-        /// Time-quantum clock in MHz: SoftingCan's timings give each rate as
-        /// 8 MHz / (Prescaler * (1 + Tseg1 + Tseg2)).
+        /// Clock of the CAN controller in MHz. Its time quantum is 2 * Prescaler / Clock, so
+        /// SoftingCan's timings give each rate it lists.
         /// </summary>
-        public double Clock = 8;
+        public double Clock = 16;
         public int Prescaler;
         public int Tseg1;
         public int Tseg2;
@@ -101,11 +101,11 @@ namespace Selvinex.Wrapping
         public int RxOverrun;
         public int FifoOverrun;
         public ulong Frame;
-        public int RemoteFrame;
-        public int TransmitAck;
-        public int Extended;
-        public int ErrorFrame;
+        public int AckOverrun;
+        public int LostAcks;
+        public int LostRemotes;
         public int BusState;
+        public int ErrorState;
         public uint Can;
         public uint Time;
     }

@@ -34,7 +34,7 @@ namespace Selvinex.Wrapping
         public static extern DpbaseErrorClass DP_set_mode(IntPtr user, DpbaseDpMode mode, out DpbaseErrorInfo info);
 
         [DllImport(DLL_NAME)]
-        public static extern DpbaseErrorClass DP_read_slv_par(IntPtr user, ushort slave, ushort type, out ushort length, [Out] byte[] data, out DpbaseErrorInfo info);
+        public static extern DpbaseErrorClass DP_read_slv_par(IntPtr user, ushort slave, ushort type, ref ushort length, [Out] byte[] data, out DpbaseErrorInfo info);
 
         [DllImport(DLL_NAME)]
         public static extern DpbaseErrorClass DP_get_cref(IntPtr user, ushort slave, out uint reference, out DpbaseErrorInfo info);
