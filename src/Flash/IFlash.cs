@@ -31,7 +31,7 @@ namespace Selvinex.Flash
         DataFailure = 1 << 4,
         FlashSuccess = 1 << 5,
         FlashFailure = 1 << 6,
-        RequestSuccess = 1 << 7
+        ReadSuccess = 1 << 7
     }
 
     public enum FlashProgramTargetProcessor

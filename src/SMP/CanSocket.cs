@@ -125,7 +125,7 @@ namespace Selvinex.SMP
 		{
 			// The address is ORed into 0x500, so address 0x12 is sent on identifier 0x512. Frames
 			// go out in split order, which the receiver's continuity check depends on.
-			foreach (var frame in CanSocket.SplitRequest(request, 0x500 | request.Address))
+			foreach (var frame in CanSocket.SplitRequest(request, 0x500u | request.Address))
 				((CanPort)this.Port).Send(frame);
 		}
 

@@ -30,9 +30,9 @@ namespace Selvinex.SMP
         {
             if (IsValid == true && NumericValue > 0 && value > 0 && NumericValue != value && IsIrrelevant == false)
             {
-                // Rescaling is skipped only when the configuration's unit system is valid and of
-                // the internal type.
-                if (Configuration == null || Configuration.UnitSystem.IsValid == false || Configuration.UnitSystem.Type != SmpUnitType.UNIT_INTERN)
+                // Rescaling is skipped when there is no configuration to rescale, and when the
+                // configuration's unit system is valid and of the internal type.
+                if (Configuration != null && (Configuration.UnitSystem.IsValid == false || Configuration.UnitSystem.Type != SmpUnitType.UNIT_INTERN))
                 {
                     AdjustParameters(NumericValue, value);
                 }

@@ -8,7 +8,6 @@ using System.Text;
 using System.Windows;
 using Selvinex.Common;
 using Selvinex.Flash;
-using Selvinex.Properties;
 
 namespace Selvinex.SMP
 {

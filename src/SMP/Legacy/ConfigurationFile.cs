@@ -59,8 +59,8 @@ namespace Selvinex.SMP.Legacy
             foreach (byte[] parameter in Bytes.Split(charges, new byte[] { 0x0D, 0x0A }, false))
             {
                 // Only lines that begin with the characters "0x" are treated as parameters;
-                // everything else is ignored.
-                if (parameter[0] == '0' && parameter[1] == 'x')
+                // everything else, the empty rest after the last line break included, is ignored.
+                if (parameter.Length > 1 && parameter[0] == '0' && parameter[1] == 'x')
                 {
                     // The text after "0x" is split at "=", "#" and "->". For "0x0032 = 2 #
                     // UnitSystem", content[0] is "0032 ", content[1] is " 2 " and content[2] is "
@@ -116,7 +116,7 @@ namespace Selvinex.SMP.Legacy
                                 {
                                     target.Tag = ((SmpErrorCode)error).ToString();
                                 }
-                                else if (target.Validity != ConfigurationParameterDataValidity.Valid)
+                                else if (target.Validity != ConfigurationParameterDataValidity.Ok)
                                 {
                                     // Otherwise, a value the parameter reports as not valid is
                                     // kept as raw text in Tag, and a valid value leaves Tag empty.

@@ -100,7 +100,7 @@ namespace Selvinex.SMP.Legacy
         {
             // An invalid value shows the localized name of its validity state instead of whatever
             // Text holds.
-            if (Validity != ConfigurationParameterDataValidity.Valid)
+            if (Validity != ConfigurationParameterDataValidity.Ok)
             {
                 return Localizer.GetString(Validity);
             }

@@ -5,6 +5,7 @@
  * field check. Their Storage is the base decimal Text, so saved data holds the packed number.
  */
 using System;
+using System.Globalization;
 
 namespace Selvinex.SMP.Legacy
 {
@@ -128,8 +129,8 @@ namespace Selvinex.SMP.Legacy
             }
             set
             {
-                // DateTime.Parse reads the text in the current culture.
-                Date = DateTime.Parse(value);
+                // Read in the same day.month.four-digit year form that the getter writes.
+                Date = DateTime.ParseExact(value, "dd.MM.yyyy", CultureInfo.InvariantCulture);
             }
         }
 

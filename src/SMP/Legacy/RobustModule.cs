@@ -32,34 +32,34 @@ namespace Selvinex.SMP.Legacy
             ConfigurationParameter parameter;
 
             GetParameter(SmpAdiParamCode.ModuleType, out parameter);
-            if (parameter.Validity == ConfigurationParameterValidity.VALID) summary.TypeName = parameter.Text;
+            if (parameter.Validity == ConfigurationParameterDataValidity.Ok) summary.TypeName = parameter.Text;
 
             GetParameter(SmpAdiParamCode.OrderNumber, out parameter);
-            if (parameter.Validity == ConfigurationParameterValidity.VALID) summary.OrderNumber = (uint)(parameter as INumericValue).Number;
+            if (parameter.Validity == ConfigurationParameterDataValidity.Ok) summary.OrderNumber = (uint)(parameter as INumericValue).Number;
 
             GetParameter(SmpAdiParamCode.ProtocolVersion, out parameter);
-            if (parameter.Validity == ConfigurationParameterValidity.VALID) summary.ProtocolVersion = (ushort)(parameter as INumericValue).Number;
+            if (parameter.Validity == ConfigurationParameterDataValidity.Ok) summary.ProtocolVersion = (ushort)(parameter as INumericValue).Number;
 
             GetParameter(SmpAdiParamCode.HwVersionMain, out parameter);
-            if (parameter.Validity == ConfigurationParameterValidity.VALID) summary.HardwareVersion = (ushort)(parameter as INumericValue).Number;
+            if (parameter.Validity == ConfigurationParameterDataValidity.Ok) summary.HardwareVersion = (ushort)(parameter as INumericValue).Number;
 
             GetParameter(SmpAdiParamCode.SwVersionMain, out parameter);
-            if (parameter.Validity == ConfigurationParameterValidity.VALID) summary.FirmwareVersion = (ushort)(parameter as INumericValue).Number;
+            if (parameter.Validity == ConfigurationParameterDataValidity.Ok) summary.FirmwareVersion = (ushort)(parameter as INumericValue).Number;
 
             GetParameter(SmpAdiParamCode.DateSWMain, out parameter);
-            if (parameter.Validity == ConfigurationParameterValidity.VALID)
+            if (parameter.Validity == ConfigurationParameterDataValidity.Ok)
             {
                 summary.FirmwareTimestamp = parameter.Text;
 
                 // The time is only appended when a date was read, so the timestamp never consists
                 // of a time alone.
                 GetParameter(SmpAdiParamCode.TimeSWMain, out parameter);
-                if (parameter.Validity == ConfigurationParameterValidity.VALID)
+                if (parameter.Validity == ConfigurationParameterDataValidity.Ok)
                     summary.FirmwareTimestamp = Strings.WordSequence(summary.FirmwareTimestamp, parameter.Text);
             }
 
             GetParameter(SmpAdiParamCode.SwType, out parameter);
-            if (parameter.Validity == ConfigurationParameterValidity.VALID) summary.FirmwareIdentifier = parameter.Text;
+            if (parameter.Validity == ConfigurationParameterDataValidity.Ok) summary.FirmwareIdentifier = parameter.Text;
 
             // Summary is assigned only after every query has succeeded, so a partial refresh is
             // never stored.

@@ -1,0 +1,269 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using Selvinex.Common;
+using Selvinex.IO;
+using Selvinex.SMP;
+using Selvinex.SMP.Legacy;
+using Xunit;
+
+namespace Selvinex.Tests
+{
+    /// <summary>
+    /// Starts stubs/smp_module.py on an ephemeral port: module 12 answers as a PTA module, 13 as a
+    /// module without GET_CONFIG (the legacy robust kind).
+    /// </summary>
+    sealed class SmpModuleStandIn : IDisposable
+    {
+        readonly Process process;
+        public int Port { get; }
+
+        public SmpModuleStandIn()
+        {
+            var dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "stubs", "smp_module.py")))
+                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+            var script = Path.Combine(dir, "stubs", "smp_module.py");
+            process = Process.Start(new ProcessStartInfo("python3", $"\"{script}\" --port 0 --modules 12:pta,13:robust")
+            { UseShellExecute = false, RedirectStandardOutput = true });
+            Port = int.Parse(process.StandardOutput.ReadLine().Split(' ')[1]);
+        }
+
+        public TcpPort NewPort() => new TcpPort(new IPEndPoint(IPAddress.Loopback, Port));
+
+        public ProtocolSocket Open()
+        {
+            var socket = ProtocolSocket.Create(NewPort());
+            socket.Initialize();
+            return socket;
+        }
+
+        public void Dispose()
+        {
+            try { process.Kill(); } catch (InvalidOperationException) { }
+            process.WaitForExit();
+            process.Dispose();
+        }
+    }
+
+    public class SmpTests
+    {
+        // S1
+        [Fact]
+        public void SearchFindsTheModulesAndGetConfigGivesTheIdentity()
+        {
+            using (var module = new SmpModuleStandIn())
+            {
+                var socket = module.Open();
+                Assert.IsType<TcpSocket>(socket);
+                Assert.Equal(new byte[] { 12, 13 }, socket.Search());
+
+                var info = Assert.IsType<ModuleInfo>(new ModuleConnection(socket, 12).QueryCommand(SmpCmdCode.GET_CONFIG));
+                Assert.Equal("PTA 070", info.TypeName);
+                Assert.Equal(300012u, info.OrderNumber);
+                Assert.Equal(312, info.FirmwareVersion);
+                Assert.Equal(3, info.ProtocolVersion);
+                Assert.Equal(104, info.HardwareVersion);
+                Assert.Equal("12.03.2026 14:30:05", info.FirmwareTimestamp);
+                Assert.Equal("PTA", info.FirmwareIdentifier);
+                Assert.Equal("3.12", Smp.FormatVersion(info.FirmwareVersion));
+                socket.Deinitialize();
+            }
+        }
+
+        [Fact]
+        public void FramesSurviveNoiseAndFailOnABadChecksum()
+        {
+            var frame = Smp.SerializeMessage(new RequestMessage(7, SmpCmdCode.GET_STATE, new byte[] { 1, 2 }));
+            Assert.Equal(new byte[] { 5, 7, 3, 0x95, 1, 2 }, frame.Take(6).ToArray());
+            var stream = new byte[] { 0xAA, 0x05 }.Concat(frame).ToArray();
+            Assert.True(Smp.DeserializeMessage(stream, 0, stream.Length, out int offset, out ProtocolMessage message));
+            Assert.Equal(2, offset);
+            Assert.IsType<RequestMessage>(message);
+            Assert.Equal(new byte[] { 1, 2 }, message.Data);
+
+            stream[stream.Length - 1] ^= 0xFF;
+            Assert.False(Smp.DeserializeMessage(stream, out message));
+            // A cut frame is no frame.
+            Assert.False(Smp.DeserializeMessage(frame.Take(frame.Length - 1).ToArray(), out message));
+        }
+
+        [Fact]
+        public void RepliesAreInterpretedByCommandAndLength()
+        {
+            Assert.IsType<ErrorNotification>(ResponseMessage.Interpret(1, SmpCmdCode.GET_STATE, new byte[] { 4 }));
+            // A one-byte FRAG_ACK is an acknowledgement, not an error.
+            Assert.IsNotType<ErrorNotification>(ResponseMessage.Interpret(1, SmpCmdCode.FRAG_ACK, new byte[] { 4 }));
+            Assert.IsNotType<ModuleInfo>(ResponseMessage.Interpret(1, SmpCmdCode.GET_CONFIG, new byte[41]));
+            var parameter = Assert.IsType<ParameterData>(ResponseMessage.Interpret(1, SmpCmdCode.GET_CONFIG_EXT, new byte[] { 0x24, 0x7D, (byte)SmpDataType.DT_STRING, 2, (byte)'o', (byte)'k' }));
+            Assert.Equal(SmpAdiParamCode.MaxVel, parameter.Code);
+            Assert.Equal("ok", System.Text.Encoding.ASCII.GetString(parameter.Value));
+            // A length byte that does not match the frame makes it no parameter reply.
+            Assert.IsNotType<ParameterData>(ResponseMessage.Interpret(1, SmpCmdCode.GET_CONFIG_EXT, new byte[] { 0x24, 0x7D, (byte)SmpDataType.DT_STRING, 3, (byte)'o', (byte)'k' }));
+
+            var request = new RequestMessage(1, SmpCmdCode.CMD_HWTEST, BitConverter.GetBytes((ushort)SmpTestCode.TEST_END));
+            Assert.True(request.CanTrigger(ResponseMessage.Interpret(1, SmpCmdCode.CMD_ERROR, new byte[] { 4 })));
+            Assert.False(request.CanTrigger(ResponseMessage.Interpret(2, SmpCmdCode.CMD_HWTEST, new byte[0])));
+            Assert.False(new RequestMessage(1, SmpCmdCode.GET_STATE).CanTrigger(ResponseMessage.Interpret(1, SmpCmdCode.CMD_ERROR, new byte[] { 4 })));
+        }
+
+        // S2
+        [Fact]
+        public void ModuleCommandsRunAgainstTheModule()
+        {
+            using (var module = new SmpModuleStandIn())
+            {
+                var socket = module.Open();
+                var connection = new ModuleConnection(socket, 12);
+                Assert.Equal(SmpCmdCode.GET_STATE, connection.PingCommand(500, SmpCmdCode.GET_STATE).Command);
+
+                connection.ExecuteCommand(SmpCmdCode.CMD_FAST_STOP);
+                connection.GetState(out var state, out var error);
+                Assert.Equal(SmpErrorCode.ERROR_FAST_STOP, error);
+                Assert.Throws<ErrorInfo>(() => connection.ExecuteCommand(SmpCmdCode.CMD_REFERENCE));
+                connection.ExecuteCommand(SmpCmdCode.CMD_ACK);
+                connection.ExecuteCommand(SmpCmdCode.CMD_REFERENCE);
+                connection.GetState(out state, out error);
+                Assert.Equal(SmpErrorCode.NO_ERROR, error);
+                Assert.Throws<ErrorInfo>(() => connection.ExecuteCommand(SmpCmdCode.GET_STATE, new byte[5], 3));
+
+                Assert.Throws<ErrorInfo>(() => connection.ExecuteTest(SmpTestCode.CALIB_CURRENT, 4));
+                Assert.Throws<ErrorInfo>(() => connection.ChangeUser(SmpUserType.USER_PROFI, "wrong"));
+                connection.ChangeUser(SmpUserType.USER_PROFI, "profi");
+                var result = connection.ExecuteTest(SmpTestCode.CALIB_CURRENT, 4);
+                Assert.Equal(1990, BitConverter.ToUInt16(result, 0));
+                Assert.Equal(2110, BitConverter.ToUInt16(result, 2));
+                connection.ExecuteTest(SmpTestCode.TEST_END);
+                // Outside the test mode the module answers TEST_END with an error, which ends it too.
+                connection.ExecuteTest(SmpTestCode.TEST_END);
+
+                Assert.Throws<ErrorInfo>(() => connection.SetFlashMode("nope"));
+                Assert.Empty(connection.SetFlashMode("flash"));
+                Assert.Throws<ErrorInfo>(() => new ModuleConnection(socket, 99).QueryCommand(SmpCmdCode.GET_STATE));
+                socket.Deinitialize();
+            }
+        }
+
+        // S3
+        [Fact]
+        public void ParametersAreReadAndWrittenIncludingALongOne()
+        {
+            using (var module = new SmpModuleStandIn())
+            {
+                var socket = module.Open();
+                var connection = new ModuleConnection(socket, 12);
+                var velocity = new ModuleParameter(new ParameterDescriptor(SmpAdiParamCode.MaxVel, SmpDataType.DT_FLOAT));
+                connection.ReadParameter(velocity);
+                Assert.Equal(100.0, velocity.NumericValue);
+
+                velocity.NumericValue = 250;
+                Assert.Throws<ErrorInfo>(() => connection.WriteParameter(velocity));
+                connection.ChangeUser(SmpUserType.USER_PROFI, "profi");
+                connection.WriteParameter(velocity);
+                var check = new ModuleParameter(velocity.Descriptor);
+                connection.ReadParameter(check);
+                Assert.Equal(250.0, check.NumericValue);
+
+                Assert.Throws<ErrorInfo>(() => connection.ReadParameter(new ModuleParameter(new ParameterDescriptor(SmpAdiParamCode.MaxVel, SmpDataType.DT_UINT32))));
+                Assert.Throws<ErrorInfo>(() => connection.GetParameterData(SmpAdiParamCode.Ratio0));
+
+                // 200 bytes make a 210-byte frame, which the module sends in pieces.
+                var record = new ModuleParameter(new ParameterDescriptor(SmpAdiParamCode.FlashData, SmpDataType.DT_BINARY));
+                connection.ReadParameter(record);
+                Assert.Equal(Enumerable.Range(0, 200).Select(i => (byte)i), record.Data);
+                record.Data = record.Data.Reverse().ToArray();
+                connection.WriteParameter(record);
+                Assert.Equal(199, connection.GetParameterData(SmpAdiParamCode.FlashData).Value[0]);
+                socket.Deinitialize();
+            }
+        }
+
+        [Fact]
+        public void FragmentsAreJudgedByTheirLengthByte()
+        {
+            Assert.False(FragmentationSocket.ValidFragment(new byte[] { 1 }, 8));
+            Assert.False(FragmentationSocket.ValidFragment(new byte[] { 0, 1, 2 }, 8));
+            Assert.True(FragmentationSocket.ValidFragment(new byte[] { 2, 0x80, 0 }, 8));
+            Assert.True(FragmentationSocket.ValidFragment(new byte[] { 20, 132, 0, 0, 0, 0, 0, 0 }, 8));
+            Assert.False(FragmentationSocket.ValidFragment(new byte[] { 20, 132, 0, 0, 0, 0, 0, 0 }, 16));
+            Assert.True(FragmentationSocket.ValidFragment(new byte[] { 3, 134, 0, 0, 0 }, 8));
+            Assert.False(FragmentationSocket.ValidFragment(new byte[] { 4, 134, 0, 0, 0 }, 8));
+        }
+
+        // S4
+        [Fact]
+        public void ThePipeQueriesAndSearchesOnItsWorkerThread()
+        {
+            using (var module = new SmpModuleStandIn())
+            {
+                var pipe = new ProtocolPipe(ProtocolSocket.Create(module.NewPort()));
+                var searched = new ManualResetEventSlim();
+                pipe.Socket.OnSearch += e => { if (e.Members.SequenceEqual(new byte[] { 12, 13 })) searched.Set(); };
+                pipe.Launch();
+                try
+                {
+                    Assert.True(SpinWait.SpinUntil(() => pipe.Running, 2000));
+                    Assert.IsType<ModuleInfo>(pipe.QueryCommand(new RequestMessage(12, SmpCmdCode.GET_CONFIG)));
+                    Assert.Throws<ErrorInfo>(() => pipe.ExecuteCommand(new RequestMessage(13, SmpCmdCode.GET_CONFIG)));
+                    Assert.Throws<ErrorInfo>(() => pipe.QueryCommand(new RequestMessage(99, SmpCmdCode.GET_STATE)));
+                    pipe.InvokeSearch();
+                    Assert.True(searched.Wait(5000));
+                    Assert.Equal(2, pipe.ExecuteCommand(new RequestMessage(12, SmpCmdCode.GET_STATE, new byte[5])).Data.Length);
+                }
+                finally
+                {
+                    pipe.Terminate(3000);
+                }
+                Assert.False(pipe.Socket.Port.Active);
+            }
+        }
+
+        // L1
+        [Fact]
+        public void LegacyModulesAreIdentifiedAndCommanded()
+        {
+            using (var module = new SmpModuleStandIn())
+            {
+                var socket = module.Open();
+                var pta = Assert.IsType<PtaModule>(ProtocolModule.Initialize(12, socket));
+                Assert.Equal("PTA 070", pta.Summary.TypeName);
+                pta.Ping(500);
+                pta.GetState(out var position, out var velocity, out var current, out var state, out var error);
+                Assert.Equal(SmpErrorCode.ERROR_FAST_STOP, error);
+                pta.Execute(SmpCmdCode.CMD_ACK);
+                Assert.Equal(SmpUserType.USER_PROFI, pta.ChangeUser("profi"));
+                pta.CalibrateSensors(out var minimum, out var maximum);
+                Assert.Equal(new ushort[] { 1990, 2110 }, new[] { minimum, maximum });
+                pta.HardwareTest(SmpTestCode.TEST_END);
+
+                var configuration = pta.Configuration;
+                configuration.Device.MaxPos = 42;
+                pta.SetConfiguration(configuration);
+                pta.RefreshConfiguration();
+                Assert.Equal(42, pta.Configuration.Device.MaxPos);
+                Assert.True(pta.Configuration.ValidCrc);
+
+                var robust = Assert.IsType<RobustModule>(ProtocolModule.Initialize(13, socket));
+                Assert.Equal("PTA 070", robust.Summary.TypeName);
+                Assert.Equal(300013u, robust.Summary.OrderNumber);
+                Assert.Equal(312, robust.Summary.FirmwareVersion);
+                robust.GetParameter(SmpAdiParamCode.MaxVel, out decimal limit);
+                Assert.Equal(100m, limit);
+                Assert.Throws<ErrorInfo>(() => robust.SetParameter(SmpAdiParamCode.MaxVel, 120m));
+                robust.ChangeUser("profi");
+                robust.SetParameter(SmpAdiParamCode.MaxVel, 120m);
+                robust.GetParameter(SmpAdiParamCode.MaxVel, out limit);
+                Assert.Equal(120m, limit);
+                robust.CalibrateSensors(out var a, out var b, out var c);
+                Assert.Equal(new ushort[] { 2040, 2050, 2060 }, new[] { a, b, c });
+                robust.GetRawCurrent(out var ra, out var rb, out var rc);
+                Assert.Equal(new short[] { 11, -12, 13 }, new[] { ra, rb, rc });
+                Assert.Throws<ErrorInfo>(() => ProtocolModule.Initialize(99, socket));
+                socket.Deinitialize();
+            }
+        }
+    }
+}
