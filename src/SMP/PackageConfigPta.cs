@@ -404,12 +404,12 @@ namespace Selvinex.SMP
 			flash = (data.Length >= 229) && (data[14] == 0xD6) ? new Selvinex.Flash.SixSettings(data, 15) : null;
 			// separate strings
 			var list = new List<string[]>();
-			// Entries are split on CR LF; an entry shorter than two bytes would make the index
-			// check below throw.
+			// Entries are split on CR LF; entries shorter than two bytes, such as the empty rest
+			// after the last line break, are ignored.
 			foreach (var entry in Bytes.Split(data, new byte[] { 0x0D, 0x0A }, false))
 			{
 				// check for '0x' - ignore items not starting with that: config only
-				if ((entry[0] == 0x30) && (entry[1] == 0x78))
+				if ((entry.Length > 1) && (entry[0] == 0x30) && (entry[1] == 0x78))
 				{
 					// remove '0x' and split into parts
 					var parts = Strings.FromNullTerminated(entry, 2, entry.Length - 2).Trim().Split(new string[] { "=", "#", "->" }, StringSplitOptions.None);

@@ -209,9 +209,9 @@ namespace Selvinex.Tests
                     Assert.IsType<ModuleInfo>(pipe.QueryCommand(new RequestMessage(12, SmpCmdCode.GET_CONFIG)));
                     Assert.Throws<ErrorInfo>(() => pipe.ExecuteCommand(new RequestMessage(13, SmpCmdCode.GET_CONFIG)));
                     Assert.Throws<ErrorInfo>(() => pipe.QueryCommand(new RequestMessage(99, SmpCmdCode.GET_STATE)));
+                    Assert.Equal(2, pipe.ExecuteCommand(new RequestMessage(12, SmpCmdCode.GET_STATE, new byte[5])).Data.Length);
                     pipe.InvokeSearch();
                     Assert.True(searched.Wait(5000));
-                    Assert.Equal(2, pipe.ExecuteCommand(new RequestMessage(12, SmpCmdCode.GET_STATE, new byte[5])).Data.Length);
                 }
                 finally
                 {
@@ -264,6 +264,130 @@ namespace Selvinex.Tests
                 Assert.Throws<ErrorInfo>(() => ProtocolModule.Initialize(99, socket));
                 socket.Deinitialize();
             }
+        }
+        const string SPECIFICATION = @"<meta>
+  <table name=""Enum Extern"">
+    <row a=""unit"" b=""mm"" /><row b=""m"" /><row b=""max_unit"" />
+  </table>
+  <table name=""Param Extern"">
+    <row a=""0x7D75"" b=""UnitSystem"" e=""enum"" f=""user"" g=""user"" l=""permanent"" m=""device"" n=""none"" o=""none"" p=""no"" r=""unit"" s=""no"" t=""no"" u=""no"" />
+    <row a=""0x7D24"" b=""MaxVel"" e=""var32"" f=""user"" g=""profi"" h=""0"" l=""permanent"" m=""motor"" n=""velocity"" o=""velocity"" p=""yes"" s=""no"" t=""no"" u=""no"" />
+    <row a=""0x7D38"" b=""Ratio0"" e=""float"" f=""user"" g=""profi"" l=""permanent"" m=""gear"" n=""none"" o=""none"" p=""no"" s=""no"" t=""no"" u=""no"" />
+    <row a=""0x7DC0"" b=""ModuleType"" e=""char_array"" f=""user"" g=""root"" l=""sometimes"" m=""info"" n=""none"" o=""none"" p=""no"" s=""no"" t=""no"" u=""no"" />
+  </table>
+  <table name=""Writing Order""><row a=""0x7D75"" b=""0x7D24"" /></table>
+</meta>";
+
+        // S5
+        [Fact]
+        public void SpecificationMakesAConfigurationThatConvertsUnitsAndRoundTripsThroughAFile()
+        {
+            var specification = new ConfigurationSpecification(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(SPECIFICATION)));
+            // The row with an unknown runtime keyword is dropped.
+            Assert.Equal(new[] { SmpAdiParamCode.UnitSystem, SmpAdiParamCode.MaxVel, SmpAdiParamCode.Ratio0 }, specification.Descriptors.Select(i => i.Code).ToArray());
+            Assert.Equal(new[] { "mm", "m" }, specification.Descriptors[0].Enumeration.Select(i => i.Nickname).ToArray());
+            Assert.Equal(SmpParamUnitFormat.Velocity, specification.Descriptors[1].Floating);
+            Assert.Equal(new[] { SmpAdiParamCode.UnitSystem }, specification.WritingOrderStart);
+
+            var configuration = new ModuleConfiguration(specification);
+            var velocity = configuration.GetParameterByCode(SmpAdiParamCode.MaxVel);
+            var ratio = Assert.IsType<GearRatio>(configuration.GetParameterByCode(SmpAdiParamCode.Ratio0));
+            configuration.UnitSystem.Type = SmpUnitType.UNIT_MM;
+            velocity.NumericValue = 1500;
+            configuration.UnitSystem.Type = SmpUnitType.UNIT_M;
+            Assert.Equal(1.5, velocity.NumericValue, 5);
+            Assert.Equal(Localizer.GetString(Localizer.TEXT_UNIT_METRE_PER_SECOND), configuration.UnitSystem.VelocityUnit);
+
+            ratio.NumericValue = 2;
+            ratio.NumericValue = 4;
+            Assert.Equal(0.75, velocity.NumericValue, 5);
+            // Without a configuration a ratio change has nothing to rescale.
+            var single = new GearRatio(ratio.Descriptor, null) { Data = BitConverter.GetBytes(2f) };
+            single.NumericValue = 4;
+            Assert.Equal(4, single.NumericValue);
+
+            var file = Path.GetTempFileName();
+            try
+            {
+                ModuleConfiguration.SaveParameters(file, configuration.GetParameters(), SmpSwType.PTA, 312, 104);
+                var loaded = ModuleConfiguration.LoadParameters(specification, file, out var header, out var flash, out var checksum);
+                Assert.Equal(SmpSwType.PTA, header.FirmwareType);
+                Assert.Equal(header.Checksum, checksum);
+                // Unit system and gear ratios come first, so the values after them are read in their terms.
+                Assert.Equal(new[] { SmpAdiParamCode.Ratio0, SmpAdiParamCode.UnitSystem, SmpAdiParamCode.MaxVel }, loaded.Select(i => i.Descriptor.Code).ToArray());
+                Assert.Equal(0.75, loaded[2].NumericValue, 5);
+                var target = new ModuleConfiguration(specification);
+                Assert.Equal(3, target.AcceptParameterValues(file));
+                Assert.Equal(SmpUnitType.UNIT_M, target.UnitSystem.Type);
+            }
+            finally { File.Delete(file); }
+        }
+
+        // S6
+        [Fact]
+        public void PtaRecordKeepsItsChecksumsAndListsItsSettings()
+        {
+            var configuration = PtaConfiguration.Create(new byte[PtaConfiguration.DATA_LENGTH]);
+            configuration.Device.UnitSystem = SmpUnitType.UNIT_MICRO_M_INTEGER;
+            configuration.Device.Rs232Baud = 0x2D00;
+            configuration.Device.MaxPos = 100;
+            Assert.True(configuration.IntegerUnits);
+            Assert.Equal(Localizer.GetString(Localizer.TEXT_UNIT_MICRO_METRE), configuration.RangeUnit);
+            Assert.False(configuration.ValidCrc);
+            configuration.AdjustChecksums(312);
+            Assert.True(configuration.ValidCrc);
+
+            // The id is masked out of the inner checksum but not out of the outer one.
+            var inner = configuration.DataCrc16;
+            configuration.Device.Id = 5;
+            Assert.False(configuration.ValidCrc);
+            configuration.AdjustChecksums(312);
+            Assert.Equal(inner, configuration.DataCrc16);
+
+            var copy = PtaConfiguration.Create(configuration.ToBytes());
+            Assert.Equal(configuration.ToBytes(), copy.ToBytes());
+            Assert.True(copy.ValidCrc);
+            var settings = copy.GenerateParameterList();
+            var baud = settings.First(i => i.Parameter == SmpLegacyParameter.Rs232Baud);
+            Assert.Equal("115200", baud.Value);
+            Assert.Equal(Localizer.GetString(Localizer.TEXT_UNIT_BAUD), baud.Unit);
+            Assert.Equal("5", settings.First(i => i.Parameter == SmpLegacyParameter.Id).Value);
+        }
+
+        // L2
+        [Fact]
+        public void LegacyConfigurationFilesRoundTripAndDatesReadAsWritten()
+        {
+            var catalogue = new RobustConfiguration();
+            var velocity = catalogue.CloneParameter(SmpAdiParamCode.MaxVel);
+            ((INumericValue)velocity).Number = 12.5m;
+            var unit = catalogue.CloneParameter(SmpAdiParamCode.UnitSystem);
+            ((INumericValue)unit).Number = (decimal)SmpUnitType.UNIT_INCH;
+            var date = (ParameterUInt32Date)catalogue.CloneParameter(SmpAdiParamCode.DateSWMain);
+            var culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+                date.Text = "12.03.2026";
+            }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
+            Assert.Equal(new DateTime(2026, 3, 12), date.Date);
+            Assert.Equal("12.03.2026", date.Text);
+
+            var file = Path.GetTempFileName();
+            try
+            {
+                ConfigurationFile.Save(file, SmpSwType.ERS, ConfigurationFile.FORMAT_VERSION, 312, 104, new[] { velocity, unit, date });
+                ConfigurationFile.Load(file, out var header, out var parameters, out var flash, out var checksum);
+                Assert.Equal(SmpSwType.ERS, header.Release);
+                Assert.Equal(header.Checksum, checksum);
+                Assert.Equal(3, parameters.Length);
+                Assert.Equal(12.5m, ((INumericValue)parameters.First(i => i.Code == SmpAdiParamCode.MaxVel)).Number);
+                Assert.Equal(SmpUnitType.UNIT_INCH, (SmpUnitType)(int)((INumericValue)parameters.First(i => i.Code == SmpAdiParamCode.UnitSystem)).Number);
+                Assert.Equal("12.03.2026", parameters.First(i => i.Code == SmpAdiParamCode.DateSWMain).Text);
+            }
+            finally { File.Delete(file); }
+            Assert.Throws<NotSupportedException>(() => catalogue.CloneParameter((SmpAdiParamCode)1));
         }
     }
 }
