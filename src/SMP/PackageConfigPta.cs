@@ -578,7 +578,7 @@ namespace Selvinex.SMP
 				Strings.ToNullTerminated(password, pass);
 				data = Bytes.Combine(
 						data,
-						Encoding.ASCII.GetBytes(String.Format("0x{0} = ", ((UInt16)SmpAdiParamCode.PasswordConfig).ToString("X4"))),
+						Encoding.ASCII.GetBytes(String.Format("0x{0} = ", ((UInt16)SmpAdiParamCode.User).ToString("X4"))),
 						new Aes16(key).Encrypt(pass),
 						BitConverter.GetBytes(eoln));
 			}

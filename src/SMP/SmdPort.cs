@@ -236,11 +236,6 @@ namespace Selvinex.SMP
         SoftHighTmp = 32216,
         SoftLowTmp = 32217,
         User = 32218,
-        /// <summary>
-        /// The user code 0x7DDA also marks the encrypted password line of a configuration file.
-        /// </summary>
-        PasswordEncoding = User,
-        PasswordConfig = User,
         OtpYearWeek = 32220,
         OtpBoardVersion = 32221,
         OtpWriteDate = 32222,

@@ -377,7 +377,8 @@ namespace Selvinex.Tests
             var file = Path.GetTempFileName();
             try
             {
-                ConfigurationFile.Save(file, SmpSwType.ERS, ConfigurationFile.FORMAT_VERSION, 312, 104, new[] { velocity, unit, date });
+                ConfigurationFile.Save(file, SmpSwType.ERS, ConfigurationFile.FORMAT_VERSION, 312, 104, new[] { velocity, unit, date }, "secret");
+                Assert.Contains("0x7DDA = ", File.ReadAllText(file));
                 ConfigurationFile.Load(file, out var header, out var parameters, out var flash, out var checksum);
                 Assert.Equal(SmpSwType.ERS, header.Release);
                 Assert.Equal(header.Checksum, checksum);

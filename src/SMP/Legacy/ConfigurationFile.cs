@@ -231,9 +231,9 @@ namespace Selvinex.SMP.Legacy
                 byte[] passphrase = new byte[0x10];
                 Strings.ToNullTerminated(password, passphrase);
 
-                // The encrypted block goes into the file as raw bytes after the PasswordEncoding
-                // code, not as text, followed by the line break.
-                content = Bytes.Combine(content, Encoding.ASCII.GetBytes($"0x{((ushort)SmpAdiParamCode.PasswordEncoding).ToString("X4")} = "), new Aes16(credentials).Encrypt(passphrase), BitConverter.GetBytes(METADATA_SIZE));
+                // The encrypted block goes into the file as raw bytes after the User code (0x7DDA),
+                // not as text, followed by the line break.
+                content = Bytes.Combine(content, Encoding.ASCII.GetBytes($"0x{((ushort)SmpAdiParamCode.User).ToString("X4")} = "), new Aes16(credentials).Encrypt(passphrase), BitConverter.GetBytes(METADATA_SIZE));
             }
 
             foreach (ConfigurationParameter parameter in parameters)
