@@ -138,7 +138,7 @@ namespace Selvinex.Flash
 
 				// Continues searching just past the rejected signature so a later match can still
 				// be found.
-				amount -= start - offset;
+				amount -= offset - start;
 				start = offset;
 			}
 

@@ -484,12 +484,12 @@ namespace Selvinex.Flash
                         {
                             data = Bytes.Extract(buffer, position + 12, header.Length * sizeof(ushort));
 
-                            // A CRC mismatch returns without ReadSuccess, but data still holds the
+                            // A CRC mismatch returns without RequestSuccess, but data still holds the
                             // extracted bytes, so callers must test the flags rather than check
                             // data for null.
                             if (Bytes.Crc16(data) == BitConverter.ToUInt16(buffer, position + header.Length * sizeof(ushort) + 12))
                             {
-                                return result |= FlashProtocolCommandResult.ReadSuccess;
+                                return result |= FlashProtocolCommandResult.RequestSuccess;
                             }
                             else
                             {
@@ -546,7 +546,7 @@ namespace Selvinex.Flash
         {
             var result = FlashProtocolCommandResult.NoResult;
 
-            // Both outputs stay 0 unless ReadSuccess is set.
+            // Both outputs stay 0 unless RequestSuccess is set.
             processor = revision = 0;
 
             var end = DateTime.Now.AddSeconds(2);
@@ -571,7 +571,7 @@ namespace Selvinex.Flash
                             processor = BitConverter.ToUInt16(buffer, position + 0x08);
                             revision = BitConverter.ToUInt16(buffer, position + 0x0A);
 
-                            return result |= FlashProtocolCommandResult.ReadSuccess;
+                            return result |= FlashProtocolCommandResult.RequestSuccess;
                         }
                         else if (FindPattern(buffer, out position, 0x0000, FLASH_EXECUTION, COMMAND_FAILURE))
                         {
@@ -634,7 +634,7 @@ namespace Selvinex.Flash
                         {
                             version = BitConverter.ToUInt32(buffer, position + 8);
 
-                            return result |= FlashProtocolCommandResult.ReadSuccess;
+                            return result |= FlashProtocolCommandResult.RequestSuccess;
                         }
                         else if (FindPattern(buffer, out position, 0x0000, FLASH_EXECUTION, COMMAND_FAILURE))
                         {
@@ -698,7 +698,7 @@ namespace Selvinex.Flash
                         {
                             version = BitConverter.ToUInt32(buffer, position + 8);
 
-                            return result |= FlashProtocolCommandResult.ReadSuccess;
+                            return result |= FlashProtocolCommandResult.RequestSuccess;
                         }
                         else if (FindPattern(buffer, out position, 0x0000, FLASH_EXECUTION, COMMAND_FAILURE))
                         {
@@ -762,7 +762,7 @@ namespace Selvinex.Flash
                         {
                             id = BitConverter.ToUInt16(buffer, position + 8);
 
-                            return result |= FlashProtocolCommandResult.ReadSuccess;
+                            return result |= FlashProtocolCommandResult.RequestSuccess;
                         }
                         else if (FindPattern(buffer, out position, 0x0000, FLASH_EXECUTION, COMMAND_FAILURE))
                         {
@@ -825,7 +825,7 @@ namespace Selvinex.Flash
                         {
                             count = BitConverter.ToUInt16(buffer, position + 8);
 
-                            return result |= FlashProtocolCommandResult.ReadSuccess;
+                            return result |= FlashProtocolCommandResult.RequestSuccess;
                         }
                         else if (FindPattern(buffer, out position, 0x0000, FLASH_EXECUTION, COMMAND_FAILURE))
                         {
@@ -889,7 +889,7 @@ namespace Selvinex.Flash
                         {
                             address = BitConverter.ToUInt32(buffer, position + 8);
 
-                            return result |= FlashProtocolCommandResult.ReadSuccess;
+                            return result |= FlashProtocolCommandResult.RequestSuccess;
                         }
                         else if (FindPattern(buffer, out position, 0x0000, FLASH_EXECUTION, COMMAND_FAILURE))
                         {

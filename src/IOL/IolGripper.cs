@@ -168,7 +168,7 @@ namespace Selvinex.IOL
         }
 
         /// <summary>
-        /// The move commands also use this text when the state falls to NoOperationalConnection
+        /// The move commands also use this text when the state falls to Error
         /// with a nonzero Error, and {0} then receives that Error.
         /// </summary>
         private static readonly LocalizerText TEXT_ACKNOWLEDGE_ERROR_CODE_FAILED = ("Failed to acknowledge the error {0}!", "Der Fehler {0} ist nicht quittierbar!");
@@ -327,7 +327,7 @@ namespace Selvinex.IOL
                     // This is checked before the other states. A dropped connection is reported
                     // with the error code when Error is nonzero, and with the generic still-error
                     // text otherwise.
-                    if (Input.State == IolCyclicState.NoOperationalConnection)
+                    if (Input.State == IolCyclicState.Error)
                     {
                         // The connection broke down, for example because the module needs maintenance service.
 
@@ -423,7 +423,7 @@ namespace Selvinex.IOL
 
                     // The error-state checks run in the same order as in referencing, so a dropped
                     // connection takes precedence over the other states.
-                    if (Input.State == IolCyclicState.NoOperationalConnection)
+                    if (Input.State == IolCyclicState.Error)
                     {
                         // The connection broke down, for example because the module needs maintenance service.
 
@@ -496,7 +496,7 @@ namespace Selvinex.IOL
                 // Initialize and block the periodic exchange for performing single commands.
                 IolSocketOutput output = new IolSocketOutput
                 {
-                    Command = relative ? IolCyclicCommand.RelativePositioning : IolCyclicCommand.AbsolutePositioning,
+                    Command = relative ? IolCyclicCommand.RelativePosition : IolCyclicCommand.AbsolutePosition,
                     Position = (float)position
                 };
                 SetOutput(output);
@@ -517,7 +517,7 @@ namespace Selvinex.IOL
                     // Get the recent input of the execution.
                     GetInput(out _);
 
-                    if (Input.State == IolCyclicState.NoOperationalConnection)
+                    if (Input.State == IolCyclicState.Error)
                     {
                         // The connection broke down, for example because the module needs maintenance service.
 
@@ -605,7 +605,7 @@ namespace Selvinex.IOL
                     // Get the recent input of the execution.
                     GetInput(out _);
 
-                    if (Input.State == IolCyclicState.NoOperationalConnection)
+                    if (Input.State == IolCyclicState.Error)
                     {
                         // The connection broke down, for example because the module needs maintenance service.
 

@@ -43,8 +43,8 @@ namespace Selvinex.IOL {
       if(Port.Receive(out byte[] data) && data.Length == IolSocketInput.DATA_LENGTH) {
         Input = input = new IolSocketInput(data);
 
-        // Outside operate state, a stored error is cleared once and the change is flagged.
-        if(Input.State != IolCyclicState.Operate) {
+        // Back in operational state, a stored error is cleared once and the change is flagged.
+        if(Input.State == IolCyclicState.Operational) {
           if(Error != SmpErrorCode.NO_ERROR) {
             Error = SmpErrorCode.NO_ERROR;
             UpdatedErrorCode = true;
@@ -67,7 +67,7 @@ namespace Selvinex.IOL {
     private void OnPortNotify(IolinkPort.NotifyEvent e) {
       // Only the low byte of the event code is kept, so 0x1234 becomes 0x34; a repeated code does
       // not set the flag again.
-      if(e.Info.Source == IolinkPortEventSource.IoDD && e.Info.Type == IolinkPortEventType.Error && Error != (SmpErrorCode) (e.Info.Code & 0xFF)) {
+      if(e.Info.Source == IolinkPortEventSource.Device && e.Info.Type == IolinkPortEventType.Error && Error != (SmpErrorCode) (e.Info.Code & 0xFF)) {
         Error = (SmpErrorCode) (e.Info.Code & 0xFF);
         UpdatedErrorCode = true;
       }

@@ -24,7 +24,7 @@ namespace Selvinex.IOL {
     public byte[] Data {
       get {
         // Byte 0 holds the command masked to bits 0-6, which leaves bit 7 free for Release. Byte 1
-        // has bit 0 set for Min grip mode and the workpiece in bits 4-7. Byte 2 holds the force in
+        // has bit 0 set for Inwards grip mode and the workpiece in bits 4-7. Byte 2 holds the force in
         // bits 0-2, byte 3 stays 0, and the position follows most significant first.
         var header = new byte[4];
 
@@ -34,7 +34,7 @@ namespace Selvinex.IOL {
           header[0] += 0x80;
         }
 
-        if(GripMode == IolGripMode.Min) {
+        if(GripMode == IolGripMode.Inwards) {
           header[1]++;
         }
 
@@ -44,7 +44,7 @@ namespace Selvinex.IOL {
         var position = BitConverter.GetBytes(Position);
         Array.Reverse(position);
 
-        // Example: command 2 with Release, Min mode, workpiece 3, force 5 and position 10 gives
+        // Example: command 2 with Release, Inwards mode, workpiece 3, force 5 and position 10 gives
         // 82-31-05-00-41-20-00-00.
         return Bytes.Combine(new[] { header, position });
       }
