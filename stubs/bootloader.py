@@ -20,6 +20,8 @@ import struct
 import sys
 import threading
 
+from smp_module import crc16   # the Modbus CRC-16 of Bytes.Crc16, shared with the SMP stand-in
+
 HEADER, DATA, FLASH = 0x5F48, 0x5F44, 0x5F46
 OK, FAIL = 0x4B4F, 0x2121
 ERASE, PROGRAM, ABORT, GET_MEMORY, GET_CPU_TYPE, GET_VERSION_SELVINEX, GET_VERSION_TI, GET_ERROR_INFO, \
@@ -33,15 +35,6 @@ SECTORS = {
            (0x3E4000, 0x4000), (0x3E0000, 0x4000), (0x3DC000, 0x4000), (0x3DA000, 0x2000), (0x3D8000, 0x2000)],
     0xBF: [(0x3F6000 - 0x2000 * i, 0x2000) for i in range(8)],
 }
-
-
-def crc16(data):
-    crc = 0xFFFF
-    for b in data:
-        crc ^= b
-        for _ in range(8):
-            crc = (crc >> 1) ^ 0xA001 if crc & 1 else crc >> 1
-    return crc
 
 
 class Bootloader:
