@@ -1,4 +1,3 @@
-#!/usr/bin/env python3
 # Stand-in for a module's flash bootloader (the protocol of src/Flash/FlashProtocol.cs) on 127.0.0.1 over TCP.
 """Keeps the module's flash and OTP memory (16-bit words, erased = 0xFFFF) for as long as it runs.
 
