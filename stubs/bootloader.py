@@ -23,7 +23,7 @@ from smp_module import crc16   # the Modbus CRC-16 of Bytes.Crc16, shared with t
 
 HEADER, DATA, FLASH = 0x5F48, 0x5F44, 0x5F46
 OK, FAIL = 0x4B4F, 0x2121
-ERASE, PROGRAM, ABORT, GET_MEMORY, GET_CPU_TYPE, GET_VERSION_SELVINEX, GET_VERSION_TI, GET_ERROR_INFO, \
+ERASE, PROGRAM, ABORT, GET_MEMORY, GET_CPU_TYPE, GET_VERSION_SELVINEX, GET_VERSION_TI, _, \
     GET_HARDWARE_ID, GET_CPU_COUNT, GET_BUILD_ADDRESS = range(1, 12)
 OTP_BASE, OTP_WORDS = 0x3D7800, 0x400
 BUILD_SIGN = b"IdlB"
@@ -42,7 +42,6 @@ class Bootloader:
         self.version_selvinex, self.version_ti = version_selvinex, version_ti
         self.sectors = SECTORS[cpu]
         self.memory = {}          # word address -> value; absent words read 0xFFFF
-        self.error = 0            # last failure: 1 header CRC, 2 data CRC, 3 address, 4 not erased
 
     def writable(self, address, words):
         in_otp = OTP_BASE <= address and address + words <= OTP_BASE + OTP_WORDS
@@ -59,11 +58,7 @@ class Bootloader:
 
     def program(self, address, data):
         words = struct.unpack("<%dH" % (len(data) // 2), data)
-        if not self.writable(address, len(words)):
-            self.error = 3
-            return False
-        if any(self.memory.get(address + i, 0xFFFF) & w != w for i, w in enumerate(words)):
-            self.error = 4
+        if not self.writable(address, len(words)) or any(self.memory.get(address + i, 0xFFFF) & w != w for i, w in enumerate(words)):
             return False
         for i, w in enumerate(words):
             self.memory[address + i] = w
@@ -90,8 +85,6 @@ class Bootloader:
             return struct.pack("<I", self.version_selvinex)
         if command == GET_VERSION_TI:
             return struct.pack("<I", self.version_ti)
-        if command == GET_ERROR_INFO:
-            return struct.pack("<I", self.error)
         if command == GET_HARDWARE_ID:
             # the board version of the OTP build record (bytes 4-5)
             return struct.pack("<HH", self.memory.get(OTP_BASE + 2, 0xFFFF), 0)
@@ -116,7 +109,6 @@ class Bootloader:
                     data, crc, buffer = buffer[:words * 2], buffer[words * 2:words * 2 + 2], buffer[words * 2 + 2:]
                     pending = None
                     if struct.unpack("<H", crc)[0] != crc16(data):
-                        self.error = 2
                         conn.sendall(struct.pack("<3H", block, DATA, FAIL))
                         continue
                     done = self.program(address, data)
@@ -131,7 +123,6 @@ class Bootloader:
                 header, buffer = buffer[:12], buffer[12:]
                 address, length, block, command, crc = struct.unpack("<IHHHH", header)
                 if crc != crc16(header[:10]):
-                    self.error = 1
                     conn.sendall(struct.pack("<3H", block, HEADER, FAIL))
                 elif command == PROGRAM:
                     conn.sendall(struct.pack("<3H", block, HEADER, OK))
