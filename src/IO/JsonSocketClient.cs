@@ -126,6 +126,8 @@ namespace Selvinex.IO
         ProfinetIrt = 137,
         CcLink = 144,
         ModbusTcp = 147,
+        // The name the IXTEREN web socket gives the Modbus TCP network.
+        TCP = ModbusTcp,
         EtherNetIp = 155,
         ProfinetIrtFiberOptic = 157,
         CcLinkIeField = 158,

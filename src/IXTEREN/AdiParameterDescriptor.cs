@@ -177,9 +177,9 @@ namespace Selvinex.IXTEREN
           // meaning no default.
           if (element.Type == JsonSocketDataType.SINT8)
           {
-            element.Minimum = metadata.MinimumValue == null || Convert.ToSByte(metadata.MinimumValue[index]) <= sbyte.MinValue ? (double?)null : Convert.ToSByte(metadata.MinimumValue[index]);
-            element.Maximum = metadata.MaximumValue == null || Convert.ToSByte(metadata.MaximumValue[index]) >= sbyte.MaxValue ? (double?)null : Convert.ToSByte(metadata.MaximumValue[index]);
-            element.Standard = metadata.DefaultValue == null || Convert.ToSByte(metadata.DefaultValue[index]) == 0 ? (double?)null : Convert.ToSByte(metadata.DefaultValue[index]);
+            element.Minimum = metadata.MinimumValue == null || (sbyte)metadata.MinimumValue[index] <= sbyte.MinValue ? (double?)null : (sbyte)metadata.MinimumValue[index];
+            element.Maximum = metadata.MaximumValue == null || (sbyte)metadata.MaximumValue[index] >= sbyte.MaxValue ? (double?)null : (sbyte)metadata.MaximumValue[index];
+            element.Standard = metadata.DefaultValue == null || (sbyte)metadata.DefaultValue[index] == 0 ? (double?)null : (sbyte)metadata.DefaultValue[index];
           }
           else if (element.Type == JsonSocketDataType.UINT8 || element.Type == JsonSocketDataType.ENUM)
           {

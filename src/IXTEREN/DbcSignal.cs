@@ -33,9 +33,10 @@ namespace Selvinex.IXTEREN
             // Decodes with code page 1250. The reader disposes the passed stream when it is done.
             using (StreamReader reader = new StreamReader(stream, Encoding.GetEncoding(1250)))
             {
-                string line;
-                while ((line = reader.ReadLine()) != null)
+                string line, next = null;
+                while ((line = next ?? reader.ReadLine()) != null)
                 {
+                    next = null;
                     if (line.StartsWith("BO_ "))
                     {
                         string[] words = Strings.GetWords(line);
@@ -52,13 +53,14 @@ namespace Selvinex.IXTEREN
                             List<DbcSignalValue> values = new List<DbcSignalValue>();
 
                             // Consumes the SG_ lines that follow directly. The first line that is
-                            // not one is read here too, so the outer loop never examines it.
+                            // not one is read here too and handed back to the outer loop.
                             while ((line = reader.ReadLine()) != null && line.StartsWith(" SG_ "))
                             {
                                 DbcSignalValue value;
                                 if (DbcSignalValue.TryParse(line, signal, out value))
                                     values.Add(value);
                             }
+                            next = line;
 
                             // A message without any valid signal is dropped, so every stored
                             // message has a non-empty Values array.

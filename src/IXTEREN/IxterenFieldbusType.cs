@@ -7,6 +7,9 @@ namespace Selvinex.IXTEREN
 {
 	public enum IxterenFieldbusType
 	{
+		// No fieldbus chosen; -1 keeps the numbers of the others.
+		None = -1,
+
 		[Localizer(
 			"Unknown",
 			"Unbekannt")]

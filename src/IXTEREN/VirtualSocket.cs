@@ -45,6 +45,18 @@ namespace Selvinex.IXTEREN
             authority = WriteAuthority;
         }
 
+        /// <summary>
+        /// Opens a parameter set that AdiParameter.SaveRawData wrote (.prmx) as a module in memory.
+        /// A file without the format or length-byte attribute is taken as Intel byte order without
+        /// length bytes.
+        /// </summary>
+        public static VirtualSocket Load(CommunicationPort port, string file)
+        {
+            var data = AdiParameter.LoadRawData(file, out var intel, out var first);
+
+            return new VirtualSocket(port, data, intel ?? true, first ?? false);
+        }
+
         protected override IxterenSocketEndianness RetrieveEndianness()
         {
             return intel ? IxterenSocketEndianness.IntelLittleEndian : IxterenSocketEndianness.MotorolaBigEdnian;

@@ -242,7 +242,7 @@ namespace Selvinex.IXTEREN
 			{
 				int index = Array.FindIndex(metadata, j => j.InstanceNumber == (int)parameters[i].Descriptor.Code);
 
-				if (index >= 0 && packages[index].ResultCode == IxterenErrorCode.ERR_NONE)
+				if (index >= 0 && packages[index].ResultCode == JsonSocketResultCode.Ok)
 				{
 					parameters[i].Data = packages[index].ValueData;
 				}

@@ -237,7 +237,7 @@ namespace Selvinex.SDP
 			{
 				// Members are joined with single spaces; an empty search adds an empty word after
 				// the base text.
-				return Strings.WordSequence(base.ToString(), string.Join(" ", Members));
+				return Strings.WordSequence(base.ToString(), string.Join<SdpMember>(" ", Members));
 			}
 		}
 
