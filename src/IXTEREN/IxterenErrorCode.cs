@@ -5,10 +5,6 @@ namespace Selvinex.IXTEREN
 {
 	public enum IxterenErrorCode
 	{
-		/// <summary>
-		/// ERR_NONE is the only result code WebSocket.ReadConfiguration accepts before it takes a
-		/// parameter's data.
-		/// </summary>
 		ERR_NONE = 0,
 
 		/// <summary>

@@ -225,7 +225,7 @@ namespace Selvinex.IXTEREN
 		/// <summary>
 		/// Refreshes descriptors, creates parameters, then reads all ADI values in one request from
 		/// offset 0, so packages[i] belongs to metadata[i]. Parameters with no metadata entry, or
-		/// with a result code other than ERR_NONE, keep the data CreateParameters gave them.
+		/// with a result code other than Ok, keep the data CreateParameters gave them.
 		/// </summary>
 		public AdiParameter[] ReadConfiguration()
 		{

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
 using Selvinex.Common;
 using Selvinex.IO;
@@ -160,6 +162,103 @@ namespace Selvinex.Tests
             Assert.Equal((true, 0.001, -100.0, "mm", DbcSignalDataType.Float), (position.Sign, position.Scale, position.Minimum, position.Unit, position.Type));
             Assert.Equal(new[] { "0x00 Idle", "0x01 Gripping" }, status.Values[1].Keys.Select(i => i.Value));
             Assert.Equal(("%", "Gripper", DbcSignalDataType.Integer), (messages[1].Values[0].Unit, messages[1].Values[0].Recipient, messages[1].Values[0].Type));
+        }
+    }
+
+    /// <summary>
+    /// The gripper over Ethernet against stubs/module_web.py --gripper (web API on 127.0.0.1:80) and stubs/ftp_server.py.
+    /// </summary>
+    [Collection(NetworkTests.FixedPorts)]
+    public class IxterenWebTests
+    {
+        static WebSocket Connect()
+        {
+            var socket = new WebSocket(WebSocket.RetrieveModuleInfo(IPAddress.Loopback, 1000));
+            socket.EnsureConnection();
+            socket.ReadMetadata();
+            return socket;
+        }
+
+        // X1
+        [Fact]
+        public void GripperOverEthernetIdentifiesLogsInTakesAuthorityMovesGripsAndKeepsFiles()
+        {
+            var root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ixteren-ftp-" + Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                using (NetworkTests.StandIn.Web("--gripper --workpiece 20"))
+                using (NetworkTests.StandIn.Ftp(root))
+                {
+                    var socket = Connect();
+                    Assert.Equal(("GRIPPER", "2.1.5"), (socket.Info.ModuleName, socket.Info.ModuleVersion));
+                    Assert.False(socket.IsLegacy);
+                    Assert.Equal("SN-0042", socket.ReadConfiguration().Single(i => i.Descriptor.Code == P.serial_no_txt).GetText());
+
+                    socket.ChangeUser(IxterenUserLevel.SERVICE, "service");
+                    socket.WriteParameter(P.max_vel, 150);
+                    Assert.Equal(150, socket.ReadParameter(P.max_vel).GetValue());
+
+                    socket.SetAuthority();
+                    socket.SetOperational();
+                    socket.ExecuteReferencing(false, 2000);
+                    socket.ExecutePositioning(30, 50, false, false, 2000);
+                    Assert.Equal(30, socket.ReadParameter(P.actual_pos).GetValue());
+                    socket.ExecuteGripping(50, true, 2000);
+                    socket.ReadStatus(out var flags, out _, out _, out var position);
+                    Assert.Equal(IxterenStatusFlags.WpGripped | IxterenStatusFlags.GpeActivated, flags & (IxterenStatusFlags.WpGripped | IxterenStatusFlags.GpeActivated));
+                    Assert.Equal(20000, position);
+
+                    var data = Encoding.ASCII.GetBytes("grip program");
+                    socket.UploadFile("program.txt", data);
+                    Assert.Contains(socket.ListDirectory(), i => i.EndsWith(" program.txt"));
+                    Assert.Equal(data, socket.DownloadFile("program.txt"));
+                    socket.DeleteFile("program.txt");
+                    Assert.Throws<ErrorInfo>(() => socket.DownloadFile("program.txt"));
+                }
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
+        public void GripperRefusesWritesWithoutRightsOrAuthorityAndReportsMotionEnds()
+        {
+            using (NetworkTests.StandIn.Web("--gripper --workpiece 20"))
+            {
+                var socket = Connect();
+                var warnings = new List<object>();
+                socket.OnUserWarning += e => warnings.Add(e.Required);
+                socket.OnAuthorityWarning += e => warnings.Add(e.Reported);
+
+                // The signed limits of a SINT8 parameter come from the module's metadata.
+                Assert.Equal(-20, socket.CreateParameter(P.mot_tp_volt_off).Descriptor.Elements[0].Minimum);
+
+                socket.ReadParameter(P.actual_user);
+                socket.ReadParameter(P.ctrl_authority);
+                var error = Assert.Throws<ErrorInfo>(() => socket.WriteParameter(P.max_vel, 150));
+                Assert.Equal(4, ((ErrorInfo)error.InnerException).Notices.Length);
+                Assert.Throws<ErrorInfo>(() => socket.WriteControl(IxterenControlFlags.FastStop));
+                Assert.Equal(new object[] { IxterenUserLevel.SERVICE, IxterenControlAuthority.FIELDBUS, IxterenControlAuthority.FIELDBUS }, warnings);
+                Assert.Throws<ErrorInfo>(() => socket.ChangeUser(IxterenUserLevel.ROOT, "wrong"));
+
+                socket.SetAuthority();
+                socket.SetOperational();
+                // Not referenced yet, then beyond the stroke: the module answers "not feasible".
+                Assert.Throws<ErrorInfo>(() => socket.ExecutePositioning(30, 50, false, false, 1000));
+                socket.ExecuteReferencing(false, 1000);
+                Assert.Throws<ErrorInfo>(() => socket.ExecutePositioning(100, 50, false, false, 1000));
+                Assert.Throws<ErrorInfo>(() => socket.SetAuthority(IxterenControlAuthority.FIELDBUS));
+
+                socket.ExecuteBlocking(-30, false, 1000, out var workpiece);
+                Assert.False(workpiece);
+                socket.ExecuteJogging(false, 10, false, 1000);
+                Assert.Equal(0, socket.ReadParameter(P.actual_pos).GetValue());
+
+                socket.ExecuteShutdownAndGoReboot();
+                Assert.Equal(IxterenControlAuthority.FIELDBUS, (IxterenControlAuthority)(int)socket.ReadParameter(P.ctrl_authority).GetValue());
+            }
         }
     }
 }

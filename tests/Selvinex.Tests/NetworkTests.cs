@@ -224,7 +224,7 @@ namespace Selvinex.Tests
         /// <summary>
         /// A Python stand-in from stubs/ as a child process; lines of its output are collected.
         /// </summary>
-        sealed class StandIn : IDisposable
+        internal sealed class StandIn : IDisposable
         {
             // Debian's python3 holds python3-pyftpdlib; the stubs need only the standard library.
             internal static readonly string Python = File.Exists("/usr/bin/python3") ? "/usr/bin/python3" : "python3";
