@@ -674,8 +674,8 @@ namespace Selvinex.IXTEREN
         }
 
         /// <summary>
-        /// Null arguments reuse the last values sent. For example, WriteControl(Enable, 5000,
-        /// 10000, null) followed by WriteControl(Enable | Amode) sends position 5000, velocity
+        /// Null arguments reuse the last values sent. For example, WriteControl(FastStop, 5000,
+        /// 10000, null) followed by WriteControl(FastStop | PosAbsolute) sends position 5000, velocity
         /// 10000 and the older force both times. The remembered values change only after
         /// WriteControlCustom returns, because the assignments happen while the event is being
         /// built.
@@ -768,7 +768,7 @@ namespace Selvinex.IXTEREN
         }
 
         /// <summary>
-        /// Writes Enable (plus Gpe when asked), then the same flags with Ref, leaving position,
+        /// Writes FastStop (plus ActivateGpe when asked), then the same flags with Ref, leaving position,
         /// velocity and force as last sent. It polls every 200 ms: the Error flag or
         /// WRN_NOT_FEASIBLE aborts with that code, and Referenced ends successfully. If the module
         /// is already referenced, this returns at the first poll.
@@ -777,7 +777,7 @@ namespace Selvinex.IXTEREN
         {
             try
             {
-                // When gpe is false the added term is 0, so the flags are just Enable.
+                // When gpe is false the added term is 0, so the flags are just FastStop.
                 var flags = (IxterenControlFlags)(IxterenControlFlags.FastStop | (gpe ? IxterenControlFlags.ActivateGpe : 0));
 
                 WriteControl(flags);
@@ -813,8 +813,8 @@ namespace Selvinex.IXTEREN
         /// <summary>
         /// Position and velocity are given in mm and mm/s and sent scaled by 1000 with the int cast
         /// truncating toward zero, so 12.3456 mm becomes 12345 and 50 mm/s becomes 50000. The first
-        /// write sets the values with plain flags and keeps the force. The second adds Rmode for
-        /// relative moves or Amode for absolute ones. It succeeds when PosReached appears.
+        /// write sets the values with plain flags and keeps the force. The second adds PosRelative for
+        /// relative moves or PosAbsolute for absolute ones. It succeeds when PosReached appears.
         /// </summary>
         public void ExecutePositioning(double position, double velocity, bool relative, bool gpe, double timeout)
         {
@@ -917,10 +917,10 @@ namespace Selvinex.IXTEREN
         }
 
         /// <summary>
-        /// A negative force sets the Direction flag ("outward"), and the magnitude is sent. Legacy
+        /// A negative force sets the GripDir flag ("outward"), and the magnitude is sent. Legacy
         /// modules get force times 1000 and keep their velocity, with the message unit N. Others
         /// get the force truncated as given, in percent, with velocity 0. For example, legacy -50
-        /// sends Direction and 50000, and non-legacy 80.7 sends 80. Both NoWpDetected and WpGripped
+        /// sends GripDir and 50000, and non-legacy 80.7 sends 80. Both NoWpDetected and WpGripped
         /// end successfully, and the workpiece output tells which one it was.
         /// </summary>
         public void ExecuteBlocking(double force, bool gpe, double timeout, out bool workpiece)
