@@ -1,4 +1,4 @@
-# Stand-in for a fieldbus communication module's JSON web API (module, network and ADI pages), served from an in-memory ADI table.
+# Stand-in for a fieldbus communication module's JSON web API (module, network and ADI pages), served from an in-memory ADI table; with --gripper, an electric gripper's parameters and motion.
 """Answers the GET paths JsonSocket asks for from the module state below; adi/update.json writes into the table.
 
 Usage: python3 stubs/module_web.py [--host 127.0.0.1] [--port 80] [--uptime MS] [--gripper [--workpiece MM]]
