@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Selvinex.Common;
+using Selvinex.Flash;
 using Selvinex.IO;
 using Selvinex.SMP;
 using Selvinex.Stubs;
@@ -59,6 +60,43 @@ namespace Selvinex.Tests
                 connection.ExecuteCommand(SmpCmdCode.CMD_STOP);
                 Assert.Equal(5.5f, positions.Last());
                 socket.Deinitialize();
+            }
+        }
+    
+        // F5
+        [Fact]
+        public void FlashingRunsOverCanAndProfibusStandInPorts()
+        {
+            var data = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
+            using (var bootloader = new SmpModuleStandIn("bootloader.py", ""))
+            {
+                using (var device = new BootloaderCan(bootloader.Port, 0x7E0, 0x7E8))
+                {
+                    var port = new CanBusPort("Bus0", device);
+                    port.Open();
+                    port.Accept(0x7E8);
+                    var flash = new CanFlash(port, 0x7E0, 0x7E8);
+                    Assert.True(flash.GetCpuType(out var cpu, out _).HasFlag(FlashProtocolCommandResult.RequestSuccess));
+                    Assert.Equal(0x02, cpu);
+                    Assert.True(flash.Erase(1u << 9).HasFlag(FlashProtocolCommandResult.FlashSuccess));
+                    ushort block = 0;
+                    Assert.True(flash.Program(0x3D8000, data, 0, data.Length, ref block).HasFlag(FlashProtocolCommandResult.FlashSuccess));
+                    port.Close();
+                }
+                using (var box = new BootloaderBox(bootloader.Port))
+                {
+                    var bus = new ProfibusBusPort("Card0");
+                    bus.Attach(5, 0, 8, 8, box);
+                    bus.Open();
+                    var flash = new ProfibusFlash(bus, 5);
+                    Assert.True(flash.GetMemory(0x3D8000, 8, out var read).HasFlag(FlashProtocolCommandResult.RequestSuccess));
+                    Assert.Equal(data, read);
+                    ushort block = 0;
+                    Assert.True(flash.Program(0x3D8008, data, 0, data.Length, ref block).HasFlag(FlashProtocolCommandResult.FlashSuccess));
+                    Assert.True(flash.GetMemory(0x3D8008, 8, out read).HasFlag(FlashProtocolCommandResult.RequestSuccess));
+                    Assert.Equal(data, read);
+                    bus.Close();
+                }
             }
         }
     }

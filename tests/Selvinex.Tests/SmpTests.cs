@@ -21,14 +21,15 @@ namespace Selvinex.Tests
         readonly Process process;
         public int Port { get; }
 
-        public SmpModuleStandIn()
+        /// <summary>Starts stubs/smp_module.py, or another stand-in of stubs/ that prints its port the same way.</summary>
+        public SmpModuleStandIn(string name = "smp_module.py", string arguments = "--modules 12:pta,13:robust")
         {
             var dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "stubs", "smp_module.py")))
+            while (!File.Exists(Path.Combine(dir, "stubs", name)))
                 dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-            var script = Path.Combine(dir, "stubs", "smp_module.py");
-            process = Process.Start(new ProcessStartInfo("python3", $"\"{script}\" --port 0 --modules 12:pta,13:robust")
-            { UseShellExecute = false, RedirectStandardOutput = true });
+            var script = Path.Combine(dir, "stubs", name);
+            process = Process.Start(new ProcessStartInfo("python3", $"\"{script}\" --port 0 {arguments}")
+            { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true });
             Port = int.Parse(process.StandardOutput.ReadLine().Split(' ')[1]);
         }
 
