@@ -46,6 +46,22 @@ namespace Selvinex.Stubs
 			return reply;
 		}
 
+		/// <summary>A request and its reply payload (null if none came within a second).</summary>
+		public byte[] Exchange(byte address, byte command, IEnumerable<byte> payload)
+		{
+			Request(address, command, payload);
+			return Await()?.Item3;
+		}
+
+		/// <summary>The next whole reply, waiting up to a second for it.</summary>
+		public Tuple<byte, byte, byte[]> Await()
+		{
+			var end = DateTime.Now.AddSeconds(1);
+			Tuple<byte, byte, byte[]> reply;
+			while ((reply = Reply(10)) == null && DateTime.Now < end) { }
+			return reply;
+		}
+
 		public void Dispose()
 		{
 			link.Dispose();
@@ -129,6 +145,7 @@ namespace Selvinex.Stubs
 		private readonly SmpModuleLink module, status;
 		private readonly byte address;
 		private readonly Queue<byte[]> fragments = new Queue<byte[]>();
+		private readonly Queue<Tuple<byte, byte, byte[]>> replies = new Queue<Tuple<byte, byte, byte[]>>();
 		private byte[] output, input;
 		private List<byte> request;
 		private bool fresh;
@@ -159,7 +176,7 @@ namespace Selvinex.Stubs
 			else if (data[1] == 0x86 && request != null)
 			{
 				request.AddRange(data.Skip(2).Take(data[0]));
-				module.Request(address, request[0], request.Skip(1));
+				Forward(request[0], request.Skip(1));
 				request = null;
 			}
 			else if (data[1] == FRAG_ACK)
@@ -168,13 +185,13 @@ namespace Selvinex.Stubs
 					Show(fragments.Dequeue());
 			}
 			else if (data[0] > 0)
-				module.Request(address, data[1], data.Skip(2).Take(data[0] - 1));
+				Forward(data[1], data.Skip(2).Take(data[0] - 1));
 		}
 
 		public override byte[] Input()
 		{
 			Tuple<byte, byte, byte[]> reply;
-			if (!fresh && fragments.Count == 0 && (reply = module.Reply()) != null)
+			if (!fresh && fragments.Count == 0 && (reply = replies.Count > 0 ? replies.Dequeue() : module.Reply()) != null)
 			{
 				byte[] payload = reply.Item3;
 				int n = payload.Length;
@@ -193,6 +210,15 @@ namespace Selvinex.Stubs
 			return (byte[])input.Clone();
 		}
 
+		/// <summary>The module answers within the bus cycle: its reply is there before the next image is read.</summary>
+		private void Forward(byte command, IEnumerable<byte> payload)
+		{
+			module.Request(address, command, payload);
+			var reply = module.Await();
+			if (reply != null)
+				replies.Enqueue(reply);
+		}
+
 		private void Show(byte[] image)
 		{
 			input = image;
@@ -202,11 +228,10 @@ namespace Selvinex.Stubs
 		private byte[] Plain(byte command, byte[] payload)
 		{
 			// The module's position and state, from its own GET_STATE (position asked for).
-			status.Request(address, 0x95, new byte[] { 0, 0, 0, 0, 1 });
-			var state = status.Reply(1000);
+			var state = status.Exchange(address, 0x95, new byte[] { 0, 0, 0, 0, 1 });
 			var image = new byte[16];
 			if (state != null)
-				Array.Copy(state.Item3, 0, image, 10, 5);
+				Array.Copy(state, 0, image, 10, 5);
 			image[15] = ++counter;
 			image[0] = (byte)(payload.Length + 1);
 			image[1] = command;
