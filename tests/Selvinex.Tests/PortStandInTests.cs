@@ -4,6 +4,7 @@ using System.Linq;
 using Selvinex.Common;
 using Selvinex.Flash;
 using Selvinex.IO;
+using Selvinex.SDP;
 using Selvinex.SMP;
 using Selvinex.Stubs;
 using Xunit;
@@ -97,6 +98,52 @@ namespace Selvinex.Tests
                     Assert.Equal(data, read);
                     bus.Close();
                 }
+            }
+        }
+    
+        // D1
+        [Fact]
+        public void SdpMemberRunsOverAStandInCyclicPort()
+        {
+            using (var module = new SmpModuleStandIn())
+            using (var device = new SdpModuleMember(module.Port, 12))
+            {
+                var bus = new ProfibusBusPort("Card0");
+                bus.Attach(12, 0xEC0, 24, 18, device);
+                bus.Attach(13, 2833, 8, 16, null);
+                var socket = new SdpSocket(bus);
+                socket.Initialize();
+                var member = Assert.Single(socket.Members);
+                Assert.Equal(new[] { member }, socket.Search());
+
+                Assert.Throws<SdpMemberError>(() => member.ChangeUser(SmpUserType.USER_PROFI, "wrong"));
+                Assert.Equal(SmpUserType.USER_DEFAULT, member.User);
+                member.ChangeUser(SmpUserType.USER_PROFI, "profi");
+                var current = new ModuleParameter(new ParameterDescriptor(SmpAdiParamCode.MaxCur, SmpDataType.DT_FLOAT));
+                member.ReadParameter(current);
+                Assert.Equal(2.5, current.NumericValue);
+                current.NumericValue = 3;
+                member.WriteParameter(current);
+                current.NumericValue = 0;
+                member.ReadParameter(current);
+                Assert.Equal(3.0, current.NumericValue);
+                var type = new ModuleParameter(new ParameterDescriptor(SmpAdiParamCode.ModuleType, SmpDataType.DT_STRING));
+                member.ReadParameter(type);
+                Assert.Equal("PTA 070", type.TextValue);
+
+                member.WriteOutput(CyclicOutputControl.AllowMoving | CyclicOutputControl.ExecuteReference);
+                Assert.True(member.ReadInput(out var input));
+                Assert.Equal(CyclicInputStatus.SignalA | CyclicInputStatus.Referenced | CyclicInputStatus.Operational, input.Status);
+                member.WriteOutput(new CyclicOutput(CyclicOutputControl.AllowMoving | CyclicOutputControl.MoveToPosition, CyclicOutputDigitals.None, 4.5f, 0, 0, 0, 0));
+                Assert.True(member.ReadInput(out input));
+                Assert.Equal(CyclicInputStatus.SignalB, input.Status & (CyclicInputStatus.SignalA | CyclicInputStatus.SignalB));
+                Assert.Equal(4.5f, input.Position);
+                Assert.False(member.ReadInput(out input));
+                member.WriteOutput(CyclicOutputControl.None);
+                Assert.True(member.ReadInput(out input));
+                Assert.Equal(SmpErrorCode.ERROR_FAST_STOP, input.Error);
+                Assert.True(input.Status.HasFlag(CyclicInputStatus.Error));
+                socket.Deinitialize();
             }
         }
     }
