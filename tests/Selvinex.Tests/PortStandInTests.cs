@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Selvinex.Common;
 using Selvinex.Flash;
 using Selvinex.IO;
+using Selvinex.IXTEREN;
 using Selvinex.SDP;
 using Selvinex.SMP;
 using Selvinex.Stubs;
@@ -145,6 +147,73 @@ namespace Selvinex.Tests
                 Assert.True(input.Status.HasFlag(CyclicInputStatus.Error));
                 socket.Deinitialize();
             }
+        }
+    
+        /// <summary>
+        /// The project's in-memory gripper (firmware 2.1.5, type 8) from a parameter set: referenced at
+        /// position 12345 (status flags big endian, the position in the gripper's byte order).
+        /// </summary>
+        static GripperParameters Gripper(bool intel)
+        {
+            AdiParameter Set(IxterenParameterCode code, JsonSocketDataType type, int quantity, Action<AdiParameter> value)
+            {
+                var parameter = new AdiParameter(new AdiParameterDescriptor(code, type, quantity), intel, false);
+                value(parameter);
+                return parameter;
+            }
+            var position = BitConverter.GetBytes(12345);
+            if (!intel) Array.Reverse(position);
+            var file = Path.GetTempFileName();
+            AdiParameter.SaveRawData(file, intel, false, new[] {
+                Set(IxterenParameterCode.sw_version_txt, JsonSocketDataType.CHAR, 22, p => p.SetText("2.1.5")),
+                Set(IxterenParameterCode.module_type, JsonSocketDataType.ENUM, 1, p => p.SetValue(8)),
+                Set(IxterenParameterCode.serial_no_txt, JsonSocketDataType.CHAR, 16, p => p.SetText("SN-0042")),
+                Set(IxterenParameterCode.max_vel, JsonSocketDataType.FLOAT, 1, p => p.SetValue(100)),
+                Set(IxterenParameterCode.plc_sync_input, JsonSocketDataType.UINT32, 4, p => p.Data = Bytes.Combine(new byte[] { 0, 0x04, 0, 0 }, position, new byte[8])),
+                Set(IxterenParameterCode.plc_sync_output, JsonSocketDataType.UINT32, 4, p => p.Data = new byte[16]) });
+            var gripper = VirtualSocket.Load(null, file);
+            File.Delete(file);
+            gripper.ReadMetadata();
+            return new GripperParameters(gripper);
+        }
+
+        /// <summary>Metadata, a parameter read and written, status and control, through the socket and seen in the gripper.</summary>
+        static void TalkToGripper(IxterenSocket socket, GripperParameters gripper)
+        {
+            socket.EnsureConnection();
+            socket.ReadMetadata();
+            Assert.Equal("SN-0042", socket.ReadParameter(IxterenParameterCode.serial_no_txt).GetText());
+            socket.WriteParameter(IxterenParameterCode.max_vel, 150.5);
+            Assert.Equal(150.5, gripper.Gripper.ReadParameter(IxterenParameterCode.max_vel).GetValue());
+            socket.ReadStatus(out var flags, out _, out _, out var position);
+            Assert.Equal((IxterenStatusFlags.Referenced, 12345), (flags, position));
+            socket.WriteControl(IxterenControlFlags.FastStop | IxterenControlFlags.PosAbsolute, 5000, 10000, 50);
+            gripper.Gripper.DecodeControl(gripper.Gripper.ReadParameter(IxterenParameterCode.plc_sync_output).Data, out var control, out var target, out _, out _);
+            Assert.Equal((IxterenControlFlags.FastStop | IxterenControlFlags.PosAbsolute, 5000), (control, target));
+        }
+
+        // X2
+        [Fact]
+        public void GripperRunsOverCanServiceFieldbusAndIolinkStandInPorts()
+        {
+            var gripper = Gripper(true);
+            var can = new CanBusPort("Bus0", new GripperCanService(gripper));
+            can.Open();
+            can.Accept(ServiceSocket.PARAMETER_CONFIRMATION);
+            can.Accept(ServiceSocket.PARAMETER_INFORMATION, ServiceSocket.PARAMETER_VALUE);
+            var service = new ServiceSocket(can);
+            TalkToGripper(service, gripper);
+            service.ChangeUser(IxterenUserLevel.SERVICE, "service");
+            Assert.Equal(IxterenUserLevel.SERVICE, (IxterenUserLevel)(int)gripper.Gripper.ReadParameter(IxterenParameterCode.actual_user).GetValue());
+
+            gripper = Gripper(true);
+            var bus = new ProfibusBusPort("Card0");
+            bus.Attach(7, 0, 16, 16, new GripperBusSlave(gripper));
+            bus.Open();
+            TalkToGripper(new BusSocket(bus, bus.Slaves[0]), gripper);
+
+            gripper = Gripper(false);
+            TalkToGripper(new IolinkSocket(new GripperIolinkPort("Port1", gripper)), gripper);
         }
     }
 }
