@@ -210,6 +210,8 @@ namespace Selvinex.Tests
                     Assert.IsType<ModuleInfo>(pipe.QueryCommand(new RequestMessage(12, SmpCmdCode.GET_CONFIG)));
                     Assert.Throws<ErrorInfo>(() => pipe.ExecuteCommand(new RequestMessage(13, SmpCmdCode.GET_CONFIG)));
                     Assert.Throws<ErrorInfo>(() => pipe.QueryCommand(new RequestMessage(99, SmpCmdCode.GET_STATE)));
+                    // The query goes before the search: the pipe drops work queued until it has handled the search's
+                    // event, and this test's OnSearch handler (subscribed first) runs before the pipe's own.
                     Assert.Equal(2, pipe.ExecuteCommand(new RequestMessage(12, SmpCmdCode.GET_STATE, new byte[5])).Data.Length);
                     pipe.InvokeSearch();
                     Assert.True(searched.Wait(5000));
