@@ -65,7 +65,7 @@ namespace Selvinex.Tests
                 socket.Deinitialize();
             }
         }
-    
+
         // F5
         [Fact]
         public void FlashingRunsOverCanAndProfibusStandInPorts()
@@ -102,7 +102,7 @@ namespace Selvinex.Tests
                 }
             }
         }
-    
+
         // D1
         [Fact]
         public void SdpMemberRunsOverAStandInCyclicPort()
@@ -148,7 +148,7 @@ namespace Selvinex.Tests
                 socket.Deinitialize();
             }
         }
-    
+
         /// <summary>
         /// The project's in-memory gripper (firmware 2.1.5, type 8) from a parameter set: referenced at
         /// position 12345 (status flags big endian, the position in the gripper's byte order).
