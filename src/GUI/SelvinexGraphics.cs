@@ -16,6 +16,11 @@ namespace Selvinex.GUI
   /// </summary>
   public class SelvinexGraphics
   {
+    /// <summary>
+    /// Held for the life of the process: the family and fonts taken from it live only as long as
+    /// the collection.
+    /// </summary>
+    private static PrivateFontCollection collection;
     public static readonly FontFamily FONT_FAMILY = LoadFont();
     public static readonly Font STANDARD_FONT = new Font(FONT_FAMILY, 13, FontStyle.Regular, GraphicsUnit.Pixel);
     /// <summary>
@@ -197,7 +202,7 @@ namespace Selvinex.GUI
 
       Marshal.Copy(data, 0, ptr, data.Length);
 
-      var collection = new PrivateFontCollection();
+      collection = new PrivateFontCollection();
 
       var foo = UInt32.MinValue;
 
