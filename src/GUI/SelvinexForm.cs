@@ -12,8 +12,6 @@ namespace Selvinex.GUI
         {
             BackColor = new SelvinexColor(SelvinexColor.BACKGROUND_DYE).Color;
             ForeColor = SelvinexColor.TextColor(true, false).Color;
-            // Painting goes to a buffer first, so a form never shows half drawn.
-            DoubleBuffered = true;
         }
     }
 }
