@@ -5,7 +5,6 @@
  * when the status reports one, and ISDU reads and writes send a request and poll for its answer.
  */
 using System;
-using System.Collections.Generic;
 using System.Threading;
 using Selvinex.Common;
 using Selvinex.Wrapping;
@@ -141,36 +140,6 @@ namespace Selvinex.IO
                 code = response(handle, PORT, ref parameter);
             }
             Tmgiolusbif20.Assert(code, parameter.IsduError);
-        }
-
-        public static string[] Find()
-        {
-            var thread = new TmgIolinkScan();
-            thread.Launch();
-            thread.Terminate(3000);
-            return thread.Result;
-        }
-    }
-
-    public class TmgIolinkScan : TaskThread
-    {
-        public string[] Result = Array.Empty<string>();
-
-        protected override void ExecuteTask()
-        {
-            Result = GetAvailable();
-        }
-
-        /// <summary>
-        /// The port names of the masters attached.
-        /// </summary>
-        public static string[] GetAvailable()
-        {
-            var result = new List<string>();
-            int count = Tmgiolusbif20.IOL_GetUSBDevices(out Tmgiolusbif20DeviceList list, 255);
-            for (int i = 0; i < count && i < list.Devices.Length; i++)
-                result.Add(list.Devices[i].Name);
-            return result.ToArray();
         }
     }
 }

@@ -1,6 +1,6 @@
 /*
  * Binds the calls of the TMG IO-Link USB master library (IOLUSBIF20.dll) that TmgIolink uses:
- * list the masters, open one by its port name and close it, read its mode, exchange process data,
+ * open a master by its port name and close it, read its mode, exchange process data,
  * read device events and run ISDU reads and writes, which the library answers in a request and a
  * response call. Results are Tmgiolusbif20ReturnCode values; Assert throws for a negative one.
  */
@@ -13,12 +13,6 @@ namespace Selvinex.Wrapping
     public static class Tmgiolusbif20
     {
         public const string DLL_NAME = "IOLUSBIF20.dll";
-
-        /// <summary>
-        /// Fills up to count entries and returns the number of masters found.
-        /// </summary>
-        [DllImport(DLL_NAME, CallingConvention = CallingConvention.StdCall)]
-        public static extern int IOL_GetUSBDevices(out Tmgiolusbif20DeviceList list, int count);
 
         /// <summary>
         /// Opens the master on the named port ("COM5"); 0 means failure.
