@@ -10,7 +10,6 @@ namespace Selvinex.SMP {
         POS_ENCODER_DIFF_INDEX,
         POS_RESOLVER,
         POS_ABSOLUTE,
-        POS_ANALOG,
         POS_SSI
     }
 }
