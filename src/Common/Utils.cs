@@ -150,17 +150,6 @@ namespace Selvinex.Common
         }
 
         /// <summary>
-        /// True when the library lies in the application's folder, the system folder or a folder
-        /// of the PATH.
-        /// </summary>
-        public static bool DllExists(string name)
-        {
-            var folders = new List<string> { AppDomain.CurrentDomain.BaseDirectory, Environment.SystemDirectory };
-            folders.AddRange((Environment.GetEnvironmentVariable("PATH") ?? string.Empty).Split(Path.PathSeparator));
-            return folders.Exists(i => i.Length > 0 && File.Exists(Path.Combine(i, name)));
-        }
-
-        /// <summary>
         /// Computes arithmetic text such as "2 * (3 + 0.5)".
         /// </summary>
         public static double ComputeExpression(this string text)
