@@ -184,18 +184,11 @@ namespace Selvinex.Common
         }
 
         /// <summary>
-        /// CRC-16 as Modbus computes it: starts at 0xFFFF, reflected polynomial 0xA001.
+        /// CRC-16 as Modbus computes it, by the project's own RtuSocket.CalculateCrc.
         /// </summary>
         public static ushort Crc16(this byte[] data, int offset, int length)
         {
-            ushort result = 0xFFFF;
-            for (int i = 0; i < length; i++)
-            {
-                result ^= data[offset + i];
-                for (int j = 0; j < 8; j++)
-                    result = (result & 0x0001) != 0 ? (ushort)((result >> 1) ^ 0xA001) : (ushort)(result >> 1);
-            }
-            return result;
+            return IXTEREN.RtuSocket.CalculateCrc(data, offset, length);
         }
 
         public static ushort Crc16(this byte[] data)
