@@ -64,7 +64,7 @@ namespace Selvinex.Wrapping
     }
 
     /// <summary>
-    /// One mailbox packet: the ten-word header and room for the largest data part (1596 bytes).
+    /// One mailbox packet: the ten-word header and room for the largest data part (1596 bytes in all).
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct Cifx32dllPacket
