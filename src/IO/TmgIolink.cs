@@ -126,7 +126,8 @@ namespace Selvinex.IO
         private delegate Tmgiolusbif20ReturnCode IsduCall(uint handle, uint port, ref Tmgiolusbif20Parameter parameter);
 
         /// <summary>
-        /// Sends the request, then polls the response while the library answers FunctionDelayed.
+        /// Sends the request, then polls the response while the library answers FunctionDelayed or
+        /// ServicePending.
         /// </summary>
         private void Isdu(IsduCall request, IsduCall response, ref Tmgiolusbif20Parameter parameter)
         {

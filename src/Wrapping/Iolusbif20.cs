@@ -2,7 +2,7 @@
  * Binds the calls of the TMG IO-Link USB master library (IOLUSBIF20.dll) that TmgIolink uses:
  * open a master by its port name and close it, read its mode, exchange process data,
  * read device events and run ISDU reads and writes, which the library answers in a request and a
- * response call. Results are Tmgiolusbif20ReturnCode values; Assert throws for a negative one.
+ * response call. Results are Tmgiolusbif20ReturnCode values; Assert throws for any but Ok.
  */
 using System;
 using System.Runtime.InteropServices;
@@ -55,12 +55,12 @@ namespace Selvinex.Wrapping
         public static extern Tmgiolusbif20ReturnCode IOL_WriteRsp(uint handle, uint port, ref Tmgiolusbif20Parameter parameter);
 
         /// <summary>
-        /// A negative code throws. An ISDU error that the device reported is named by its own code
-        /// when it is a known one.
+        /// Any code but Ok throws (a positive one is a failed command state too). An ISDU error that
+        /// the device reported is named by its own code when it is a known one.
         /// </summary>
         public static void Assert(Tmgiolusbif20ReturnCode code, int isduError = 0)
         {
-            if (code >= 0) return;
+            if (code == Tmgiolusbif20ReturnCode.Ok) return;
             if (Enum.IsDefined(typeof(Tmgiolusbif20IsduError), isduError))
                 throw new ErrorInfo(Localizer.GetString((Tmgiolusbif20IsduError)isduError));
             throw new ErrorInfo(Localizer.GetString(code));
