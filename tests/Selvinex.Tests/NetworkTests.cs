@@ -281,8 +281,8 @@ namespace Selvinex.Tests
 
             public void Dispose()
             {
-                if (!process.HasExited)
-                    process.Kill();
+                try { process.Kill(); }
+                catch (Exception e) when (e is InvalidOperationException || e is System.ComponentModel.Win32Exception) { } // it has ended already
                 process.WaitForExit();
                 process.Dispose();
             }
