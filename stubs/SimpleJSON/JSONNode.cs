@@ -91,69 +91,6 @@ namespace Selvinex.Foreign.SimpleJSON
 
         private static bool IsNull(JSONNode node) => ReferenceEquals(node, null) || node.Tag == JSONNodeType.None || node.Tag == JSONNodeType.NullValue;
 
-        public override string ToString() => ToString(JSONTextMode.Compact);
-
-        public string ToString(JSONTextMode mode)
-        {
-            var text = new StringBuilder();
-            Write(text, mode, 0);
-            return text.ToString();
-        }
-
-        private void Write(StringBuilder text, JSONTextMode mode, int depth)
-        {
-            string indent = mode == JSONTextMode.Indent ? "\n" + new string(' ', 2 * (depth + 1)) : string.Empty;
-            string close = mode == JSONTextMode.Indent ? "\n" + new string(' ', 2 * depth) : string.Empty;
-            switch (Tag)
-            {
-                case JSONNodeType.Array:
-                    text.Append('[');
-                    for (int i = 0; i < items.Count; i++)
-                    {
-                        text.Append(i > 0 ? "," : string.Empty).Append(indent);
-                        items[i].Write(text, mode, depth + 1);
-                    }
-                    text.Append(items.Count > 0 ? close : string.Empty).Append(']');
-                    break;
-                case JSONNodeType.Object:
-                    text.Append('{');
-                    for (int i = 0; i < members.Count; i++)
-                    {
-                        text.Append(i > 0 ? "," : string.Empty).Append(indent);
-                        WriteString(text, members[i].Key);
-                        text.Append(mode == JSONTextMode.Indent ? ": " : ":");
-                        members[i].Value.Write(text, mode, depth + 1);
-                    }
-                    text.Append(members.Count > 0 ? close : string.Empty).Append('}');
-                    break;
-                case JSONNodeType.String: WriteString(text, value); break;
-                case JSONNodeType.Number:
-                case JSONNodeType.Boolean: text.Append(value); break;
-                default: text.Append("null"); break;
-            }
-        }
-
-        private static void WriteString(StringBuilder text, string s)
-        {
-            text.Append('"');
-            foreach (char c in s)
-            {
-                switch (c)
-                {
-                    case '"': text.Append("\\\""); break;
-                    case '\\': text.Append("\\\\"); break;
-                    case '\n': text.Append("\\n"); break;
-                    case '\r': text.Append("\\r"); break;
-                    case '\t': text.Append("\\t"); break;
-                    default:
-                        if (c < ' ') text.Append("\\u").Append(((int)c).ToString("X4"));
-                        else text.Append(c);
-                        break;
-                }
-            }
-            text.Append('"');
-        }
-
         /// <summary>
         /// Parses one JSON value; a syntax error throws FormatException.
         /// </summary>
