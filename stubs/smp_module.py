@@ -25,7 +25,7 @@ import time
 GET_CONFIG, SET_CONFIG, GET_CONFIG_EXT, SET_CONFIG_EXT = 0x80, 0x81, 0x82, 0x83
 CMD_ERROR, CMD_ACK, CMD_CALIB_CUR, CMD_FAST_STOP, CMD_STOP = 0x88, 0x8B, 0x8F, 0x90, 0x91
 CMD_REFERENCE, GET_STATE, MOVE_POS = 0x92, 0x95, 0xB0
-CMD_REBOOT, CMD_FLASH_MODE, CHANGE_USER, CMD_HWTEST = 0xE0, 0xE2, 0xE3, 0xF1
+CMD_FLASH_MODE, CHANGE_USER, CMD_HWTEST = 0xE2, 0xE3, 0xF1
 
 # Error codes
 NO_ERROR, INFO_NO_RIGHTS, INFO_UNKNOWN_COMMAND, INFO_NOT_REFERENCED = 0x00, 0x03, 0x04, 0x06
@@ -168,9 +168,6 @@ class Module:
             if bytes(data) != FLASH_PASSWORD:
                 return self._error(command, INFO_WRONG_PARAMETER)
             self.flash = True
-            return [(7, command, b"")]
-        if command == CMD_REBOOT:
-            self.flash = self.hwtest = False
             return [(7, command, b"")]
         if command == CMD_HWTEST:
             return self._test(data)
