@@ -27,14 +27,16 @@ namespace Selvinex.Tests
             Assert.Equal(2, loaded.Count);
             Assert.False(new AppSettings().LoadFromXml(file + ".missing"));
 
-            using (var key = Registry.CurrentUser.CreateSubKey(@"Software\SelvinexTests"))
+            // A key of this run's own: other runs on the machine share the user's registry.
+            var name = @"Software\SelvinexTests-" + Guid.NewGuid().ToString("N");
+            using (var key = Registry.CurrentUser.CreateSubKey(name))
             {
                 settings.SaveToRegistry(key);
                 var fromRegistry = new AppSettings();
                 Assert.True(fromRegistry.LoadFromRegistry(key));
                 Assert.Equal("de", fromRegistry["Language"]);
             }
-            Registry.CurrentUser.DeleteSubKeyTree(@"Software\SelvinexTests");
+            Registry.CurrentUser.DeleteSubKeyTree(name);
             File.Delete(file);
         }
 
