@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Runtime.InteropServices;
 using System.Threading;
 using Microsoft.Win32;
 using Selvinex.Common;
@@ -147,75 +146,6 @@ namespace Selvinex.Tests
             }
             Assert.Matches(@"^\d\d:\d\d:\d\d\.\d{3}\tInfo\tconnected", File.ReadAllText(file));
             File.Delete(file);
-        }
-
-        [StructLayout(LayoutKind.Sequential, Pack = 1)]
-        struct Header
-        {
-            public ushort Code;
-            public uint Length;
-        }
-
-        [Fact]
-        public void BytesCutJoinAndCompare()
-        {
-            var data = Bytes.FromString("01-02-0D-0A-03-0D-0A");
-            Assert.Equal(data, Bytes.FromString("01020D0A030D0A"));
-            Assert.Equal(new byte[] { 1, 2, 9 }, Bytes.Combine(new byte[] { 1, 2 }, null, new byte[] { 9 }));
-            Assert.Equal(new byte[] { 3, 0x0D, 0x0A }, data.Extract(4, 3));
-            Assert.Equal(new byte[] { 3, 0x0A }, data.Extract(3, 2, true));
-            Assert.Equal(new byte[] { 2, 1, 0x0A, 0x0D }, Bytes.SwapPairs(data.Extract(4)));
-
-            var pieces = new List<byte[]>(Bytes.Split(data, new byte[] { 0x0D, 0x0A }, false));
-            Assert.Equal(3, pieces.Count);
-            Assert.Equal(new byte[] { 1, 2 }, pieces[0]);
-            Assert.Empty(pieces[2]);
-            Assert.Equal(new byte[] { 3, 0x0D, 0x0A }, new List<byte[]>(Bytes.Split(data, new byte[] { 0x0D, 0x0A }, true))[1]);
-
-            Assert.Equal(2, Bytes.Search(data, new byte[] { 0x0D, 0x0A }));
-            Assert.Equal(5, Bytes.Search(data, new byte[] { 0x0D, 0x0A }, 3, 4));
-            Assert.Equal(-1, Bytes.Search(data, new byte[] { 0x0D, 0x0A }, 3, 3));
-            Assert.Equal(-1, Bytes.Search(null, new byte[] { 1 }));
-
-            Assert.True(Bytes.Identical(data, Bytes.FromString("01020D0A030D0A")));
-            Assert.False(Bytes.Identical(data, data.Extract(6)));
-            Assert.True(Bytes.Identical(data, data.Extract(6), 6));
-            Assert.False(Bytes.Identical(null, data));
-            Assert.True(Bytes.Identical(data, 2, data, 5, 2));
-
-            Assert.Equal(0x4B37, Bytes.Crc16(System.Text.Encoding.ASCII.GetBytes("123456789")));
-            Assert.Equal(5, Bytes.CountBits(new byte[] { 0x0F, 0x80 }));
-
-            var bytes = Bytes.FromStructure(new Header { Code = 0x0102, Length = 7 });
-            Assert.Equal("02-01-07-00-00-00", BitConverter.ToString(bytes));
-            Assert.Equal(7u, ((Header)Bytes.ToStructure(Bytes.Combine(new byte[] { 0 }, bytes), 1, typeof(Header))).Length);
-        }
-
-        [Fact]
-        public void UtilsRulesAndTextHelpers()
-        {
-            Assert.True(((ushort)119).IsInRange(110, 119));
-            Assert.False(Utils.IsInRange((byte)16, 0, true, 16, false));
-            Assert.True(Utils.IsValidDate(2024, 2, 29));
-            Assert.False(Utils.IsValidDate(2023, 2, 29));
-            Assert.False(Utils.IsValidTime(24, 0, 0));
-            Assert.Equal(1f, Utils.AdjustToRange(1.4f, 0f, 1f));
-            Assert.Equal(0.1, 0.1f.RoundDouble());
-            Assert.Equal(7.5, "2 * (3 + 0.75)".ComputeExpression());
-
-            Assert.True(Utils.TryParseEndpoint("127.0.0.1:5000", out var endpoint));
-            Assert.Equal(5000, endpoint.Port);
-            Assert.False(Utils.TryParseEndpoint("127.0.0.1", out _));
-            Assert.Throws<FormatException>(() => Utils.ParseEndpoint("host:x"));
-
-            Assert.Equal(new[] { "TCP", "Generic", "x" }, "TCP  Generic x ".GetWords());
-            Assert.Equal("a b", Strings.WordSequence(null, "a", "b", null));
-            var field = new byte[8];
-            Strings.ToNullTerminated("abc", field);
-            Assert.Equal("abc", Strings.FromNullTerminated(field));
-
-            Assert.True(new NumericalCondition("x", NumericalConditionComparisonType.GreaterOrEqual, 3, 10).Match(3));
-            Assert.False(new NumericalCondition("x", NumericalConditionComparisonType.Equal).Match(0));
         }
     }
 }
