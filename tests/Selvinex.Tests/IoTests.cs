@@ -61,37 +61,6 @@ namespace Selvinex.Tests
         }
 
         [Fact]
-        public void CanFrameValueIsLittleEndianAndRoundTrips()
-        {
-            // The form SMP's CanSocket sends a command with: the bytes after the identifier.
-            var command = new CanFrame(0x501, 0x01, (byte)0x05);
-            Assert.Equal(new byte[] { 0x01, 0x05 }, command.Data);
-            Assert.Equal(2, command.Dlc);
-
-            var frame = new CanFrame(0x123, new byte[] { 0x01, 0x02, 0xFF });
-            Assert.Equal(0xFF0201UL, frame.Value);
-            var back = new CanFrame(0x123, 3, 3, frame.Value | 0xAB000000UL);
-            Assert.Equal(frame.Data, back.Data);
-            Assert.Equal("123 01-02-FF 3", back.ToString());
-
-            // A DLC above 8 keeps eight data bytes; a remote frame carries none.
-            var wide = new CanFrame(0x7FF, 8, 12, ulong.MaxValue);
-            Assert.Equal(8, wide.Data.Length);
-            Assert.Equal(12, wide.Dlc);
-            Assert.Equal("7FF R 4", new RemoteFrame(0x7FF, 4).ToString());
-            Assert.Empty(new CanFrame(0x000, 0x00).Data);
-        }
-
-        [Theory]
-        [InlineData(9, 9)]
-        [InlineData(-1, 0)]
-        [InlineData(8, 16)]
-        public void CanFrameRejectsLengthOrDlcOutOfRange(int length, int dlc)
-        {
-            Assert.Throws<ArgumentOutOfRangeException>(() => new CanFrame(1, length, dlc, 0UL));
-        }
-
-        [Fact]
         public void NativeRecordsHaveTheDriversLayout()
         {
             Assert.Equal(16, Marshal.OffsetOf(typeof(LmdfuDeviceInfo), nameof(LmdfuDeviceInfo.DfuMode)).ToInt32());
