@@ -117,8 +117,11 @@ class Module:
         self.config = bytes(record)
 
     def identity(self):
-        return (text("PTA 070", 8) + struct.pack("<IHHH", 300000 + self.address, 312, 3, 104)
-                + text("12.03.2026 14:30:05", 20) + text("PTA", 4))
+        value = lambda code: self.parameters[code][1]
+        (century, year, month, day), (_, hour, minute, second) = value(32194), value(32195)
+        stamp = "%02d.%02d.%02d%02d %02d:%02d:%02d" % (day, month, century, year, hour, minute, second)
+        return (text(value(32193).decode("ascii"), 8) + value(32192) + value(32197) + value(32213) + value(32196)
+                + text(stamp, 20) + text("PTA", 4))
 
     def handle(self, command, data):
         """Returns a list of (kind, command, payload) replies."""
