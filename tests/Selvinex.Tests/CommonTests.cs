@@ -118,7 +118,7 @@ namespace Selvinex.Tests
             var listener = new Listener();
             var task = new CountingTask(listener, false);
             task.Launch();
-            while (!task.Running || listener.Events.Count < 3) Thread.Sleep(10);
+            Assert.True(SpinWait.SpinUntil(() => task.Running && listener.Events.Count >= 3, 10000));
             var started = DateTime.Now;
             task.Terminate(5000);
             Assert.True((DateTime.Now - started).TotalSeconds < 5);
