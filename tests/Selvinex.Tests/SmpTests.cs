@@ -44,7 +44,7 @@ namespace Selvinex.Tests
 
         public void Dispose()
         {
-            try { process.Kill(); } catch (InvalidOperationException) { }
+            try { process.Kill(); } catch (Exception e) when (e is InvalidOperationException || e is System.ComponentModel.Win32Exception) { } // it has ended already
             process.WaitForExit();
             process.Dispose();
         }
