@@ -25,7 +25,7 @@ import time
 GET_CONFIG, SET_CONFIG, GET_CONFIG_EXT, SET_CONFIG_EXT = 0x80, 0x81, 0x82, 0x83
 CMD_ERROR, CMD_ACK, CMD_CALIB_CUR, CMD_FAST_STOP, CMD_STOP = 0x88, 0x8B, 0x8F, 0x90, 0x91
 CMD_REFERENCE, GET_STATE, MOVE_POS = 0x92, 0x95, 0xB0
-CMD_REBOOT, CMD_FLASH_MODE, CHANGE_USER, CMD_HWTEST = 0xE0, 0xE2, 0xE3, 0xF1
+CMD_FLASH_MODE, CHANGE_USER, CMD_HWTEST = 0xE2, 0xE3, 0xF1
 
 # Error codes
 NO_ERROR, INFO_NO_RIGHTS, INFO_UNKNOWN_COMMAND, INFO_NOT_REFERENCED = 0x00, 0x03, 0x04, 0x06
@@ -117,8 +117,11 @@ class Module:
         self.config = bytes(record)
 
     def identity(self):
-        return (text("PTA 070", 8) + struct.pack("<IHHH", 300000 + self.address, 312, 3, 104)
-                + text("12.03.2026 14:30:05", 20) + text("PTA", 4))
+        value = lambda code: self.parameters[code][1]
+        (century, year, month, day), (_, hour, minute, second) = value(32194), value(32195)
+        stamp = "%02d.%02d.%02d%02d %02d:%02d:%02d" % (day, month, century, year, hour, minute, second)
+        return (text(value(32193).decode("ascii"), 8) + value(32192) + value(32197) + value(32213) + value(32196)
+                + text(stamp, 20) + text("PTA", 4))
 
     def handle(self, command, data):
         """Returns a list of (kind, command, payload) replies."""
@@ -168,9 +171,6 @@ class Module:
             if bytes(data) != FLASH_PASSWORD:
                 return self._error(command, INFO_WRONG_PARAMETER)
             self.flash = True
-            return [(7, command, b"")]
-        if command == CMD_REBOOT:
-            self.flash = self.hwtest = False
             return [(7, command, b"")]
         if command == CMD_HWTEST:
             return self._test(data)
