@@ -147,5 +147,30 @@ namespace Selvinex.Tests
             Assert.Matches(@"^\d\d:\d\d:\d\d\.\d{3}\tInfo\tconnected", File.ReadAllText(file));
             File.Delete(file);
         }
+
+        [Fact]
+        public void RulesTheJobsRestOn()
+        {
+            // Files that Save writes end in CR LF, so Split gives an empty last piece.
+            var data = Bytes.FromString("01-02-0D-0A-03-0D-0A");
+            Assert.Equal(data, Bytes.FromString("01020D0A030D0A"));
+            var pieces = new List<byte[]>(Bytes.Split(data, new byte[] { 0x0D, 0x0A }, false));
+            Assert.Equal(3, pieces.Count);
+            Assert.Empty(pieces[2]);
+            Assert.Equal(new byte[] { 1, 2, 9 }, Bytes.Combine(new byte[] { 1, 2 }, null, new byte[] { 9 }));
+            Assert.Equal(new byte[] { 3, 0x0A }, data.Extract(3, 2, true));
+            Assert.Equal(5, Bytes.Search(data, new byte[] { 0x0D, 0x0A }, 3, 4));
+            Assert.Equal(-1, Bytes.Search(data, new byte[] { 0x0D, 0x0A }, 3, 3));
+            Assert.False(Bytes.Identical(null, data));
+            Assert.Equal(0x4B37, Bytes.Crc16(System.Text.Encoding.ASCII.GetBytes("123456789")));
+
+            Assert.False(Utils.IsInRange((byte)16, 0, true, 16, false));
+            Assert.False(Utils.IsValidDate(2023, 2, 29));
+            Assert.Equal(7.5, "2 * (3 + 0.75)".ComputeExpression());
+            Assert.False(Utils.TryParseEndpoint("127.0.0.1", out _));
+            Assert.Equal(new[] { "TCP", "Generic", "x" }, "TCP  Generic x ".GetWords());
+            Assert.True(new NumericalCondition("x", NumericalConditionComparisonType.GreaterOrEqual, 3, 10).Match(3));
+            Assert.False(new NumericalCondition("x", NumericalConditionComparisonType.Equal).Match(0));
+        }
     }
 }
