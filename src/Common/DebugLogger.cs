@@ -32,6 +32,11 @@ namespace Selvinex.Common
 
         private TraceSwitch trace;
 
+        /// <summary>
+        /// im log angezeigter Name
+        /// </summary>
+        private readonly string name;
+
         #endregion
 
         #region initialisierung im Konstruktor
@@ -44,6 +49,9 @@ namespace Selvinex.Common
         public DebugLogger(string name)
         {
             Identifier = counter++;
+            this.name = name;
+            // Unset in the application's config file, the switch lets every level through.
+            trace = new TraceSwitch(name, name, TraceLevel.Verbose.ToString());
         }
 
 
@@ -77,6 +85,7 @@ namespace Selvinex.Common
         [Conditional("DEBUG")]
         private void Output(bool condition, object[] args)
         {
+            Trace.WriteLineIf(condition, String.Join(" ", args), String.Format("{0} {1}", name, Identifier));
         }
 
 
@@ -90,14 +99,14 @@ namespace Selvinex.Common
         /// </summary>
         /// <param name="args">Meldung</param>
         [Conditional("DEBUG")]
-        public void Error(params object[] args) { }
+        public void Error(params object[] args) { Output(trace.TraceError, args); }
 
 
         /// <summary>
         /// für Programm-Fehler, die durch Fixing behoben werden müssen
         /// </summary>
         [Conditional("DEBUG")]
-        public void ErrorIf(bool condition, params object[] args) { }
+        public void ErrorIf(bool condition, params object[] args) { Output(condition && trace.TraceError, args); }
 
 
         #endregion
@@ -110,14 +119,14 @@ namespace Selvinex.Common
         /// </summary>
         /// <param name="args">Meldung</param>
         [Conditional("DEBUG")]
-        public void Warning(params object[] args) { }
+        public void Warning(params object[] args) { Output(trace.TraceWarning, args); }
 
 
         /// <summary>
         /// für Programm-Situationen, die vermutlich ein nachträgliche Fehlbearbeitung zur Folge haben.
         /// </summary>
         [Conditional("DEBUG")]
-        public void WarningIf(bool condition, params object[] args) { }
+        public void WarningIf(bool condition, params object[] args) { Output(condition && trace.TraceWarning, args); }
 
 
         #endregion
@@ -130,14 +139,14 @@ namespace Selvinex.Common
         /// </summary>
         /// <param name="args">Meldung</param>
         [Conditional("DEBUG")]
-        public void Info(params object[] args) { }
+        public void Info(params object[] args) { Output(trace.TraceInfo, args); }
 
 
         /// <summary>
         /// für Programm- und Datenfluss-Informationen, die auch reguläre Prozesse beschreiben
         /// </summary>
         [Conditional("DEBUG")]
-        public void InfoIf(bool condition, params object[] args) { }
+        public void InfoIf(bool condition, params object[] args) { Output(condition && trace.TraceInfo, args); }
 
 
         #endregion
@@ -150,14 +159,14 @@ namespace Selvinex.Common
         /// </summary>
         /// <param name="args">Meldung</param>
         [Conditional("DEBUG")]
-        public void Verbose(params object[] args) { }
+        public void Verbose(params object[] args) { Output(trace.TraceVerbose, args); }
 
 
         /// <summary>
         /// für hochfrequente Details public staticer Prozesse und deren verarbeitete Daten
         /// </summary>
         [Conditional("DEBUG")]
-        public void VerboseIf(bool condition, params object[] args) { }
+        public void VerboseIf(bool condition, params object[] args) { Output(condition && trace.TraceVerbose, args); }
 
 
         #endregion
@@ -178,15 +187,15 @@ namespace Selvinex.Common
             // innermost exception; a null e throws here.
             for (; e.InnerException != null; e = e.InnerException)
             { }
+            Error(e.GetType().Name, e.Message);
 
             // StackTrace is null for an exception that was never thrown.
             if (e.StackTrace != null)
             {
-                // Splitting on '\n' alone leaves a trailing '\r' on each line when the trace uses
-                // \r\n breaks.
                 string[] stacktrace = e.StackTrace.Split('\n');
                 foreach (string line in stacktrace)
                 {
+                    Error(line.TrimEnd('\r'));
                 }
             }
         }

@@ -139,13 +139,29 @@ namespace Selvinex.Tests
         public void TraceGoesToTheFile()
         {
             var file = Path.GetTempFileName();
+            var logger = new DebugLogger("Gripper");
             using (var writer = new DebugLoggerWriter(file))
             {
-                writer.WriteLine("connected", "Info");
+                System.Diagnostics.Trace.Listeners.Add(writer);
+                logger.Info("connected", 5);
+                logger.ErrorIf(false, "hidden");
+                try
+                {
+                    try { throw new InvalidOperationException("inner"); }
+                    catch (Exception e) { throw new Exception("outer", e); }
+                }
+                catch (Exception e) { logger.Exception(e); }
+                System.Diagnostics.Trace.Listeners.Remove(writer);
                 writer.Flush();
             }
-            Assert.Matches(@"^\d\d:\d\d:\d\d\.\d{3}\tInfo\tconnected", File.ReadAllText(file));
+            var lines = File.ReadAllLines(file);
             File.Delete(file);
+            var category = "Gripper " + logger.Identifier;
+            Assert.All(lines, line => Assert.Matches(@"^\d\d:\d\d:\d\d\.\d{3}\t" + category + "\t.", line));
+            Assert.EndsWith("\tconnected 5", lines[0]);
+            Assert.EndsWith("\tInvalidOperationException inner", lines[1]);
+            Assert.Contains("TraceGoesToTheFile", lines[2]);
+            Assert.DoesNotContain(lines, line => line.Contains("hidden"));
         }
 
         [Fact]
