@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Selvinex.IO;
 using Selvinex.IXTEREN;
 
@@ -9,7 +10,8 @@ namespace Selvinex.Stubs
 {
 	/// <summary>
 	/// The gripper's parameters by code, as raw bytes in the gripper's byte order. All state stays in
-	/// the gripper; a refused read or write throws.
+	/// the gripper; a refused read or write throws. Writes go to the gripper's device side as they
+	/// arrive: its caller-side WriteParameter would add the authority bits of a port once more.
 	/// </summary>
 	public class GripperParameters
 	{
@@ -22,7 +24,19 @@ namespace Selvinex.Stubs
 
 		public byte[] Read(ushort code) => Gripper.ReadParameter((IxterenParameterCode)code).Data;
 
-		public void Write(ushort code, byte[] data) => Gripper.WriteParameter((IxterenParameterCode)code, data);
+		public void Write(ushort code, byte[] data)
+		{
+			var parameter = Gripper.CreateParameter((IxterenParameterCode)code);
+			parameter.Data = data;
+			try
+			{
+				typeof(IxterenSocket).GetMethod("WriteParameterCustom", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Gripper, new object[] { parameter });
+			}
+			catch (TargetInvocationException ex)
+			{
+				throw ex.InnerException;
+			}
+		}
 	}
 
 	/// <summary>

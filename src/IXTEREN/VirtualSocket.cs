@@ -126,6 +126,11 @@ namespace Selvinex.IXTEREN
                     case IxterenControlAuthority.FIELDBUS:
                         authority = IxterenControlAuthority.FIELDBUS;
                         break;
+                    case IxterenControlAuthority.FIELDBUS | IxterenControlAuthority.ETHERNET:
+                        // Sent by every port but CAN: a request for the authority of the interface
+                        // this module serves.
+                        authority = WriteAuthority;
+                        break;
                     default:
                         throw new System.IO.InvalidDataException();
                 }

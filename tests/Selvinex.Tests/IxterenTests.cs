@@ -70,6 +70,12 @@ namespace Selvinex.Tests
             socket.WriteControl(IxterenControlFlags.FastStop | IxterenControlFlags.PosAbsolute, 5000, 10000, 50);
             socket.DecodeControl(socket.ReadParameter(P.plc_sync_output).Data, out var control, out var target, out var velocity, out var force);
             Assert.Equal((IxterenControlFlags.FastStop | IxterenControlFlags.PosAbsolute, 5000, 10000, 50), (control, target, velocity, force));
+
+            // The in-memory gripper serves the fieldbus: another authority is refused outside the error state.
+            Assert.Contains("error state", Assert.Throws<ErrorInfo>(() => socket.SetAuthority(IxterenControlAuthority.ETHERNET)).InnerException.Message);
+            socket.WriteParameter(P.plc_sync_input, Status(IxterenStatusFlags.Error, 0, true));
+            socket.SetAuthority();
+            Assert.Equal(IxterenControlAuthority.FIELDBUS, (IxterenControlAuthority)(int)socket.ReadParameter(P.ctrl_authority).GetValue());
         }
 
         [Fact]

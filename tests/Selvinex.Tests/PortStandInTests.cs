@@ -205,6 +205,9 @@ namespace Selvinex.Tests
             TalkToGripper(service, gripper);
             service.ChangeUser(IxterenUserLevel.SERVICE, "service");
             Assert.Equal(IxterenUserLevel.SERVICE, (IxterenUserLevel)(int)gripper.Gripper.ReadParameter(IxterenParameterCode.actual_user).GetValue());
+            gripper.Write((ushort)IxterenParameterCode.plc_sync_input, Bytes.Combine(new byte[] { 0x80 }, new byte[15]));
+            service.SetAuthority();
+            Assert.Equal(IxterenControlAuthority.SERVICE, (IxterenControlAuthority)(int)gripper.Gripper.ReadParameter(IxterenParameterCode.ctrl_authority).GetValue());
 
             gripper = Gripper(true);
             var bus = new ProfibusBusPort("Card0");
