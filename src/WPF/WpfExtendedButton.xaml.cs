@@ -1,7 +1,9 @@
 /*
  * Extends a Button with a caption, two geometry symbols, a color scheme, a highlight flag and a
  * keyboard focus cue, all as dependency properties, plus a sideways shake. The XAML part gives the
- * button a TranslateTransform as its RenderTransform and hooks the two keyboard focus handlers.
+ * button a TranslateTransform as its RenderTransform, hooks the two keyboard focus handlers and
+ * styles it: Symbol1, Caption and Symbol2 in a row on the scheme's colour, a gold border while
+ * highlighted and a dashed rectangle while IsFocusVisible.
  * IsFocusVisible turns on only when focus arrives while a navigation key is held, and turns off on
  * any loss of focus. Shake animates the X offset of that transform, swaps in a temporary color
  * scheme, and puts the previous scheme back when the animation completes.
