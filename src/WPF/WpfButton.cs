@@ -1,7 +1,7 @@
 /*
  * Push button whose caption is Text and whose click is raised as WpfButtonClick. It wraps a WPF
  * Button, so the Click event can take an Action<WpfButtonClick> handler, from XAML as well as
- * from code. Tag and IsEnabled are those of the control itself.
+ * from code. Tag and IsEnabled are those of the control itself; IsDefault is passed to the Button.
  */
 using System;
 using System.ComponentModel;
@@ -31,6 +31,15 @@ namespace Selvinex.WPF
         }
         public static readonly DependencyProperty TextProperty =
             DependencyProperty.Register("Text", typeof(string), typeof(WpfButton), new PropertyMetadata(null, (d, e) => ((WpfButton)d).button.Content = e.NewValue));
+
+        [Description("Indicates whether the enter-key clicks the button")]
+        public bool IsDefault
+        {
+            get { return (bool)GetValue(IsDefaultProperty); }
+            set { SetValue(IsDefaultProperty, value); }
+        }
+        public static readonly DependencyProperty IsDefaultProperty =
+            DependencyProperty.Register("IsDefault", typeof(bool), typeof(WpfButton), new PropertyMetadata(false, (d, e) => ((WpfButton)d).button.IsDefault = (bool)e.NewValue));
 
         /// <summary>
         /// Occurs when the button is clicked
