@@ -45,7 +45,7 @@ class Bootloader:
 
     def writable(self, address, words):
         in_otp = OTP_BASE <= address and address + words <= OTP_BASE + OTP_WORDS
-        return in_otp or any(base <= address and address + words <= base + size for base, size in self.sectors)
+        return in_otp or all(any(base <= a < base + size for base, size in self.sectors) for a in range(address, address + words))
 
     def erase(self, mask):
         if mask >> len(self.sectors):
