@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Selvinex.Flash;
 using Selvinex.IO;
 
 namespace Selvinex.Stubs
@@ -45,7 +46,10 @@ namespace Selvinex.Stubs
 
 	/// <summary>
 	/// The bootloader behind a Profibus box (8-byte output and input images). An output image with a new
-	/// counter in its last two bytes hands the bytes before it to the bootloader. The box answers each such
+	/// counter in its last two bytes hands the bytes before it to the bootloader, but only the message's own:
+	/// the master zero pads a message's last image and sends no length, so the box takes the lengths from the
+	/// bootloader's 12-byte headers (a Program's data words and CRC follow its header), and an image of
+	/// 0x12 0x34 and zeros between messages is the two-byte resynchronisation. The box answers each such
 	/// image, and then puts up the rest of the bootloader's answer, six bytes at a time (zero padded), each
 	/// time the master has read the image before: the input image is those six bytes and the box's own
 	/// counter, so each new image differs from the last.
@@ -53,7 +57,8 @@ namespace Selvinex.Stubs
 	public class BootloaderBox : CyclicDevice, IDisposable
 	{
 		private readonly StandInLink link;
-		private byte[] output, pending = new byte[0];
+		private byte[] output, pending = new byte[0], header = new byte[0];
+		private int remaining;
 		private bool owed;
 		private ushort counter;
 
@@ -67,7 +72,18 @@ namespace Selvinex.Stubs
 			if (output != null && BitConverter.ToUInt16(data, data.Length - 2) == BitConverter.ToUInt16(output, output.Length - 2))
 				return;
 			output = data;
-			link.Send(data.Take(data.Length - 2).ToArray());
+			var message = data.Take(data.Length - 2).ToArray();
+			if (remaining > 0)
+				remaining -= (message = message.Take(remaining).ToArray()).Length;
+			else if (header.Length == 0 && message.SequenceEqual(new byte[] { 0x12, 0x34, 0, 0, 0, 0 }))
+				message = message.Take(2).ToArray();
+			else if ((header = header.Concat(message).ToArray()).Length == 12)
+			{
+				if (BitConverter.ToUInt16(header, 8) == (ushort)CommandHeaderFlashCode.Program)
+					remaining = BitConverter.ToUInt16(header, 4) * 2 + 2;
+				header = new byte[0];
+			}
+			link.Send(message);
 			owed = true;
 		}
 

@@ -94,10 +94,12 @@ namespace Selvinex.Tests
                     var flash = new ProfibusFlash(bus, 5);
                     Assert.True(flash.GetMemory(0x3D8000, 8, out var read).HasFlag(FlashProtocolCommandResult.RequestSuccess));
                     Assert.Equal(data, read);
+                    // two full blocks and a short one, the first crossing from sector J into sector I
+                    var firmware = Enumerable.Range(0, 1200).Select(i => (byte)(i * 7)).ToArray();
                     ushort block = 0;
-                    Assert.True(flash.Program(0x3D8008, data, 0, data.Length, ref block).HasFlag(FlashProtocolCommandResult.FlashSuccess));
-                    Assert.True(flash.GetMemory(0x3D8008, 8, out read).HasFlag(FlashProtocolCommandResult.RequestSuccess));
-                    Assert.Equal(data, read);
+                    Assert.True(flash.Program(0x3D9F80, firmware, 0, firmware.Length, ref block).HasFlag(FlashProtocolCommandResult.FlashSuccess));
+                    Assert.True(flash.GetMemory(0x3D9F80, 600, out read).HasFlag(FlashProtocolCommandResult.RequestSuccess));
+                    Assert.Equal(firmware, read);
                     bus.Close();
                 }
             }
