@@ -7,8 +7,9 @@ payload, CRC-16 (poly 0xA001, start 0xFFFF, little endian) over all bytes before
 
 Each module keeps its own state: identity, state byte and error code, user
 level, a parameter table it reads and writes, hardware-test mode, flash mode
-and, for a PTA module, its configuration record. Replies longer than 16 bytes
-go out in 16-byte pieces, so the client has to join a fragmented transfer.
+and, for a PTA module, its configuration record and parameters with one-byte
+codes. Replies longer than 16 bytes go out in 16-byte pieces, so the client has
+to join a fragmented transfer.
 
 Usage: python3 stubs/smp_module.py --port N [--modules 12:pta,13:robust]
 With --port 0 the chosen port is printed as "PORT <n>" on the first line.
@@ -112,6 +113,10 @@ class Module:
             self.parameters[code] = [DT_FLOAT, struct.pack("<f", value), USER_PROFI]
         # A long binary record, longer than one TCP piece.
         self.parameters[32181] = [DT_BINARY, bytes(range(200)), USER_PROFI]          # FlashData
+        if kind == "pta":
+            # A PTA module's own parameters, whose codes are one byte (SmpParamList): a float and a uint32.
+            self.parameters[0x10] = [DT_FLOAT, struct.pack("<f", 1.0), USER_PROFI]
+            self.parameters[0x11] = [DT_UINT32, struct.pack("<I", 1000), USER_PROFI]
         record = bytearray(PTA_CONFIG_LENGTH)
         record[-2:] = struct.pack("<H", crc16(record[:-2]))
         self.config = bytes(record)

@@ -238,6 +238,8 @@ namespace Selvinex.Tests
                 Assert.Equal(SmpErrorCode.ERROR_FAST_STOP, error);
                 pta.Execute(SmpCmdCode.CMD_ACK);
                 Assert.Equal(SmpUserType.USER_PROFI, pta.ChangeUser("profi"));
+                pta.SetParameter((SmpParamList)0x10, 2.5f);
+                Assert.Equal(BitConverter.GetBytes(2.5f), pta.Execute(SmpCmdCode.GET_CONFIG_EXT, new byte[] { 0x10, 0 }).Skip(3));
                 pta.CalibrateSensors(out var minimum, out var maximum);
                 Assert.Equal(new ushort[] { 1990, 2110 }, new[] { minimum, maximum });
                 pta.HardwareTest(SmpTestCode.TEST_END);
