@@ -597,6 +597,8 @@ namespace Selvinex.SMP
 						// Lower-cased so that booleans are written as "true" or "false".
 						value = boolean.ToString().ToLower();
 					}
+					else if ((parameter.Descriptor.Type == SmpDataType.DT_UINT64) || (parameter.Descriptor.Type == SmpDataType.DT_INT64))
+						value = String.Format("0x{0:X16}", BitConverter.ToUInt64(parameter.Data, 0));
 					else if (parameter.IsNumeric)
 						value = parameter.NumericValue.ToString("0.######", CultureInfo.InvariantCulture);
 					else if (parameter.Descriptor.Type == SmpDataType.DT_BINARY)

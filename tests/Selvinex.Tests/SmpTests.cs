@@ -276,6 +276,7 @@ namespace Selvinex.Tests
     <row a=""0x7D75"" b=""UnitSystem"" e=""enum"" f=""user"" g=""user"" l=""permanent"" m=""device"" n=""none"" o=""none"" p=""no"" r=""unit"" s=""no"" t=""no"" u=""no"" />
     <row a=""0x7D24"" b=""MaxVel"" e=""var32"" f=""user"" g=""profi"" h=""0"" l=""permanent"" m=""motor"" n=""velocity"" o=""velocity"" p=""yes"" s=""no"" t=""no"" u=""no"" />
     <row a=""0x7D38"" b=""Ratio0"" e=""float"" f=""user"" g=""profi"" l=""permanent"" m=""gear"" n=""none"" o=""none"" p=""no"" s=""no"" t=""no"" u=""no"" />
+    <row a=""0x7DE1"" b=""MACAddr"" e=""uint64"" f=""user"" g=""root"" l=""permanent"" m=""info"" n=""none"" o=""none"" p=""no"" s=""no"" t=""no"" u=""no"" />
     <row a=""0x7DC0"" b=""ModuleType"" e=""char_array"" f=""user"" g=""root"" l=""sometimes"" m=""info"" n=""none"" o=""none"" p=""no"" s=""no"" t=""no"" u=""no"" />
   </table>
   <table name=""Writing Order""><row a=""0x7D75"" b=""0x7D24"" /></table>
@@ -287,7 +288,7 @@ namespace Selvinex.Tests
         {
             var specification = new ConfigurationSpecification(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(SPECIFICATION)));
             // The row with an unknown runtime keyword is dropped.
-            Assert.Equal(new[] { SmpAdiParamCode.UnitSystem, SmpAdiParamCode.MaxVel, SmpAdiParamCode.Ratio0 }, specification.Descriptors.Select(i => i.Code).ToArray());
+            Assert.Equal(new[] { SmpAdiParamCode.UnitSystem, SmpAdiParamCode.MaxVel, SmpAdiParamCode.Ratio0, SmpAdiParamCode.MACAddr }, specification.Descriptors.Select(i => i.Code).ToArray());
             Assert.Equal(new[] { "mm", "m" }, specification.Descriptors[0].Enumeration.Select(i => i.Nickname).ToArray());
             Assert.Equal(SmpParamUnitFormat.Velocity, specification.Descriptors[1].Floating);
             Assert.Equal(new[] { SmpAdiParamCode.UnitSystem }, specification.WritingOrderStart);
@@ -295,6 +296,7 @@ namespace Selvinex.Tests
             var configuration = new ModuleConfiguration(specification);
             var velocity = configuration.GetParameterByCode(SmpAdiParamCode.MaxVel);
             var ratio = Assert.IsType<GearRatio>(configuration.GetParameterByCode(SmpAdiParamCode.Ratio0));
+            configuration.GetParameterByCode(SmpAdiParamCode.MACAddr).Data = BitConverter.GetBytes(0x0102030405060708UL);
             configuration.UnitSystem.Type = SmpUnitType.UNIT_MM;
             velocity.NumericValue = 1500;
             configuration.UnitSystem.Type = SmpUnitType.UNIT_M;
@@ -317,10 +319,11 @@ namespace Selvinex.Tests
                 Assert.Equal(SmpSwType.PTA, header.FirmwareType);
                 Assert.Equal(header.Checksum, checksum);
                 // Unit system and gear ratios come first, so the values after them are read in their terms.
-                Assert.Equal(new[] { SmpAdiParamCode.Ratio0, SmpAdiParamCode.UnitSystem, SmpAdiParamCode.MaxVel }, loaded.Select(i => i.Descriptor.Code).ToArray());
+                Assert.Equal(new[] { SmpAdiParamCode.Ratio0, SmpAdiParamCode.UnitSystem, SmpAdiParamCode.MaxVel, SmpAdiParamCode.MACAddr }, loaded.Select(i => i.Descriptor.Code).ToArray());
                 Assert.Equal(0.75, loaded[2].NumericValue, 5);
+                Assert.Equal(BitConverter.GetBytes(0x0102030405060708UL), loaded[3].Data);
                 var target = new ModuleConfiguration(specification);
-                Assert.Equal(3, target.AcceptParameterValues(file));
+                Assert.Equal(4, target.AcceptParameterValues(file));
                 Assert.Equal(SmpUnitType.UNIT_M, target.UnitSystem.Type);
             }
             finally { File.Delete(file); }
