@@ -62,14 +62,14 @@ namespace Selvinex.Foreign.SimpleJSON
         }
 
         /// <summary>
-        /// A number cut to int, true as 1; 0 for anything else.
+        /// A number cut to long and then to its low 32 bits as int, true as 1; 0 for anything else.
         /// </summary>
         public int AsInt
         {
             get
             {
                 if (Tag == JSONNodeType.Boolean) return value == "true" ? 1 : 0;
-                return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double number) ? (int)number : 0;
+                return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double number) ? (int)(long)number : 0;
             }
         }
 

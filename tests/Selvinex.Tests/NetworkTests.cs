@@ -123,14 +123,14 @@ namespace Selvinex.Tests
         [Fact]
         public void JsonSocketReadsModuleNetworkAndAdiTable()
         {
-            using (StandIn.Web("--uptime 5000000000"))
+            using (StandIn.Web("--uptime 7000000000"))
             {
                 var json = new JsonSocket(new GenericEthernet(), Local);
 
                 var module = json.ModuleInfo();
                 Assert.Equal("GW-EIP-2", module.ModuleName);
                 Assert.Equal(new Version(1, 37, 2), module.FirmwareVersion);
-                Assert.InRange(module.UptimeMilliseconds, 5000000000L, 5000000000L + 60000);
+                Assert.InRange(module.UptimeMilliseconds, 7000000000L, 7000000000L + 60000);
                 Assert.Equal(JsonSocketNetworkType.EtherNetIp, module.NetworkType);
 
                 var status = json.NetworkEthstatus();
