@@ -21,7 +21,7 @@ namespace Selvinex.SMP
 
     /// <summary>
     /// Last counter reported by a ProfibusSocket.CounterChangeEvent, starting at 255. Each query
-    /// records it when sent, and any later change completes the query.
+    /// records it when sent, and a later change completes the query on a response from its address.
     /// </summary>
     private byte counter = byte.MaxValue;
 
@@ -187,8 +187,8 @@ namespace Selvinex.SMP
           foreach (ProtocolPipeQueryData query in this.pending)
           {
             // A pending query completes when CanTrigger accepts the response or when the counter
-            // has changed since it was sent, so several queries can complete on the same response.
-            if (query.State == ProtocolPipeQueryState.Pending && (query.CanTrigger(response) || query.Counter != this.counter))
+            // has changed since it was sent and the response is from the query's own address.
+            if (query.State == ProtocolPipeQueryState.Pending && (query.CanTrigger(response) || (query.Counter != this.counter && response.Address == query.Address)))
             {
               query.Response = response;
               query.State = ProtocolPipeQueryState.Success;

@@ -30,7 +30,7 @@ namespace Selvinex.Tests
             Assert.Equal(250.0, check.NumericValue);
         }
 
-        // S7
+        // S7, S4
         [Fact]
         public void SmpRunsOverCanAndProfibusStandInPorts()
         {
@@ -62,7 +62,23 @@ namespace Selvinex.Tests
                 connection.ExecuteCommand(SmpCmdCode.MOVE_POS, BitConverter.GetBytes(5.5f));
                 connection.ExecuteCommand(SmpCmdCode.CMD_STOP);
                 Assert.Equal(5.5f, positions.Last());
-                socket.Deinitialize();
+
+                // S4 over Profibus: two callers, each on a thread of its own, query modules 12 and 13 at once through the pipe;
+                // every answer is from the module asked.
+                var pipe = new ProtocolPipe(socket);
+                pipe.Launch();
+                try
+                {
+                    Assert.True(System.Threading.SpinWait.SpinUntil(() => pipe.Running, 2000));
+                    var callers = new byte[] { 12, 13 }.Select(address => System.Threading.Tasks.Task.Factory.StartNew(() => Enumerable.Range(0, 15)
+                        .Select(i => pipe.QueryCommand(new RequestMessage(address, SmpCmdCode.GET_STATE, new byte[5])).Address).ToArray(), System.Threading.Tasks.TaskCreationOptions.LongRunning)).ToArray();
+                    Assert.Equal(Enumerable.Repeat((byte)12, 15), callers[0].Result);
+                    Assert.Equal(Enumerable.Repeat((byte)13, 15), callers[1].Result);
+                }
+                finally
+                {
+                    pipe.Terminate(3000);
+                }
             }
         }
 
