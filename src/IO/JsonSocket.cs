@@ -544,7 +544,7 @@ namespace Selvinex.IO
         }
 
         /// <summary>
-        /// Any code other than Success throws an ErrorInfo whose message Localizer derives from the
+        /// Any code other than Ok throws an ErrorInfo whose message Localizer derives from the
         /// code itself.
         /// </summary>
         public static void AssertResultCode(JsonSocketResultCode code)

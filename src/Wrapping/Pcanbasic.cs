@@ -50,7 +50,7 @@ namespace Selvinex.Wrapping
             out PcanbasicCanTimestamp timestamp);
 
         /// <summary>
-        /// Any result other than OK becomes an ErrorInfo carrying the localized text for that code.
+        /// Any result other than Ok becomes an ErrorInfo carrying the localized text for that code.
         /// </summary>
         public static void Assert(PcanbasicReturnCode code)
         {

@@ -110,7 +110,7 @@ namespace Selvinex.Wrapping
         /// <param name="code">Rückgabewert des Aufrufs</param>
         public static void Assert(VcinplReturnCode code)
         {
-            // Any return code other than VCI_OK is treated as failure and thrown as an ErrorInfo
+            // Any return code other than Ok is treated as failure and thrown as an ErrorInfo
             // carrying the localized text for that code, so callers can wrap every native call in
             // Assert instead of checking codes by hand.
             if (VcinplReturnCode.Ok != code)

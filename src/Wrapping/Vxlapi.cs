@@ -286,7 +286,7 @@ namespace Selvinex.Wrapping
         /// <param name="code">Code.</param>
         public static void Assert(VxlapiReturnCode code)
         {
-            // Every code other than SUCCESS throws, with the message taken from the localized text
+            // Every code other than Ok throws, with the message taken from the localized text
             // for that code. This lets callers wrap each DLL call in Assert instead of checking
             // return values one by one.
             if (code != VxlapiReturnCode.Ok)

@@ -78,8 +78,8 @@ namespace Selvinex.Wrapping
             Byte[] input, UInt32 ilength, out UInt32 size);
 
         /// <summary>
-        /// Turns any result other than Success into an ErrorInfo carrying the localized message for
-        /// that code; Success returns silently.
+        /// Turns any result other than Ok into an ErrorInfo carrying the localized message for
+        /// that code; Ok returns silently.
         /// </summary>
         public static void Assert(WinscardReturnCode code)
         {

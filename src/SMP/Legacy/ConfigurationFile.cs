@@ -282,7 +282,7 @@ namespace Selvinex.SMP.Legacy
         /// <param name="parameters">An array of <see cref="ConfigurationParameter"/> objects provided for writing to the file.</param>
         public static void Save(string file, SmpSwType release, ushort format, ushort software, ushort hardware, ConfigurationParameter[] parameters)
         {
-            // A null password means no PasswordEncoding line is written.
+            // A null password means no User line (0x7DDA) is written.
             Save(file, release, format, software, hardware, parameters, null, default);
         }
         /// <summary>
