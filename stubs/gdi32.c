@@ -1,10 +1,11 @@
 /* Stand-in for gdi32.dll's AddFontMemResourceEx, which Mono maps to libgdiplus where it has no entry point; Selvinex.dll.config maps the call here (built by src/Selvinex.csproj with gcc). */
 /*
  * Under Mono, TextRenderer draws through libgdiplus with the font family that
- * SelvinexGraphics also adds to its PrivateFontCollection, so there is no second
- * font table to register with. What is left to do is the call's own contract:
- * check the data, report how many fonts it holds and hand back a non-zero handle,
- * or zero for data that is no font.
+ * SelvinexGraphics hands it (the installed one of the same name, else the one in
+ * its PrivateFontCollection), so there is no second font table to register
+ * with. What is left to do is the call's own contract: check the data, report
+ * how many fonts it holds and hand back a non-zero handle, or zero for data that
+ * is no font.
  */
 #include <stdint.h>
 #include <stddef.h>

@@ -213,8 +213,9 @@ namespace Selvinex.GUI
 
       Marshal.FreeCoTaskMem(ptr);
 
-      // The first family in the font file is used.
-      return collection.Families[0];
+      // The first family in the font file is used; its installed copy is taken where there is one,
+      // as Mono's libgdiplus cannot measure or draw a family from a private collection.
+      return Array.Find(new InstalledFontCollection().Families, i => i.Name == collection.Families[0].Name) ?? collection.Families[0];
     }
   }
 }

@@ -69,22 +69,17 @@ namespace Selvinex.Tests
         }
 
         /// <summary>
-        /// Shows a message dialog and clicks its button with the given result. Mono's libgdiplus
-        /// measures text in a private font erratically, now and then a million pixels high: such a
-        /// dialog fails its first paint and Mono hides it unclicked. That show is repeated after a
-        /// growing pause; a dialog that never gets clicked fails the test.
+        /// Shows a message dialog once and clicks its button with the given result; the dialog must
+        /// lie whole on its screen.
         /// </summary>
         private static DialogResult Answer(DialogResult click, Func<DialogResult> show)
         {
-            for (var pause = 100; ; pause *= 2)
-            {
-                var clicked = false;
-                var timer = When<SelvinexDialog>(d => { clicked = true; Find(d, click).PerformClick(); return true; });
-                var result = show();
-                timer.Dispose();
-                if (clicked || pause > 6400) return clicked ? result : DialogResult.None;
-                for (var until = DateTime.Now.AddMilliseconds(pause); DateTime.Now < until; Thread.Sleep(10)) Application.DoEvents();
-            }
+            var fits = false;
+            var timer = When<SelvinexDialog>(d => { fits = Screen.FromControl(d).Bounds.Contains(d.Bounds); Find(d, click).PerformClick(); return true; });
+            var result = show();
+            timer.Dispose();
+            Assert.True(fits, "the dialog was not shown whole on the screen");
+            return result;
         }
 
         private static Button Find(Form form, DialogResult result) => form.Controls.OfType<SelvinexButton>().Single(i => i.DialogResult == result);
