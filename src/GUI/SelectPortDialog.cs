@@ -44,11 +44,11 @@ namespace Selvinex.GUI
             // OK stays disabled and shows the searching hint until the timer finds the task
             // finished with at least one port.
             this.buttonOk.Enabled = false;
-            this.buttonOk.Text = Localizer.GetString(LocalizerCaption.HintSearching);
+            this.buttonOk.Text = Localizer.GetString(Localizer.TEXT_HINT_SEARCHING);
             this.Controls.Add(this.buttonOk);
             this.AcceptButton = this.buttonOk;
 
-            this.buttonCancel.Text = Localizer.GetString(LocalizerCaption.ButtonCancel);
+            this.buttonCancel.Text = Localizer.GetString(Localizer.TEXT_BUTTON_CANCEL);
             this.Controls.Add(this.buttonCancel);
             this.CancelButton = this.buttonCancel;
 
@@ -56,7 +56,7 @@ namespace Selvinex.GUI
             this.dropDownListCommunicationInterface.ShowBorder = false;
             this.dropDownListCommunicationInterface.SelectedIndexChanged += new EventHandler(OnCommunicationInterfaceChange);
 
-            this.groupBoxCommunicationInterface.Text = Localizer.GetString(LocalizerCaption.LabelCommunicationInterface);
+            this.groupBoxCommunicationInterface.Text = Localizer.GetString(Localizer.TEXT_LABEL_COMMUNICATION_INTERFACE);
             this.groupBoxCommunicationInterface.Controls.Add(this.dropDownListCommunicationInterface);
             this.Controls.Add(this.groupBoxCommunicationInterface);
 
@@ -64,7 +64,7 @@ namespace Selvinex.GUI
             this.dropDownListBaudRate.ShowBorder = false;
             this.dropDownListBaudRate.SelectedIndexChanged += new EventHandler(OnBaudRateChange);
 
-            this.groupBoxBaudRate.Text = Localizer.GetString(LocalizerCaption.LabelBaudRate);
+            this.groupBoxBaudRate.Text = Localizer.GetString(Localizer.TEXT_LABEL_BAUD_RATE);
             this.groupBoxBaudRate.Controls.Add(this.dropDownListBaudRate);
             this.Controls.Add(this.groupBoxBaudRate);
 
@@ -205,14 +205,14 @@ namespace Selvinex.GUI
                     }
 
                     this.dropDownListCommunicationInterface.Enabled = true;
-                    this.buttonOk.Text = Localizer.GetString(LocalizerCaption.ButtonOk);
+                    this.buttonOk.Text = Localizer.GetString(Localizer.TEXT_BUTTON_OK);
                     this.buttonOk.Enabled = true;
                 }
                 else
                 {
                     // With nothing found, OK stays disabled and its text carries the message, so
                     // the dialog can only be cancelled.
-                    this.buttonOk.Text = Localizer.GetString(LocalizerCaption.HintNoneFound);
+                    this.buttonOk.Text = Localizer.GetString(Localizer.TEXT_HINT_NONE_FOUND);
                 }
             }
         }

@@ -31,11 +31,11 @@ namespace Selvinex.WPF
 
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            wpfGroupBoxInterface.Text = Localizer.GetString(LocalizerCaption.LabelCommunicationInterface);
-            wpfComboBoxInterface.HintEmpty = Localizer.GetString(LocalizerCaption.HintSearching);
-            wpfGroupBoxRate.Text = Localizer.GetString(LocalizerCaption.LabelBaudRate);
-            wpfButtonOk.Text = Localizer.GetString(LocalizerCaption.ButtonOk);
-            wpfButtonCancel.Text = Localizer.GetString(LocalizerCaption.ButtonCancel);
+            wpfGroupBoxInterface.Text = Localizer.GetString(Localizer.TEXT_LABEL_COMMUNICATION_INTERFACE);
+            wpfComboBoxInterface.HintEmpty = Localizer.GetString(Localizer.TEXT_HINT_SEARCHING);
+            wpfGroupBoxRate.Text = Localizer.GetString(Localizer.TEXT_LABEL_BAUD_RATE);
+            wpfButtonOk.Text = Localizer.GetString(Localizer.TEXT_BUTTON_OK);
+            wpfButtonCancel.Text = Localizer.GetString(Localizer.TEXT_BUTTON_CANCEL);
         }
 
         private void OnClosing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -62,7 +62,7 @@ namespace Selvinex.WPF
 
         private void OnSearchFinished()
         {
-            wpfComboBoxInterface.HintEmpty = Localizer.GetString(LocalizerCaption.HintNoneFound);
+            wpfComboBoxInterface.HintEmpty = Localizer.GetString(Localizer.TEXT_HINT_NONE_FOUND);
             foreach (var item in task.Items)
             {
                 if (!wpfComboBoxInterface.Items.Contains(item.Port.Name))

@@ -25,11 +25,11 @@ namespace Selvinex.WPF
         public override string ToString()
         {
             if (Port is SerialPort)
-                return Localizer.GetString(LocalizerCaption.LabelBaudX, (int)(Port as SerialPort).Rate);
+                return Localizer.GetString(Localizer.TEXT_LABEL_BAUD_X, (int)(Port as SerialPort).Rate);
             else if (Port is CanPort)
-                return Localizer.GetString(LocalizerCaption.LabelKBitX, (int)(Port as CanPort).Rate / 1000);
+                return Localizer.GetString(Localizer.TEXT_LABEL_KBIT_X, (int)(Port as CanPort).Rate / 1000);
             else
-                return Localizer.GetString(LocalizerCaption.WordDefault);
+                return Localizer.GetString(Localizer.TEXT_WORD_DEFAULT);
         }
     }
 }

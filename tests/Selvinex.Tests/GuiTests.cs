@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using Selvinex.Common;
 using Selvinex.GUI;
 using Selvinex.IO;
 using Xunit;
@@ -179,24 +178,23 @@ namespace Selvinex.Tests
             {
                 using (var dialog = new SelectPortDialog("Port", types))
                 {
-                    string[] listed = null;
-                    string okText = null;
+                    string[] listed = null, captions = null;
                     When<SelectPortDialog>(d =>
                     {
                         var ok = (Button)d.AcceptButton;
-                        if (ok.Text == Localizer.GetString(LocalizerCaption.HintSearching)) return false;
+                        if (ok.Text == "Searching...") return false;
                         listed = d.Controls.OfType<SelvinexGroupBox>().First().Controls.OfType<SelvinexDropDownList>().Single().Items.Cast<string>().ToArray();
-                        okText = ok.Text;
+                        captions = new[] { ok.Text, ((Button)d.CancelButton).Text }.Concat(d.Controls.OfType<SelvinexGroupBox>().Select(i => i.Text)).ToArray();
                         (ok.Enabled ? ok : (Button)d.CancelButton).PerformClick();
                         return true;
                     });
                     var result = dialog.ShowDialog();
 
                     Assert.Equal(found, listed);
+                    Assert.Equal(new[] { listed.Length == 0 ? "None found" : "Ok", "Cancel", "Communication interface", "Baud rate" }, captions);
                     if (listed.Length == 0)
                     {
                         Assert.Equal(DialogResult.Cancel, result);
-                        Assert.Equal(Localizer.GetString(LocalizerCaption.HintNoneFound), okText);
                         Assert.Null(dialog.Port);
                     }
                     else
