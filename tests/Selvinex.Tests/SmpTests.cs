@@ -255,7 +255,7 @@ namespace Selvinex.Tests
                 Assert.Equal(312, robust.Summary.FirmwareVersion);
                 robust.GetParameter(SmpAdiParamCode.MaxVel, out decimal limit);
                 Assert.Equal(100m, limit);
-                Assert.Throws<ErrorInfo>(() => robust.SetParameter(SmpAdiParamCode.MaxVel, 120m));
+                Assert.Equal("Module 13 responds MaxVel with INFO_NO_RIGHTS!", Assert.Throws<ErrorInfo>(() => robust.SetParameter(SmpAdiParamCode.MaxVel, 120m)).Message);
                 robust.ChangeUser("profi");
                 robust.SetParameter(SmpAdiParamCode.MaxVel, 120m);
                 robust.GetParameter(SmpAdiParamCode.MaxVel, out limit);

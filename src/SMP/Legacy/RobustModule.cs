@@ -79,18 +79,18 @@ namespace Selvinex.SMP.Legacy
             ResponseMessage response;
 
             if (!Socket.Query(new RequestMessage(Address, SmpCmdCode.GET_CONFIG_EXT, BitConverter.GetBytes((ushort)code)), out response))
-                throw new ErrorInfo(Localizer.GetString(ProtocolModuleErrorCode.NoResponse, Address, code));
+                throw new ErrorInfo(Localizer.GetString(TEXT_NO_RESPONSE, Address, code));
 
             if (response is ErrorNotification)
-                throw new ErrorInfo(Localizer.GetString(ProtocolModuleErrorCode.ErrorResponse, Address, code, (response as ErrorNotification).Error));
+                throw new ErrorInfo(Localizer.GetString(TEXT_ERROR_RESPONSE, Address, code, (response as ErrorNotification).Error));
 
             if (!(response is ParameterData))
-                throw new ErrorInfo(Localizer.GetString(ProtocolModuleErrorCode.NotProtocolCompliant, Address, code));
+                throw new ErrorInfo(Localizer.GetString(TEXT_NOT_PROTOCOL_COMPLIANT, Address, code));
 
             // A reply for another parameter code is treated as an error, with the received code
             // shown in the message.
             if ((response as ParameterData).Code != code)
-                throw new ErrorInfo(Localizer.GetString(ProtocolModuleErrorCode.ErrorResponse, Address, code, (response as ParameterData).Code));
+                throw new ErrorInfo(Localizer.GetString(TEXT_ERROR_RESPONSE, Address, code, (response as ParameterData).Code));
 
             // A fresh copy of the template is filled in, so the shared configuration table is
             // never changed.
@@ -100,7 +100,7 @@ namespace Selvinex.SMP.Legacy
             // declared as an unsigned 16-bit value.
             if ((response as ParameterData).Type != parameter.Type)
                 if ((response as ParameterData).Type != SmpDataType.DT_ENUM || parameter.Type != SmpDataType.DT_UINT16)
-                    throw new ErrorInfo(Localizer.GetString(ProtocolModuleErrorCode.NotProtocolCompliant, Address, code));
+                    throw new ErrorInfo(Localizer.GetString(TEXT_NOT_PROTOCOL_COMPLIANT, Address, code));
 
             parameter.Data = (response as ParameterData).Value;
         }
@@ -144,20 +144,20 @@ namespace Selvinex.SMP.Legacy
             ResponseMessage response;
 
             if (!Socket.Query(new RequestMessage(Address, SmpCmdCode.SET_CONFIG_EXT, data), out response))
-                throw new ErrorInfo(Localizer.GetString(ProtocolModuleErrorCode.NoResponse, Address, parameter.Code));
+                throw new ErrorInfo(Localizer.GetString(TEXT_NO_RESPONSE, Address, parameter.Code));
 
             if (response is ErrorNotification)
-                throw new ErrorInfo(Localizer.GetString(ProtocolModuleErrorCode.ErrorResponse, Address, parameter.Code, (response as ErrorNotification).Error));
+                throw new ErrorInfo(Localizer.GetString(TEXT_ERROR_RESPONSE, Address, parameter.Code, (response as ErrorNotification).Error));
 
             // The acknowledgement must be four bytes, and the echoed parameter code sits in bytes
             // 2 and 3.
             if (response.Data.Length != 4)
-                throw new ErrorInfo(Localizer.GetString(ProtocolModuleErrorCode.WrongLength, Address, parameter.Code, response.Data.Length));
+                throw new ErrorInfo(Localizer.GetString(TEXT_WRONG_LENGTH, Address, parameter.Code, response.Data.Length));
 
             SmpAdiParamCode code = (SmpAdiParamCode)BitConverter.ToUInt16(response.Data, 2);
 
             if (code != parameter.Code)
-                throw new ErrorInfo(Localizer.GetString(ProtocolModuleErrorCode.ErrorResponse, Address, parameter.Code, code));
+                throw new ErrorInfo(Localizer.GetString(TEXT_ERROR_RESPONSE, Address, parameter.Code, code));
         }
 
         /// <summary>
@@ -210,12 +210,12 @@ namespace Selvinex.SMP.Legacy
             {
                 // Keeps polling without pausing until the calibration reply or an error arrives.
                 if (!Socket.Receive(out response)) continue;
-                if (response is ErrorNotification) throw new ErrorInfo(Localizer.GetString(ProtocolModuleErrorCode.ErrorResponse, Address, code, (response as ErrorNotification).Error));
+                if (response is ErrorNotification) throw new ErrorInfo(Localizer.GetString(TEXT_ERROR_RESPONSE, Address, code, (response as ErrorNotification).Error));
 
                 if (response.Command == SmpCmdCode.CMD_CALIB_CUR)
                 {
                     // Three 16-bit offsets, for phases A, B and C, must fill exactly six bytes.
-                    if (response.Data.Length != 6) throw new ErrorInfo(Localizer.GetString(ProtocolModuleErrorCode.NotProtocolCompliant, Address, code));
+                    if (response.Data.Length != 6) throw new ErrorInfo(Localizer.GetString(TEXT_NOT_PROTOCOL_COMPLIANT, Address, code));
                     a = BitConverter.ToUInt16(response.Data, 0);
                     b = BitConverter.ToUInt16(response.Data, 2);
                     c = BitConverter.ToUInt16(response.Data, 4);
@@ -223,7 +223,7 @@ namespace Selvinex.SMP.Legacy
                 }
             }
 
-            throw new ErrorInfo(Localizer.GetString(ProtocolModuleErrorCode.NoResponse, Address, code));
+            throw new ErrorInfo(Localizer.GetString(TEXT_NO_RESPONSE, Address, code));
         }
 
         /// <summary>
