@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using Selvinex.Common;
 using Selvinex.GUI;
 using Selvinex.IO;
 using Xunit;
@@ -69,22 +68,17 @@ namespace Selvinex.Tests
         }
 
         /// <summary>
-        /// Shows a message dialog and clicks its button with the given result. Mono's libgdiplus
-        /// measures text in a private font erratically, now and then a million pixels high: such a
-        /// dialog fails its first paint and Mono hides it unclicked. That show is repeated after a
-        /// growing pause; a dialog that never gets clicked fails the test.
+        /// Shows a message dialog once and clicks its button with the given result; the dialog must
+        /// lie whole on its screen.
         /// </summary>
         private static DialogResult Answer(DialogResult click, Func<DialogResult> show)
         {
-            for (var pause = 100; ; pause *= 2)
-            {
-                var clicked = false;
-                var timer = When<SelvinexDialog>(d => { clicked = true; Find(d, click).PerformClick(); return true; });
-                var result = show();
-                timer.Dispose();
-                if (clicked || pause > 6400) return clicked ? result : DialogResult.None;
-                for (var until = DateTime.Now.AddMilliseconds(pause); DateTime.Now < until; Thread.Sleep(10)) Application.DoEvents();
-            }
+            var fits = false;
+            var timer = When<SelvinexDialog>(d => { fits = Screen.FromControl(d).Bounds.Contains(d.Bounds); Find(d, click).PerformClick(); return true; });
+            var result = show();
+            timer.Dispose();
+            Assert.True(fits, "the dialog was not shown whole on the screen");
+            return result;
         }
 
         private static Button Find(Form form, DialogResult result) => form.Controls.OfType<SelvinexButton>().Single(i => i.DialogResult == result);
@@ -184,24 +178,23 @@ namespace Selvinex.Tests
             {
                 using (var dialog = new SelectPortDialog("Port", types))
                 {
-                    string[] listed = null;
-                    string okText = null;
+                    string[] listed = null, captions = null;
                     When<SelectPortDialog>(d =>
                     {
                         var ok = (Button)d.AcceptButton;
-                        if (ok.Text == Localizer.GetString(LocalizerCaption.HintSearching)) return false;
+                        if (ok.Text == "Searching...") return false;
                         listed = d.Controls.OfType<SelvinexGroupBox>().First().Controls.OfType<SelvinexDropDownList>().Single().Items.Cast<string>().ToArray();
-                        okText = ok.Text;
+                        captions = new[] { ok.Text, ((Button)d.CancelButton).Text }.Concat(d.Controls.OfType<SelvinexGroupBox>().Select(i => i.Text)).ToArray();
                         (ok.Enabled ? ok : (Button)d.CancelButton).PerformClick();
                         return true;
                     });
                     var result = dialog.ShowDialog();
 
                     Assert.Equal(found, listed);
+                    Assert.Equal(new[] { listed.Length == 0 ? "None found" : "Ok", "Cancel", "Communication interface", "Baud rate" }, captions);
                     if (listed.Length == 0)
                     {
                         Assert.Equal(DialogResult.Cancel, result);
-                        Assert.Equal(Localizer.GetString(LocalizerCaption.HintNoneFound), okText);
                         Assert.Null(dialog.Port);
                     }
                     else
