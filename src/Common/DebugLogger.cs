@@ -85,7 +85,9 @@ namespace Selvinex.Common
         [Conditional("DEBUG")]
         private void Output(bool condition, object[] args)
         {
-            Trace.WriteLineIf(condition, String.Join(" ", args), String.Format("{0} {1}", name, Identifier));
+            // The message and category are built only for a line that is written.
+            if (condition)
+                Trace.WriteLine(String.Join(" ", args), String.Format("{0} {1}", name, Identifier));
         }
 
 
