@@ -79,7 +79,15 @@ namespace Selvinex.Common
 
     public bool LoadFromXml(string file)
     {
-      return File.Exists(file) ? LoadFromXml(File.OpenRead(file)) : false;
+      if (!File.Exists(file))
+      {
+        return false;
+      }
+
+      using (var stream = File.OpenRead(file))
+      {
+        return LoadFromXml(stream);
+      }
     }
 
     public void SaveToXml(string file)
