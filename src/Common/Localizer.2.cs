@@ -146,6 +146,11 @@ namespace Selvinex.Common
                         // The attribute is chosen by exact culture name first, then by the parent
                         // culture for specific cultures (de-AT falls back to de), and finally the
                         // first attribute.
+                        if (node.Attributes == null)
+                        {
+                            continue;
+                        }
+
                         System.Xml.XmlAttribute attrib = node.Attributes[Culture.Name];
 
                         if ((attrib == null) && !Culture.IsNeutralCulture)
