@@ -362,6 +362,7 @@ namespace Selvinex.Common
                 // texts keyed by culture name.
                 foreach (System.Xml.XmlNode node in document.DocumentElement.ChildNodes)
                 {
+                    if (node.NodeType != System.Xml.XmlNodeType.Element) continue;
                     // Tries the exact culture name first (for example "de-AT").
                     var attribute = node.Attributes[Culture.Name];
                     // A specific culture then tries its parent (de-AT falls back to "de"); neutral
