@@ -324,8 +324,8 @@ namespace Selvinex.Common
             // The covers list collects the index of the last data row on each page, with span
             // being 1.4 times the regular font's line spacing. A page ends before any First row,
             // or when one more line would exceed the content height minus the header block. That
-            // block is (headers + 4) spans with headers and 2 spans without. For example, height
-            // 742, span 13 and 2 headers leave 664 points.
+            // block is (header items + 4) spans with headers and 2 spans without. For example, height
+            // 742, span 13 and 2 header items leave 664 points.
             double cover = 0;
             for (int i = 0; i < datas.Count - 1; i++)
             {
@@ -333,7 +333,7 @@ namespace Selvinex.Common
                     cover + span >
                     content.Height -
                     (headers.Count > 0 ?
-                    (headers.Count + 4) * span :
+                    (headers.Sum(h => h.Items.Count) + 4) * span :
                     2 * span))
                 {
                     covers.Add(i);
