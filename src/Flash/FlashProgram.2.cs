@@ -241,9 +241,9 @@ namespace Selvinex.Flash
 					{
 						var sectorAddr = FlashProgram.GetSectorAddress(Processor, sectorIndex);
 						var sectorLen = FlashProgram.GetSectorLength(Processor, sectorIndex);
-						// The info block must fit inside one sector; 214 is the span checked, with
-						// sector length doubled to bytes.
-						if (section.Address + offset - section.Offset >= sectorAddr && section.Address + offset - section.Offset + 214 <= sectorAddr + (sectorLen * 2))
+						// The info block must fit inside one sector; 214 bytes is the span checked,
+						// halved to words like the byte offset within the section.
+						if (section.Address + (offset - section.Offset) / 2 >= sectorAddr && section.Address + (offset - section.Offset) / 2 + 214 / 2 <= sectorAddr + sectorLen)
 							return new InfoView(Data, offset, sectorIndex);
 					}
 				}
