@@ -166,18 +166,18 @@ namespace Selvinex.Flash
             {
                 int offset;
                 // The returned offset is used as a position in Data, so its distance from
-                // section.Offset is added to the section address.
+                // section.Offset is added to twice the section address (a byte address).
                 if (InfoView.FindOffset(Data, section.Offset, section.Length, out offset))
                 {
                     for (int sector = 0; sector < GetSectorCount(Processor); sector++)
                     {
                         var flash_base = GetSectorAddress(Processor, sector);
                         var flash_length = GetSectorLength(Processor, sector);
-                        // The match position must be at or above the sector base, and that
-                        // position plus 214 must stay within the base plus twice the sector's word
-                        // length.
-                        if (section.Address + offset - section.Offset >= flash_base &&
-                            section.Address + offset - section.Offset + 214L <= flash_base + flash_length * 2)
+                        // Compared in bytes: the match position must be at or above twice the
+                        // sector base, and that position plus 214 must stay within twice the
+                        // sector's end.
+                        if (section.Address * 2L + offset - section.Offset >= flash_base * 2L &&
+                            section.Address * 2L + offset - section.Offset + 214L <= (flash_base + (long)flash_length) * 2L)
                         {
                             return new InfoView(Data, offset, sector);
                         }
