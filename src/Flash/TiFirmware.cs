@@ -238,15 +238,15 @@ namespace Selvinex.Flash
 
 			foreach (var section in this.Sections)
 			{
-				// offset is found within the section's bytes, and its distance from section.Offset
-				// is added to section.Address. The first sector where that position is at or after
-				// the sector start, with 214 more staying within GetSectorAddress +
-				// GetSectorLength * 2, yields the InfoView with that sector index.
+				// offset is found within the section's bytes, and its distance from section.Offset,
+				// halved to words, is added to section.Address. The first sector where that position
+				// is at or after the sector start, with 214 more bytes staying within
+				// GetSectorAddress + GetSectorLength, yields the InfoView with that sector index.
 				if (InfoView.FindOffset(this.Data, section.Offset, section.Length, out var offset))
 				{
 					for (var i = 0; i < this.Processor.GetNumberOfSectors(); i++)
 					{
-						if (section.Address + offset - section.Offset < this.Processor.GetSectorAddress(i) || section.Address + offset - section.Offset + 214 > this.Processor.GetSectorAddress(i) + this.Processor.GetSectorLength(i) * 2) continue;
+						if (section.Address + (offset - section.Offset) / 2 < this.Processor.GetSectorAddress(i) || section.Address + (offset - section.Offset + 214) / 2 > this.Processor.GetSectorAddress(i) + this.Processor.GetSectorLength(i)) continue;
 
 						result = new InfoView(this.Data, offset, i);
 						return true;
