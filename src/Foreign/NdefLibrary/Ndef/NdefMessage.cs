@@ -166,11 +166,17 @@ namespace Selvinex.Foreign.NdefLibrary.Ndef
                         {
                             chunkBuffer.Write(messagePayload, 0, messagePayload.Length);
                             record.Payload = chunkBuffer.ToArray();
+                            chunkBuffer.SetLength(0);
                         }
                         else
                             record.Payload = messagePayload;
 
                     k += (uint)(messagePayloadLength - 1);
+                }
+                else if (!messageChunkMask && messageTypeNameFormat == NdefRecord.TypeNameFormatType.Unchanged)
+                {
+                    record.Payload = chunkBuffer.ToArray();
+                    chunkBuffer.SetLength(0);
                 }
 
                 if (!messageChunkMask)
