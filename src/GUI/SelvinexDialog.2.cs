@@ -44,7 +44,12 @@ namespace Selvinex.GUI
 			// The Height check prevents a division by zero for empty text.
 			while (size.Height > 0 && size.Width / size.Height > 20)
 			{
-				size = TextRenderer.MeasureText(text, SelvinexGraphics.STANDARD_FONT, new Size((int)(size.Width * 0.8), int.MaxValue), TextFormatFlags.WordBreak);
+				var narrower = TextRenderer.MeasureText(text, SelvinexGraphics.STANDARD_FONT, new Size((int)(size.Width * 0.8), int.MaxValue), TextFormatFlags.WordBreak);
+				if (narrower.Width >= size.Width)
+				{
+					break;
+				}
+				size = narrower;
 			}
 			// Adds 12 px margins on both sides, plus the icon width and a 12 px gap when an icon
 			// is shown.
