@@ -211,7 +211,8 @@ namespace Selvinex.GUI
       Gdi32.AddFontMemResourceEx(ptr, (UInt32)data.Length, IntPtr.Zero, ref foo);
       collection.AddMemoryFont(ptr, data.Length);
 
-      Marshal.FreeCoTaskMem(ptr);
+      // The memory is never freed: the static collection reads the font from it until the
+      // collection itself is finalized, which can be after ProcessExit.
 
       // The first family in the font file is used; its installed copy is taken where there is one,
       // as Mono's libgdiplus cannot measure or draw a family from a private collection.
