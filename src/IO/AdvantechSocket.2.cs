@@ -269,14 +269,17 @@ namespace Selvinex.IO {
         /// </summary>
         /// <param name="reset">Whether to reset the device after opening it.</param>
         public void Initialize(bool reset) {
+            bool opened = false;
             try {
                 if(reset) {
                     // With reset requested, the device is opened in the reset-capable access mode
                     // first, because AdxDeviceReset needs the handle returned here.
                     Biodaq.Assert(Biodaq.AdxDeviceOpen(Index, BiodaqAccessMode.WriteWithReset, out device));
+                    opened = true;
                     Biodaq.Assert(Biodaq.AdxDeviceReset(device, 1u));
                 } else {
                     Biodaq.Assert(Biodaq.AdxDeviceOpen(Index, BiodaqAccessMode.Write, out device));
+                    opened = true;
                 }
                 // The DIO module is mandatory. If the card lacks it, Assert throws and the whole
                 // initialization fails, unlike the optional AI and AO modules.
@@ -320,7 +323,10 @@ namespace Selvinex.IO {
             } catch(Exception exc) {
                 // Every driver failure, including a partial one after the device was already
                 // opened, is reported through the single InitializeFailed code. The original
-                // exception is kept as the inner error.
+                // exception is kept as the inner error. A device opened here is closed again.
+                if(opened) {
+                    Biodaq.AdxDeviceClose(device);
+                }
                 throw new AdvantechSocketError(AdvantechSocketErrorCode.InitializeFailed, this, exc);
             }
             // Active is set and listeners are notified only after every step above has succeeded.
