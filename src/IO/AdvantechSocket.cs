@@ -266,6 +266,7 @@ namespace Selvinex.IO
 		/// </summary>
 		public void Initialize(bool reset)
 		{
+			var opened = false;
 			try
 			{
 				// With reset, the device is opened in the write-with-reset mode and then reset
@@ -278,6 +279,7 @@ namespace Selvinex.IO
 						Index,
 						BiodaqAccessMode.WriteWithReset,
 						out device));
+					opened = true;
 					
 					// reset all channels
 					Biodaq.Assert(Biodaq.AdxDeviceReset(device, 1));
@@ -289,6 +291,7 @@ namespace Selvinex.IO
 						Index,
 						BiodaqAccessMode.Write,
 						out device));
+					opened = true;
 				}
 
 				// get the digital port
@@ -372,6 +375,8 @@ namespace Selvinex.IO
 			}
 			catch (Exception x)
 			{
+				if (opened)
+					Biodaq.AdxDeviceClose(device);
 				throw new AdvantechSocketError(TEXT_INITIALIZE_FAILED, this, x);
 			}
 
