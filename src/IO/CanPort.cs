@@ -263,17 +263,21 @@ namespace Selvinex.IO
 		{
 			// The snapshot lets a status message handled inside ReceiveFrame be detected by
 			// comparison.
-			var stateBefore = state;
+			CanPortBusState stateBefore, stateAfter;
 			try
 			{
 				lock (logger)
+				{
+					stateBefore = state;
 					ReceiveFrame(out frame, ref state);
+					stateAfter = state;
+				}
 			}
 			catch (Exception ex) { throw new CommunicationPortError(TEXT_RECEIVE_FAILED, this, ex); }
 			// A state change is reported before any frame. A pure status message yields a null
 			// frame, so the call returns false even though the state changed.
-			if (state != stateBefore)
-				OnState(new StateEvent(this, state));
+			if (stateAfter != stateBefore)
+				OnState(new StateEvent(this, stateAfter));
 			if (frame != null)
 				OnReceive(new ReceiveEvent(this, frame));
 			return frame != null;
