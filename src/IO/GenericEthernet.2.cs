@@ -303,9 +303,9 @@ namespace Selvinex.IO
                         Int32 count = Math.Min(buffer, 4096);
                         stream.Write(data, data.Length - buffer, count);
                         buffer -= count;
-                        // (written * 100) stays inside Int32 only for files up to 21,474,836
-                        // bytes.
-                        onFtpUploadProgress(new FtpUploadProgressEvent(this, host, path, data.Length == 0 ? 100 : (data.Length - buffer)*100/data.Length));
+                        // (written * 100) is computed in Int64, so it does not overflow for
+                        // large files.
+                        onFtpUploadProgress(new FtpUploadProgressEvent(this, host, path, data.Length == 0 ? 100 : (Int32) ((Int64) (data.Length - buffer)*100/data.Length)));
                     } while (buffer > 0);
                 }
             }
@@ -370,7 +370,7 @@ namespace Selvinex.IO
                             break;
                         buffer -= count;
                         // E.g. a 10000-byte file read in 4096-byte chunks reports 40, 81, 100.
-                        onFtpDownloadProgress(new FtpDownloadProgressEvent(this, host, path, (result.Length - buffer)*100/result.Length));
+                        onFtpDownloadProgress(new FtpDownloadProgressEvent(this, host, path, (Int32) ((Int64) (result.Length - buffer)*100/result.Length)));
                     } while (buffer > 0);
                     return result;
                 }
