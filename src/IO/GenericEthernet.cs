@@ -351,7 +351,7 @@ namespace Selvinex.IO
 
                             // Example for 10000 bytes: chunks of 4096, 4096 and 1808 report 40, 81
                             // and 100, because integer division rounds down.
-                            OnFtpUploadProgress(new FtpUploadProgressEvent(this, host, path, data.Length > 0 ? ((data.Length - count) * 100) / data.Length : 100));
+                            OnFtpUploadProgress(new FtpUploadProgressEvent(this, host, path, data.Length > 0 ? (int)(((long)(data.Length - count) * 100) / data.Length) : 100));
                         }
                         while (count > 0);
 
@@ -426,7 +426,7 @@ namespace Selvinex.IO
                                 count -= received;
 
                                 // Example: 2048 of 8192 bytes received gives 25.
-                                OnFtpDownloadProgress(new FtpDownloadProgressEvent(this, host, path, ((data.Length - count) * 100) / data.Length));
+                                OnFtpDownloadProgress(new FtpDownloadProgressEvent(this, host, path, (int)(((long)(data.Length - count) * 100) / data.Length)));
                             }
                             while (count > 0);
 
