@@ -104,13 +104,25 @@ namespace Selvinex.IO
             if(!Kernel32.ClearCommError(handle, out tx, out status)) throw new Win32Exception(Marshal.GetLastWin32Error());
 
             uint write;
-            if(!Kernel32.WriteFile(handle, data, (uint)data.Length, out write, ref this.write))
+            // As in ReceiveData, the buffer is pinned and the overlapped structure kept on the
+            // stack until the operation has completed.
+            var overlapped = this.write;
+            var pin = GCHandle.Alloc(data, GCHandleType.Pinned);
+            try
             {
-                if(Marshal.GetLastWin32Error() != Kernel32.ERROR_IO_PENDING) throw new Win32Exception(Marshal.GetLastWin32Error());
+                if(!Kernel32.WriteFile(handle, data, (uint)data.Length, out write, ref overlapped))
+                {
+                    if(Marshal.GetLastWin32Error() != Kernel32.ERROR_IO_PENDING) throw new Win32Exception(Marshal.GetLastWin32Error());
 
-                // A pending write is waited on to completion, so SendData returns only after the
-                // bytes have been handed off.
-                if(!Kernel32.GetOverlappedResult(handle, ref this.write, out write, true)) throw new Win32Exception(Marshal.GetLastWin32Error());
+                    // A pending write is waited on to completion, so SendData returns only after the
+                    // bytes have been handed off.
+                    if(!Kernel32.GetOverlappedResult(handle, ref overlapped, out write, true)) throw new Win32Exception(Marshal.GetLastWin32Error());
+                }
+            }
+            finally
+            {
+                pin.Free();
+                this.write = overlapped;
             }
         }
 
@@ -128,11 +140,23 @@ namespace Selvinex.IO
             if(read > 0)
             {
                 data = new byte[read];
-                if(!Kernel32.ReadFile(handle, data, (uint)data.Length, out read, ref this.read))
+                // The buffer is pinned and the overlapped structure kept on the stack until the
+                // operation has completed, so neither can be moved while the driver uses them.
+                var overlapped = this.read;
+                var pin = GCHandle.Alloc(data, GCHandleType.Pinned);
+                try
                 {
-                    if(Marshal.GetLastWin32Error() != Kernel32.ERROR_IO_PENDING) throw new Win32Exception(Marshal.GetLastWin32Error());
+                    if(!Kernel32.ReadFile(handle, data, (uint)data.Length, out read, ref overlapped))
+                    {
+                        if(Marshal.GetLastWin32Error() != Kernel32.ERROR_IO_PENDING) throw new Win32Exception(Marshal.GetLastWin32Error());
 
-                    if(!Kernel32.GetOverlappedResult(handle, ref this.read, out read, true)) throw new Win32Exception(Marshal.GetLastWin32Error());
+                        if(!Kernel32.GetOverlappedResult(handle, ref overlapped, out read, true)) throw new Win32Exception(Marshal.GetLastWin32Error());
+                    }
+                }
+                finally
+                {
+                    pin.Free();
+                    this.read = overlapped;
                 }
 
                 // A short read is trimmed to its real length, and a zero-length read becomes null.
