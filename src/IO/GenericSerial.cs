@@ -120,14 +120,23 @@ namespace Selvinex.IO
 			// further I/O on the port.
 			if (!Kernel32.ClearCommError(handle, out uint command, out Kernel32CommStat state))
 				throw new Win32Exception(Marshal.GetLastWin32Error());
-			if (!Kernel32.WriteFile(handle, data, (uint)data.Length, out command, ref write))
+			NativeOverlapped write = this.write;
+			GCHandle pin = GCHandle.Alloc(data, GCHandleType.Pinned);
+			try
 			{
-				// ERROR_IO_PENDING only means the overlapped write has started;
-				// GetOverlappedResult with wait set to true then blocks until it finishes.
-				if (Marshal.GetLastWin32Error() != Kernel32.ERROR_IO_PENDING)
-					throw new Win32Exception(Marshal.GetLastWin32Error());
-				if (!Kernel32.GetOverlappedResult(handle, ref write, out command, true))
-					throw new Win32Exception(Marshal.GetLastWin32Error());
+				if (!Kernel32.WriteFile(handle, data, (uint)data.Length, out command, ref write))
+				{
+					// ERROR_IO_PENDING only means the overlapped write has started;
+					// GetOverlappedResult with wait set to true then blocks until it finishes.
+					if (Marshal.GetLastWin32Error() != Kernel32.ERROR_IO_PENDING)
+						throw new Win32Exception(Marshal.GetLastWin32Error());
+					if (!Kernel32.GetOverlappedResult(handle, ref write, out command, true))
+						throw new Win32Exception(Marshal.GetLastWin32Error());
+				}
+			}
+			finally
+			{
+				pin.Free();
 			}
 		}
 
@@ -143,12 +152,21 @@ namespace Selvinex.IO
 			if (length > 0)
 			{
 				data = new byte[length];
-				if (!Kernel32.ReadFile(handle, data, (uint)data.Length, out length, ref read))
+				NativeOverlapped read = this.read;
+				GCHandle pin = GCHandle.Alloc(data, GCHandleType.Pinned);
+				try
 				{
-					if (Marshal.GetLastWin32Error() != Kernel32.ERROR_IO_PENDING)
-						throw new Win32Exception(Marshal.GetLastWin32Error());
-					if (!Kernel32.GetOverlappedResult(handle, ref read, out length, true))
-						throw new Win32Exception(Marshal.GetLastWin32Error());
+					if (!Kernel32.ReadFile(handle, data, (uint)data.Length, out length, ref read))
+					{
+						if (Marshal.GetLastWin32Error() != Kernel32.ERROR_IO_PENDING)
+							throw new Win32Exception(Marshal.GetLastWin32Error());
+						if (!Kernel32.GetOverlappedResult(handle, ref read, out length, true))
+							throw new Win32Exception(Marshal.GetLastWin32Error());
+					}
+				}
+				finally
+				{
+					pin.Free();
 				}
 				// A read that returns nothing yields null. A shorter read is trimmed, so
 				// data.Length always equals the number of bytes received.
