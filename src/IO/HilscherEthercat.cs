@@ -132,12 +132,24 @@ namespace Selvinex.IO
 		// Close
 		protected override void ClosePort()
 		{
-			// Shuts down in reverse order of opening. An Assert that fails throws before the later
-			// steps run.
-			Cifx32dll.Assert(Cifx32dll.xChannelBusState(chandle, 0, out _, 100));
-			Cifx32dll.Assert(Cifx32dll.xChannelHostState(chandle, 0, out _, 100));
-			Cifx32dll.Assert(Cifx32dll.xChannelClose(chandle));
-			Cifx32dll.Assert(Cifx32dll.xDriverClose(dhandle));
+			// Shuts down in reverse order of opening. The channel and driver are closed even if an
+			// earlier step throws.
+			try
+			{
+				Cifx32dll.Assert(Cifx32dll.xChannelBusState(chandle, 0, out _, 100));
+				Cifx32dll.Assert(Cifx32dll.xChannelHostState(chandle, 0, out _, 100));
+			}
+			finally
+			{
+				try
+				{
+					Cifx32dll.Assert(Cifx32dll.xChannelClose(chandle));
+				}
+				finally
+				{
+					Cifx32dll.Assert(Cifx32dll.xDriverClose(dhandle));
+				}
+			}
 		}
 
 		// Write Outputs
