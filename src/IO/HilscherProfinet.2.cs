@@ -126,6 +126,9 @@ namespace Selvinex.IO
         protected override CyclicPortSlave[] OpenCyclicPort()
         {
             Cifx32dll.Assert(Cifx32dll.xDriverOpen(out dhandle));
+            chandle = IntPtr.Zero;
+            try
+            {
 
             Cifx32dllChannelInfo info;
             Cifx32dll.Assert(Cifx32dll.xDriverEnumChannels(dhandle, Card, 0, Marshal.SizeOf(typeof(Cifx32dllChannelInfo)), out info));
@@ -229,18 +232,43 @@ namespace Selvinex.IO
             AcyclicQuery(32, 12048);
 
             return slaves.ToArray();
+            }
+            catch
+            {
+                if (chandle != IntPtr.Zero)
+                    Cifx32dll.xChannelClose(chandle);
+                Cifx32dll.xDriverClose(dhandle);
+                throw;
+            }
         }
 
         protected override void ClosePort()
         {
             // Sent before the bus and host states are cleared, while the channel is still open.
-            AcyclicQuery(32, 12050);
-
-            int handle;
-            Cifx32dll.Assert(Cifx32dll.xChannelBusState(chandle, 0, out handle, 100));
-            Cifx32dll.Assert(Cifx32dll.xChannelHostState(chandle, 0, out handle, 100));
-            Cifx32dll.Assert(Cifx32dll.xChannelClose(chandle));
-            Cifx32dll.Assert(Cifx32dll.xDriverClose(dhandle));
+            try
+            {
+                AcyclicQuery(32, 12050);
+            }
+            finally
+            {
+                try
+                {
+                    int handle;
+                    Cifx32dll.Assert(Cifx32dll.xChannelBusState(chandle, 0, out handle, 100));
+                    Cifx32dll.Assert(Cifx32dll.xChannelHostState(chandle, 0, out handle, 100));
+                }
+                finally
+                {
+                    try
+                    {
+                        Cifx32dll.Assert(Cifx32dll.xChannelClose(chandle));
+                    }
+                    finally
+                    {
+                        Cifx32dll.Assert(Cifx32dll.xDriverClose(dhandle));
+                    }
+                }
+            }
         }
 
         protected override void SendData(CyclicPortSlave slave, byte[] data)
