@@ -304,11 +304,23 @@ namespace Selvinex.IO
         {
             // Shutdown reverses opening: config mode, bus off, host not ready, then the channel
             // and driver handles.
-            AcyclicQuery(32 /* MODULE */, 12050 /* RCX_SET_CONFIG_MODE_REQ */);
-            Cifx32dll.Assert(Cifx32dll.xChannelBusState(chandle, 0 /* CIFX_BUS_STATE_OFF */, out int timeout, 100));
-            Cifx32dll.Assert(Cifx32dll.xChannelHostState(chandle, 0 /* CIFX_HOST_STATE_NOT_READY */, out timeout, 100));
-            Cifx32dll.Assert(Cifx32dll.xChannelClose(chandle));
-            Cifx32dll.Assert(Cifx32dll.xDriverClose(dhandle));
+            try
+            {
+                AcyclicQuery(32 /* MODULE */, 12050 /* RCX_SET_CONFIG_MODE_REQ */);
+                Cifx32dll.Assert(Cifx32dll.xChannelBusState(chandle, 0 /* CIFX_BUS_STATE_OFF */, out int timeout, 100));
+                Cifx32dll.Assert(Cifx32dll.xChannelHostState(chandle, 0 /* CIFX_HOST_STATE_NOT_READY */, out timeout, 100));
+            }
+            finally
+            {
+                try
+                {
+                    Cifx32dll.Assert(Cifx32dll.xChannelClose(chandle));
+                }
+                finally
+                {
+                    Cifx32dll.Assert(Cifx32dll.xDriverClose(dhandle));
+                }
+            }
         }
         protected override void SendData(CyclicPortSlave slave, byte[] data)
         {
