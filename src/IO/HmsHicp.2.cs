@@ -171,6 +171,8 @@ namespace Selvinex.IO
             // before 100. A module with no IP extension has a null address here.
             return modules.OrderBy(i =>
             {
+                if (i.IpAddress == null) return string.Empty;
+
                 return string.Format("{0:D3}{1:D3}{2:D3}{3:D3}",
                     i.IpAddress.GetAddressBytes()[0], i.IpAddress.GetAddressBytes()[1], i.IpAddress.GetAddressBytes()[2], i.IpAddress.GetAddressBytes()[3]);
             }).ToArray();
@@ -186,7 +188,7 @@ namespace Selvinex.IO
             result = new HmsHicpModuleInfo();
 
             foreach (HmsHicpModuleInfo module in FindModules())
-                if (module.IpAddress.Equals(ip))
+                if (module.IpAddress != null && module.IpAddress.Equals(ip))
                 {
                     result = module;
                     return true;
