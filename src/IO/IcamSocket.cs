@@ -357,6 +357,7 @@ namespace Selvinex.IO
             OnDeinitialize += listener.OnEvent;
             OnReset += listener.OnEvent;
             OnSend += listener.OnEvent;
+            OnTrash += listener.OnEvent;
             OnReceive += listener.OnEvent;
             OnQuery += listener.OnEvent;
         }
@@ -372,6 +373,7 @@ namespace Selvinex.IO
             OnDeinitialize -= listener.OnEvent;
             OnReset -= listener.OnEvent;
             OnSend -= listener.OnEvent;
+            OnTrash -= listener.OnEvent;
             OnReceive -= listener.OnEvent;
             OnQuery -= listener.OnEvent;
         }
