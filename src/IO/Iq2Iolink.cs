@@ -126,8 +126,8 @@ namespace Selvinex.IO {
 				using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_PnPEntity WHERE Manufacturer LIKE 'FTDI' AND Caption LIKE 'USB Serial Port (COM%)' AND DeviceID LIKE '%PID_6015%'")) {
 					foreach (ManagementObject item in searcher.Get()) {
 						string[] ports = System.IO.Ports.SerialPort.GetPortNames();
-						// Port names are matched by being contained in the WMI caption.
-						string[] names = Array.FindAll<string>(ports, i => item["Caption"].ToString().Contains(i));
+						// A port name counts only in parentheses in the WMI caption, so "(COM1)" does not match "(COM10)".
+						string[] names = Array.FindAll<string>(ports, i => item["Caption"].ToString().Contains("(" + i + ")"));
 						Array.ForEach<string>(names, i => result.Add(i));
 					}
 				}
