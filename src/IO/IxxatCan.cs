@@ -49,45 +49,65 @@ namespace Selvinex.IO
 			// Copied to a local because vciDeviceOpen takes the id by ref.
 			var	id	= Id;
 			// Steps run in order: device, controller, bit timing, filter, channel, then start. Any
-			// failed Assert stops the rest and leaves earlier handles open.
-			Vcinpl.Assert(Vcinpl.vciDeviceOpen(ref id, out device));
-			Vcinpl.Assert(Vcinpl.canControlOpen(device, 0, out controller));
-			switch (Rate)
+			// failed Assert stops the rest and closes the handles already opened.
+			device	= controller	= channel	= IntPtr.Zero;
+			try
 			{
-				case CanPortBaudRate.KBaud50:
-					Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 9, 28));
-					break;
-				
-				case CanPortBaudRate.KBaud100:
-					Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 4, 28));
-					break;
+				Vcinpl.Assert(Vcinpl.vciDeviceOpen(ref id, out device));
+				Vcinpl.Assert(Vcinpl.canControlOpen(device, 0, out controller));
+				switch (Rate)
+				{
+					case CanPortBaudRate.KBaud50:
+						Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 9, 28));
+						break;
+					
+					case CanPortBaudRate.KBaud100:
+						Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 4, 28));
+						break;
 
-				case CanPortBaudRate.KBaud125:
-					Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 3, 28));
-					break;
+					case CanPortBaudRate.KBaud125:
+						Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 3, 28));
+						break;
 
-				case CanPortBaudRate.KBaud250:
-					Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 1, 28));
-					break;
+					case CanPortBaudRate.KBaud250:
+						Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 1, 28));
+						break;
 
-				case CanPortBaudRate.KBaud500:
-					Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 0, 28));
-					break;
+					case CanPortBaudRate.KBaud500:
+						Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 0, 28));
+						break;
 
-				case CanPortBaudRate.KBaud1000:
-					Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 0, 20));
-					break;
+					case CanPortBaudRate.KBaud1000:
+						Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 0, 20));
+						break;
 
-				default:
-					throw	new NotSupportedException();
+					default:
+						throw	new NotSupportedException();
+				}
+				// Applied before the channel opens and the controller starts, so no frames arrive
+				// before the filter is in place.
+				Vcinpl.Assert(Vcinpl.canControlSetAccFilter(controller, false, 0x80000000, 0xFFFFFFFF));
+				Vcinpl.Assert(Vcinpl.canChannelOpen(device, 0, false, out channel));
+				Vcinpl.Assert(Vcinpl.canChannelInitialize(channel, 1000, 1, 1, 1));
+				Vcinpl.Assert(Vcinpl.canChannelActivate(channel, true));
+				Vcinpl.Assert(Vcinpl.canControlStart(controller, true));
 			}
-			// Applied before the channel opens and the controller starts, so no frames arrive
-			// before the filter is in place.
-			Vcinpl.Assert(Vcinpl.canControlSetAccFilter(controller, false, 0x80000000, 0xFFFFFFFF));
-			Vcinpl.Assert(Vcinpl.canChannelOpen(device, 0, false, out channel));
-			Vcinpl.Assert(Vcinpl.canChannelInitialize(channel, 1000, 1, 1, 1));
-			Vcinpl.Assert(Vcinpl.canChannelActivate(channel, true));
-			Vcinpl.Assert(Vcinpl.canControlStart(controller, true));
+			catch
+			{
+				if (channel != IntPtr.Zero)
+				{
+					Vcinpl.canChannelClose(channel);
+				}
+				if (controller != IntPtr.Zero)
+				{
+					Vcinpl.canControlClose(controller);
+				}
+				if (device != IntPtr.Zero)
+				{
+					Vcinpl.vciDeviceClose(device);
+				}
+				throw;
+			}
 		}
 
 		protected override void ClosePort()
@@ -190,7 +210,7 @@ namespace Selvinex.IO
 			Vcinpl.Assert(Vcinpl.canControlStart(controller, false));
 			// Id and mask are shifted by one bit. The |1 makes the lowest bit of the filter always
 			// compared.
-			Vcinpl.Assert(Vcinpl.canControlAddFilterIds(controller, false, first << 1, ~mask | 1));
+			Vcinpl.Assert(Vcinpl.canControlAddFilterIds(controller, false, first << 1, ~(mask << 1) | 1));
 			Vcinpl.Assert(Vcinpl.canControlStart(controller, true));
 		}
 
