@@ -25,8 +25,9 @@ namespace Selvinex.IO
         {
             var result = new List<long>();
 
-            if ((uint)Vcinpl.vciEnumDeviceOpen(out IntPtr handle) == 0 && (uint)Vcinpl.vciEnumDeviceReset(handle) == 0)
+            if ((uint)Vcinpl.vciEnumDeviceOpen(out IntPtr handle) == 0)
             {
+                if ((uint)Vcinpl.vciEnumDeviceReset(handle) == 0)
                 while ((uint)Vcinpl.vciEnumDeviceNext(handle, out VcinplDeviceInfo item) == 0)
                 {
                     result.Add(item.ObjectIdentifier);
