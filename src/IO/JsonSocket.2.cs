@@ -109,7 +109,7 @@ namespace Selvinex.IO
                 result.ModuleName = response["modulename"];
                 result.SerialNumber = response["serial"];
                 result.FirmwareVersion = new Version(response["fwvertext"]);
-                result.UptimeMilliseconds = response["uptime"][0].AsInt | response["uptime"][1].AsInt;
+                result.UptimeMilliseconds = ((long)response["uptime"][0].AsInt << 32) | (uint)response["uptime"][1].AsInt;
                 result.CpuLoad = response["cpuload"].AsInt;
             }
             catch (Exception reason)
