@@ -127,20 +127,20 @@ namespace Selvinex.IO
             Dplib.Assert(Dplib.dpn_read_slv_par(ref _Buffer));
             outputLength= 0;
             inputLength = 0;
-            // Every identifier byte that has bit 0x20 or 0x10 set overwrites the output or input
-            // length, so only the last matching byte is kept. The low nibble plus one gives the
+            // Every identifier byte that has bit 0x20 or 0x10 set adds to the output or input
+            // length, so all matching bytes are summed. The low nibble plus one gives the
             // count, and it is doubled when bit 0x40 is set. For example, 0x63 gives (3+1)*2 = 8
             // output bytes.
             for (byte j= 0; j < _Buffer.Length; j++)
             {
               if ((_Buffer.Data[j] & 0x20) != 0)
               {
-                outputLength= (byte)(((_Buffer.Data[j] & 0x0f)+1) * ((_Buffer.Data[j] & 0x40) != 0 ? 2 : 1));
+                outputLength+= (byte)(((_Buffer.Data[j] & 0x0f)+1) * ((_Buffer.Data[j] & 0x40) != 0 ? 2 : 1));
               }
 
               if ((_Buffer.Data[j] & 0x10) != 0)
               {
-                inputLength = (byte)(((_Buffer.Data[j] & 0x0f)+1) * ((_Buffer.Data[j] & 0x40) != 0 ? 2 : 1));
+                inputLength += (byte)(((_Buffer.Data[j] & 0x0f)+1) * ((_Buffer.Data[j] & 0x40) != 0 ? 2 : 1));
               }
             }
 
@@ -196,9 +196,9 @@ namespace Selvinex.IO
           {
             Dpbase.DP_get_cref(_Handle, addressCounter, out reference, out error); Dpbase.Assert(error);
 
-            // The word at 360694 + address*256 is stored as the starting DiagCounter, so the first
+            // The word at 360696 + address*256 is stored as the starting DiagCounter, so the first
             // diagnostic change is measured against the value seen when the port was opened.
-            slaves.Add(new SiemensProfibusSlave(addressCounter, (ushort)((parameter[4] << 8) | parameter[5]), (byte)Marshal.ReadInt16(_Pointer, offset + sizeof(UInt16)), (byte)Marshal.ReadInt16(_Pointer, offset + 2 * sizeof(UInt16)), Marshal.ReadInt16(_Pointer, 360694 + (addressCounter * 256)), reference));
+            slaves.Add(new SiemensProfibusSlave(addressCounter, (ushort)((parameter[4] << 8) | parameter[5]), (byte)Marshal.ReadInt16(_Pointer, offset + sizeof(UInt16)), (byte)Marshal.ReadInt16(_Pointer, offset + 2 * sizeof(UInt16)), Marshal.ReadInt16(_Pointer, 360696 + (addressCounter * 256)), reference));
           }
         }
 
@@ -654,7 +654,13 @@ namespace Selvinex.IO
       var result= new List<byte>();
 
       // Card probing is skipped entirely unless WMI lists at least one matching device.
-      if (new System.Management.ManagementObjectSearcher(new System.Management.SelectQuery("SELECT * FROM Win32_PnPEntity WHERE Manufacturer LIKE '%SIEMENS%' AND Name LIKE '%SIMATIC CP 5%'")).Get().Count > 0)
+      int count;
+      using (var searcher= new System.Management.ManagementObjectSearcher(new System.Management.SelectQuery("SELECT * FROM Win32_PnPEntity WHERE Manufacturer LIKE '%SIEMENS%' AND Name LIKE '%SIMATIC CP 5%'")))
+      using (var found= searcher.Get())
+      {
+        count= found.Count;
+      }
+      if (count > 0)
       {
         for (var i= (byte)1; i <= 2; i++)
         {
