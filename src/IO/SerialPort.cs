@@ -43,7 +43,7 @@ namespace Selvinex.IO
 		public int						TransferTime ( int amount )
 		{
 			// Ten bits per byte; e.g. 100 bytes at 9600 baud gives 104, in milliseconds.
-			return					10000 * amount / (int) Rate ;
+			return					(int) ( 10000L * amount / (int) Rate ) ;
 		}
 	}
 
