@@ -222,7 +222,7 @@ namespace Selvinex.IO
                             // Vendor comes from parameter bytes 4 and 5 as on the legacy path;
                             // output and input lengths are the words 2 and 4 bytes past the
                             // checked word of the same 16-byte entry.
-                            slaves.Add(new SiemensProfibusSlave(i, (ushort)((input[4] << 8) | input[5]), (byte)Marshal.ReadInt16(pointer, 425988 + (16 * i)), (byte)Marshal.ReadInt16(pointer, 425990 + (16 * i)), Marshal.ReadInt16(pointer, 360694 + (256 * i)), reference));
+                            slaves.Add(new SiemensProfibusSlave(i, (ushort)((input[4] << 8) | input[5]), (byte)Marshal.ReadInt16(pointer, 425988 + (16 * i)), (byte)Marshal.ReadInt16(pointer, 425990 + (16 * i)), Marshal.ReadInt16(pointer, 360696 + (256 * i)), reference));
                         }
                     }
                 // Brings the master to Operate, passing through intermediate modes as SetMode
