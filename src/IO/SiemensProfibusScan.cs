@@ -45,7 +45,8 @@ namespace Selvinex.IO
             List<byte> cards = new List<byte>();
             // Probing happens only if a Plug and Play device matches both the manufacturer and
             // name patterns; otherwise no driver call is made and the result is empty.
-            ManagementObjectCollection instances = new ManagementObjectSearcher(new SelectQuery("SELECT * FROM Win32_PnPEntity WHERE Manufacturer LIKE '%SIEMENS%' AND Name LIKE '%SIMATIC CP 5%'")).Get();
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(new SelectQuery("SELECT * FROM Win32_PnPEntity WHERE Manufacturer LIKE '%SIEMENS%' AND Name LIKE '%SIMATIC CP 5%'")))
+            using (ManagementObjectCollection instances = searcher.Get())
             if (instances.Count > 0)
                 for (byte card = 1; card <= 2; card++)
                 {
