@@ -186,7 +186,7 @@ namespace Selvinex.IO
                         tcp.Connected &&
                         (
                             tcp.Available > 0 ||
-                            !tcp.Client.Poll(timeout * 1000, SelectMode.SelectRead)
+                            !tcp.Client.Poll(timeout * 1000000, SelectMode.SelectRead)
                         );
                 }
             }
