@@ -274,6 +274,8 @@ namespace Selvinex.IO
 
         public string GetStringDescriptor(byte index)
         {
+            if (index == 0)
+                return String.Empty;
             var temp = new byte[byte.MaxValue];
             // String index 0 returns the language ID list, and its first ID at bytes 2–3 is used
             // for the real request. The two header bytes are then skipped before decoding UTF-16.
