@@ -304,6 +304,7 @@ namespace Selvinex.IO
 			OnDeinitialize += listener.OnEvent;
 			OnReset += listener.OnEvent;
 			OnSend += listener.OnEvent;
+			OnTrash += listener.OnEvent;
 			OnReceive += listener.OnEvent;
 			OnOverflow += listener.OnEvent;
 			OnQuery += listener.OnEvent;
@@ -315,6 +316,7 @@ namespace Selvinex.IO
 			OnDeinitialize -= listener.OnEvent;
 			OnReset -= listener.OnEvent;
 			OnSend -= listener.OnEvent;
+			OnTrash -= listener.OnEvent;
 			OnReceive -= listener.OnEvent;
 			OnOverflow -= listener.OnEvent;
 			OnQuery -= listener.OnEvent;
