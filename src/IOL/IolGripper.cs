@@ -631,14 +631,14 @@ namespace Selvinex.IOL
                     if (Input.MoveBlocked == true)
                     {
                         // Check if the state MoveBlocked remains a certain long time.
-                        endTime = DateTime.Now + TimeSpan.FromMilliseconds(waiting);
+                        DateTime waitEndTime = DateTime.Now + TimeSpan.FromMilliseconds(waiting);
                         do
                         {
                             // Take waiting = 1000 as an example. If CommandSuccess arrives 300 ms
                             // after blocking, true is returned on about the fourth check. If it
                             // never arrives while still blocked, false is returned after about one
                             // second.
-                            if ((Input.CommandSuccess == true) || (endTime <= DateTime.Now))
+                            if ((Input.CommandSuccess == true) || (waitEndTime <= DateTime.Now))
                             {
                                 return Input.CommandSuccess;
                             }
