@@ -334,11 +334,11 @@ namespace Selvinex.IXTEREN
                         SetValue(Convert.ToDouble(false), element, i);
                     else if (Descriptor.Elements[element].Type == JsonSocketDataType.BOOL && values[i].Equals(Localizer.GetBooleanString(true), StringComparison.InvariantCultureIgnoreCase))
                         SetValue(Convert.ToDouble(true), element, i);
-                    else if (Descriptor.Elements[element].Type != JsonSocketDataType.FLOAT && Descriptor.Elements[element].Format == AdiParameterFormat.HEX && Regex.IsMatch(values[i].Trim(), "0[xX][A-Fa-f0-9]+$"))
+                    else if (Descriptor.Elements[element].Type != JsonSocketDataType.FLOAT && Descriptor.Elements[element].Format == AdiParameterFormat.HEX && Regex.IsMatch(values[i].Trim(), "^0[xX][A-Fa-f0-9]+$"))
                     {
                         // The digits are left-padded to two per byte, so "0x1" on UINT32 becomes
                         // "00000001" and fills all four bytes.
-                        var value = Bytes.FromString(values[i].Substring(2).PadLeft(Descriptor.Elements[element].SingleSize * 2, '0'));
+                        var value = Bytes.FromString(values[i].Trim().Substring(2).PadLeft(Descriptor.Elements[element].SingleSize * 2, '0'));
 
                         // The hex text is written most significant byte first, so it is reversed
                         // for single-byte types and left as is for multi-byte ones, which are
