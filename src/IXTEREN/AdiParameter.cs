@@ -182,6 +182,7 @@ namespace Selvinex.IXTEREN
 			{
 				for (int i = 0; i < Descriptor.Elements.Length; i++)
 				{
+					if (Descriptor.Elements[i].Enumeration.Length > 0 || Descriptor.Elements[i].Minimum.HasValue || Descriptor.Elements[i].Maximum.HasValue)
 					for (int j = 0; j < Descriptor.Elements[i].Quantity; j++)
 					{
 						var value = GetValue(i, j);
@@ -412,7 +413,7 @@ namespace Selvinex.IXTEREN
 			{
 				var values = text.Split(VALUE_SEPARATOR);
 
-				for (int i = 0; i < values.Length; i++)
+				for (int i = 0; i < values.Length && i < Descriptor.Elements[element].Quantity; i++)
 					if (Descriptor.Elements[element].Enumeration.Length > 0)
 					{
 						// Names match case-insensitively; if none matches, the text must be a
@@ -426,7 +427,9 @@ namespace Selvinex.IXTEREN
 					{
 						// Hex digits are left-padded to the full value width, e.g. "0x1F" for a
 						// UINT16 becomes "001F", before conversion to bytes.
-						var b = Bytes.FromString(values[i].Substring(2).PadLeft(Descriptor.Elements[element].SingleSize * 2, '0'));
+						var digits = values[i].Substring(2).TrimStart('0').PadLeft(Descriptor.Elements[element].SingleSize * 2, '0');
+						if (digits.Length != Descriptor.Elements[element].SingleSize * 2) throw new OverflowException();
+						var b = Bytes.FromString(digits);
 						if (!JsonSocket.IsEndianDependent(Descriptor.Elements[element].Type) || IntelFormat) Array.Reverse(b);
 
 						if (Data == null || Data.Length != TotalLength) Data = new byte[TotalLength];
