@@ -345,9 +345,9 @@ namespace Selvinex.IXTEREN
                                         // A missing h means a single value, and missing limits or
                                         // standard stay null.
                                         element.Quantity = ((attribute = innerNode.Attributes["h"]) != null ? System.Int32.Parse(attribute.Value) : 1);
-                                        element.Minimum = ((attribute = innerNode.Attributes["i"]) != null ? (double?)Double.Parse(attribute.Value) : null);
-                                        element.Maximum = ((attribute = innerNode.Attributes["j"]) != null ? (double?)Double.Parse(attribute.Value) : null);
-                                        element.Standard = ((attribute = innerNode.Attributes["k"]) != null ? (double?)Double.Parse(attribute.Value) : null);
+                                        element.Minimum = ((attribute = innerNode.Attributes["i"]) != null ? (double?)Double.Parse(attribute.Value, CultureInfo.InvariantCulture) : null);
+                                        element.Maximum = ((attribute = innerNode.Attributes["j"]) != null ? (double?)Double.Parse(attribute.Value, CultureInfo.InvariantCulture) : null);
+                                        element.Standard = ((attribute = innerNode.Attributes["k"]) != null ? (double?)Double.Parse(attribute.Value, CultureInfo.InvariantCulture) : null);
                                         element.Unit = ((attribute = innerNode.Attributes["l"]) != null ? attribute.Value : string.Empty);
                                         element.Format = ((attribute = innerNode.Attributes["m"]) != null ? (AdiParameterFormat)Enum.Parse(typeof(AdiParameterFormat), attribute.Value, true) : AdiParameterFormat.DEFAULT);
                                         if (innerNode.Attributes["a"] != null)
