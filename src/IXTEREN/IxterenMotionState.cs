@@ -92,7 +92,7 @@ namespace Selvinex.IXTEREN
 		/// off and by whether a part, no part, a wrong part or a run-back part is held.
 		/// </summary>
 		[Localizer(
-			"Work piece gripped - standstill with no power supply","Bauteil teilweise gegriffen")]
+			"Work piece gripped - powered standstill","Werkstück gegriffen - Standstill mit Bestromung")]
 		PART_HOLD_MOTOR = 0x20,
         [Localizer(
 			"Standstill without power supply, resisting","Standstill ohne Bestromung"
