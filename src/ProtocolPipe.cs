@@ -264,11 +264,11 @@ namespace Selvinex
                         {
                             if (i.State == ProtocolPipeQueryState.Pending)
                             {
-                                // A pending query also completes when its stored counter no longer
-                                // equals the current transfer counter, even if CanTrigger rejects
-                                // the response; the response it gets is then the one that arrived
-                                // last.
-                                if (i.CanTrigger((e as ProtocolSocket.ReceiveEvent).Response) || i.Counter != counter)
+                                // A pending query also completes when its stored counter no
+                                // longer equals the current transfer counter and the response
+                                // comes from the query's own address, even if CanTrigger
+                                // rejects it.
+                                if (i.CanTrigger((e as ProtocolSocket.ReceiveEvent).Response) || (i.Counter != counter && (e as ProtocolSocket.ReceiveEvent).Response.Address == i.Address))
                                 {
                                     i.Response = (e as ProtocolSocket.ReceiveEvent).Response;
                                     i.State = ProtocolPipeQueryState.Success;
