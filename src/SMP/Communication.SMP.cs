@@ -221,9 +221,9 @@ namespace Selvinex.SMP {
 			}
 			// Loading one packed response from port
 			Byte[] buffer;
-			// The read size is reduced by the leftover length, so the combined buffer never
-			// exceeds MAX_PACKET bytes.
-			while ((response == null) && (Port as SingleUsbPort).Receive((overflow != null) ? MAX_PACKET - overflow.Length : MAX_PACKET, out buffer)) {
+			// The read size is reduced by the leftover length, but at least one byte is read,
+			// so the combined buffer exceeds MAX_PACKET bytes only if the leftovers already do.
+			while ((response == null) && (Port as SingleUsbPort).Receive((overflow != null) ? Math.Max(1, MAX_PACKET - overflow.Length) : MAX_PACKET, out buffer)) {
 				// Check for successive fragmentation timeout
 				expiration = DateTime.Now.AddSeconds(1);
 				// Combining partial packed response
