@@ -256,7 +256,7 @@ namespace Selvinex.SMP
 											for (int i = 3; i < subnode.Attributes.Count; i++)
 											{
 												double value;
-												if (double.TryParse(subnode.Attributes[i].Value, out value))
+												if (double.TryParse(subnode.Attributes[i].Value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out value))
 												{
 													values.Add(value);
 												}
@@ -320,7 +320,7 @@ namespace Selvinex.SMP
 											for (int i = 2; i < subnode.Attributes.Count; i++)
 											{
 												double value;
-												if (double.TryParse(subnode.Attributes[i].Value, out value))
+												if (double.TryParse(subnode.Attributes[i].Value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out value))
 												{
 													values.Add(value);
 												}
