@@ -200,10 +200,10 @@ namespace Selvinex.SMP
             {
                 foreach (XmlNode node in root.ChildNodes)
                 {
-                    // Only tables named "Enum Extern" are read, and the name must match exactly,
-                    // case included. When several such tables exist, their rows are appended in
-                    // document order.
-                    if (node.Name == TABLE_NODE_NAME && node.Attributes[TABLE_NAME_ATTRIBUTE] is XmlAttribute nameAttribute && nameAttribute.Value == TABLE_VALUE_ENUMERATIONS_EXTERNAL)
+                    // Only tables named "Enum Extern" or "Enum Intern" are read, and the name must
+                    // match exactly, case included. When several such tables exist, their rows are
+                    // appended in document order.
+                    if (node.Name == TABLE_NODE_NAME && node.Attributes[TABLE_NAME_ATTRIBUTE] is XmlAttribute nameAttribute && (nameAttribute.Value == TABLE_VALUE_ENUMERATIONS_EXTERNAL || nameAttribute.Value == TABLE_VALUE_ENUMERATIONS_INTERNAL))
                     {
                         // Group and running index are kept per table. A row without attribute a
                         // keeps the previous row's group, and the index counts up within a group
