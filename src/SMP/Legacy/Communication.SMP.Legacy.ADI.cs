@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 using Selvinex.Common;
 namespace Selvinex.SMP.Legacy {
 	/// <summary>Implements configuraion uint32_t parameter functionality text localization.</summary>
@@ -20,7 +21,7 @@ namespace Selvinex.SMP.Legacy {
 			set { Value = (UInt32)(value.Date.Year / 100 | (value.Date.Year % 100) << 8 | value.Date.Month << 16 | value.Date.Day << 24); }
 		}
 		/// <summary>Gets or sets the text acceptor.</summary>
-		public override String Text { get { return Date.ToString("dd.MM.yyyy"); } set { Date = DateTime.Parse(value); } }
+		public override String Text { get { return Date.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture); } set { DateTime d; Date = DateTime.TryParseExact(value, "dd.MM.yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out d) ? d : DateTime.Parse(value); } }
 		/// <summary>Gets the validity status.</summary>
 		public override ConfigurationParameterDataValidity Validity { get { return ((Int32)base.Validity == 0) && (!Utils.IsValidDate(Year, Month, Day)) ? ConfigurationParameterDataValidity.InvalidValue : base.Validity; } }
 		/// <summary>Gets or sets the string value.</summary>
