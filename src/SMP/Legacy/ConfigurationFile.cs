@@ -98,12 +98,12 @@ namespace Selvinex.SMP.Legacy
                                 {
                                     // For SerialOptionConnect, a value containing "-1" is stored
                                     // as 4294967295 (UInt32.MaxValue); other values are stored
-                                    // trimmed. Any exception from the Storage setter is swallowed.
+                                    // trimmed. Text the Storage setter rejects is kept in Tag.
                                     target.Storage = (target.Code == SmpAdiParamCode.SerialOptionConnect && content[1].Contains("-1")) ? UInt32.MaxValue.ToString() : content[1].Trim();
                                 }
                                 #region Catch
 
-                                catch { }
+                                catch { target.Tag = content[1].Trim(); }
 
                                 #endregion
 
