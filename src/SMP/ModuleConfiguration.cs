@@ -193,7 +193,8 @@ namespace Selvinex.SMP
             if (definition.TryGetParameterByCode((SmpAdiParamCode)ushort.Parse(i[0], NumberStyles.HexNumber), out var parameter) && parameter.Descriptor.Code != SmpAdiParamCode.User)
             {
                // A value containing "error: " is not parsed, but the parameter is still returned
-               // with its default data.
+               // with its default data, as is one left empty for an invalid parameter. Any other
+               // value that does not parse leaves the parameter out.
                if (i[1].Contains("error: ") == false)
                {
                   try
@@ -210,6 +211,8 @@ namespace Selvinex.SMP
                   }
                   catch
                   {
+                     if (i[1].Length > 0)
+                        continue;
                   }
                }
 
