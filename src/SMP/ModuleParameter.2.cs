@@ -332,7 +332,7 @@ namespace Selvinex.SMP
 				case SmpDataType.DT_STRING: return Encoding.ASCII.GetString(Data);
 				case SmpDataType.DT_BOOL: return Localizer.GetBooleanString(Data[0] != 0 ? true : false);
 				case SmpDataType.DT_BINARY: return (Descriptor.Format == SmpParamDisplayFormat.MAC) ? BitConverter.ToString(Data).Replace('-', ':') : BitConverter.ToString(Data);
-				case SmpDataType.DT_ENUM: return BitConverter.ToInt16(Data, 0).ToString();
+				case SmpDataType.DT_ENUM: return BitConverter.ToUInt16(Data, 0).ToString();
 				default: throw new NotSupportedException();
 			}
 		}
