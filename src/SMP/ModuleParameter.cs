@@ -454,7 +454,7 @@ namespace Selvinex.SMP
                 if (Descriptor.Format == SmpParamDisplayFormat.MAC) return BitConverter.ToString(Data).Replace('-', ':');
                 else return BitConverter.ToString(Data);
             }
-            else if (Descriptor.Type == SmpDataType.DT_ENUM) return BitConverter.ToInt16(Data, 0).ToString();
+            else if (Descriptor.Type == SmpDataType.DT_ENUM) return BitConverter.ToUInt16(Data, 0).ToString();
 
             throw new NotSupportedException();
         }
