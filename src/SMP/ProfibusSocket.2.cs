@@ -106,6 +106,7 @@ namespace Selvinex.SMP
                     {
                         //prepare timeout
                         System.DateTime abort = System.DateTime.Now.AddMilliseconds(500);
+                        System.Collections.Generic.List<ResponseMessage> deferred = new System.Collections.Generic.List<ResponseMessage>();
 
                         //process events
                         ResponseMessage response;
@@ -113,7 +114,11 @@ namespace Selvinex.SMP
                         {
                             //process abort
                             if (abort <= System.DateTime.Now)
+                            {
+                                foreach (ResponseMessage held in deferred)
+                                    responses.Enqueue(held);
                                 throw new Selvinex.Common.ErrorInfo(Selvinex.Common.Localizer.GetString(SMP.ProfibusSocketErrorCode.NoAcknowledge));
+                            }
 
                             //process nap
                             System.Threading.Thread.Sleep(1);
@@ -122,15 +127,18 @@ namespace Selvinex.SMP
                             ReceiveResponse(out response);
 
                             //filter forein events
-                            if (response != null && response.Address != destination.Slave.Address)
+                            if (response != null && (response.Address != destination.Slave.Address || response.Command != SmpCmdCode.FRAG_ACK))
                             {
-                                // Replies from other devices that arrive meanwhile are queued so
-                                // ReceiveResponse hands them out later instead of losing them.
-                                responses.Enqueue(response);
+                                // Replies other than the acknowledge that arrive meanwhile are held
+                                // and queued afterwards so ReceiveResponse hands them out later
+                                // instead of losing them.
+                                deferred.Add(response);
                                 response = null;
                             }
                         }
                         while (response == null || response.Data.Length != 1 || response.Command != SmpCmdCode.FRAG_ACK || response.Data[0] != data[0]);
+                        foreach (ResponseMessage held in deferred)
+                            responses.Enqueue(held);
                     }
                 }
                 while (offset < request.Data.Length);
