@@ -229,9 +229,9 @@ namespace Selvinex.SMP {
         /// <returns>True, if the response is complete and successfully received.</returns>
         public bool Query(RequestMessage request, out ResponseMessage response) {
             try {
-                // Unlike the other wrappers, QueryCommand is called here without taking the logger
-                // lock, so this wrapper does not serialise queries against Send or Receive calls.
-                QueryCommand(request, out response);
+                // Like the other wrappers, QueryCommand runs under the logger lock, so queries are
+                // serialised against Send or Receive calls.
+                lock (logger) { QueryCommand(request, out response); }
             } catch (Exception e) {
                 throw new ProtocolSocketError(TEXT_QUERY_FAILED, this, e);
             }
