@@ -223,6 +223,12 @@ namespace Selvinex.SMP
 				overflow = overflow.Length > overflow[0] + 1 ?
 					Bytes.Extract(overflow, overflow[0] + 1, overflow.Length - overflow[0] - 1) : null;
 			}
+			// A leftover longer than one packet that is no fragment cannot be completed
+			else if (overflow != null && overflow.Length > MAX_PACKET)
+			{
+				OnDataTrash(new DataTrashEvent(this, overflow));
+				overflow = null;
+			}
 			#endregion
 
 			#region Packet interpretation
