@@ -1,5 +1,6 @@
 using Selvinex.Common;
 using System;
+using System.Collections.Generic;
 using System.Text;
 
 namespace Selvinex.SMP
@@ -237,6 +238,9 @@ namespace Selvinex.SMP
                     return i.Descriptor.Type == SmpDataType.DT_VAR32 && i.IsValid;    
                 };
 
+            // Nothing is written until every value has been converted.
+            List<KeyValuePair<ModuleParameter, byte[]>> pending = new List<KeyValuePair<ModuleParameter, byte[]>>();
+
             foreach (ModuleParameter parameter in Configuration.FindParameters(pl))
             {
                 double value = parameter.NumericValue;
@@ -351,7 +355,12 @@ namespace Selvinex.SMP
                 // Int32 range, which micro-units on large values can reach. Convert.ToSingle keeps
                 // only about 7 significant digits. BitConverter writes the bytes in machine byte
                 // order.
-                parameter.Data = ((int)after >= (int)SmpUnitType.UNIT_MICRO_M_INTEGER) ? BitConverter.GetBytes(Convert.ToInt32(value)) : BitConverter.GetBytes(Convert.ToSingle(value));
+                pending.Add(new KeyValuePair<ModuleParameter, byte[]>(parameter, ((int)after >= (int)SmpUnitType.UNIT_MICRO_M_INTEGER) ? BitConverter.GetBytes(Convert.ToInt32(value)) : BitConverter.GetBytes(Convert.ToSingle(value))));
+            }
+
+            foreach (KeyValuePair<ModuleParameter, byte[]> entry in pending)
+            {
+                entry.Key.Data = entry.Value;
             }
         }
     }
