@@ -8,6 +8,7 @@
  * each parameter applies and whether its data is rewritten as an int or a float.
  */
 using System;
+using System.Collections.Generic;
 
 using Selvinex.Common;
 
@@ -231,10 +232,11 @@ namespace Selvinex.SMP
         {
             // Only valid 32-bit variable parameters are touched; invalid ones keep their bytes
             // unchanged.
+            List<Tuple<ModuleParameter, byte[]>> pending = new List<Tuple<ModuleParameter, byte[]>>();
             foreach (ModuleParameter item in Configuration.FindParameters(i => i.Descriptor.Type == SmpDataType.DT_VAR32 && i.IsValid))
             {
-                // The value is taken in the old system's terms before Data is overwritten at the
-                // end of this pass.
+                // The value is taken in the old system's terms before Data is overwritten once
+                // every parameter has been converted.
                 double value = item.NumericValue;
 
                 // Each descriptor gives one unit format for integer unit systems and one for
@@ -347,7 +349,12 @@ namespace Selvinex.SMP
                 // integer with halves to even (2.5 to 2, 3.5 to 4) and throws OverflowException
                 // outside the Int32 range. Floating systems store a single-precision float.
                 // BitConverter writes the bytes in the machine's byte order.
-                item.Data = (after > SmpUnitType.UNIT_INTERN) ? BitConverter.GetBytes(Convert.ToInt32(value)) : BitConverter.GetBytes(Convert.ToSingle(value));
+                pending.Add(Tuple.Create(item, (after > SmpUnitType.UNIT_INTERN) ? BitConverter.GetBytes(Convert.ToInt32(value)) : BitConverter.GetBytes(Convert.ToSingle(value))));
+            }
+
+            foreach (Tuple<ModuleParameter, byte[]> entry in pending)
+            {
+                entry.Item1.Data = entry.Item2;
             }
         }
 
