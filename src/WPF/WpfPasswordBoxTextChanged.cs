@@ -35,8 +35,8 @@ namespace Selvinex.WPF
         /// <returns>The string representation of the event data.</returns>
         public override string ToString()
         {
-            // Strings.WordSequence joins the base event text with the entered password.
-            return Strings.WordSequence(base.ToString(), Password);
+            // Strings.WordSequence joins the base event text with a placeholder in place of the password.
+            return Strings.WordSequence(base.ToString(), "********");
         }
     }
 }
