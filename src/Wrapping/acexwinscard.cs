@@ -121,7 +121,7 @@ namespace Selvinex.Wrapping
   public enum WinscardReturnCode : uint
   {
     Ok = 0x00000000,
-    ErrorBrokenPipe = 0x00000109,
+    ErrorBrokenPipe = 109,
     SCardFInternalError = 0x80100001,
     SCardECancelled = 0x80100002,
     SCardEInvalidHandle = 0x80100003,
