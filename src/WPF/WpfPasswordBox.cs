@@ -24,9 +24,9 @@ namespace Selvinex.WPF
 
         public override string ToString()
         {
-            // The password text is appended to the base description, so logging this event records
-            // the entered text.
-            return Common.Strings.WordSequence(base.ToString(), Password);
+            // A placeholder stands in for the password, so logging this event does not record the
+            // entered text.
+            return Common.Strings.WordSequence(base.ToString(), "********");
         }
     }
 
