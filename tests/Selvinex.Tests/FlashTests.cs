@@ -71,11 +71,11 @@ namespace Selvinex.Tests
         const int INFO = 0x3C100;   // image offset of the info view: sector A of a raw F281X image
 
         /// <summary>A raw F281X flash image holding an info view with the identifier and protocol version.</summary>
-        static byte[] RawImage(string identifier, ushort protocol)
+        static byte[] RawImage(string identifier, ushort protocol, int at = INFO)
         {
             var image = Enumerable.Repeat((byte)0xFF, 0x40000).ToArray();
-            Encoding.ASCII.GetBytes(InfoView.START_SIGN).CopyTo(image, INFO);
-            int o = INFO + InfoView.START_SIGN.Length;
+            Encoding.ASCII.GetBytes(InfoView.START_SIGN).CopyTo(image, at);
+            int o = at + InfoView.START_SIGN.Length;
             Array.Clear(image, o, InfoView.DATA_LENGTH);
             BitConverter.GetBytes((ushort)0x0105).CopyTo(image, o + 2);
             BitConverter.GetBytes(protocol).CopyTo(image, o + 4);
@@ -237,6 +237,15 @@ namespace Selvinex.Tests
             target.CopySettingsFrom(info);
             Assert.Equal("PGX 42", target.FirmwareParameters.ModuleName);
             Assert.Throws<ErrorInfo>(() => Info(RawImage("PTA", 4)).CopySettingsFrom(info));
+        }
+
+        [Fact]
+        public void InfoViewInTheUpperHalfOfSectorBGetsSectorB()
+        {
+            // sector B (0x3F4000, 0x2000 words) fills image bytes 0x38000 to 0x3C000
+            var image = RawImage("PTA", 3, 0x3B000);
+            Assert.Equal(1, Info(image).SectorIndex);
+            Assert.Equal(1, new FlashProgram(image).FindInfo().SectorIndex);
         }
 
         [Fact]
