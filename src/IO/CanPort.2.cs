@@ -103,26 +103,29 @@ namespace Selvinex.IO
 
 		public bool Receive(out CanFrame frame)
 		{
-			// Saved so a state change reported by ReceiveFrame raises exactly one StateEvent.
-			var	lastState	= state;
+			// Taken under the lock so a state change reported by ReceiveFrame raises exactly one
+			// StateEvent.
+			CanPortBusState	lastState, newState;
 			try
 			{
 				lock (logger)
 				{
+					lastState	= state;
 					// Passes the field by ref; the driver leaves it unchanged unless a status
 					// frame arrives.
 					ReceiveFrame(out frame, ref state);
+					newState	= state;
 				}
 			}
 			catch (Exception e)
 			{
 				throw	new CommunicationPortError(CanPortErrorCode.ReceiveFailed, this, e);
 			}
-			if (state != lastState)
+			if (newState != lastState)
 			{
 				// Raised before the receive event. When a status frame arrives, the frame is null,
 				// so only this event fires.
-				OnStateEvent(new StateEvent(this, state));
+				OnStateEvent(new StateEvent(this, newState));
 			}
 			if (frame != null)
 			{
