@@ -121,9 +121,24 @@ namespace Selvinex.IO
         }
         protected override CyclicPortSlave[] OpenCyclicPort()
         {
-            // The first failing step throws through Assert, and the later steps are skipped.
+            // The first failing step throws through Assert, and the later steps are skipped; the
+            // handles opened so far are closed again.
             Cifx32dll.Assert(Cifx32dll.xDriverOpen(out dhandle));
-
+            chandle = IntPtr.Zero;
+            try
+            {
+                return OpenChannel();
+            }
+            catch
+            {
+                if (chandle != IntPtr.Zero)
+                    Cifx32dll.xChannelClose(chandle);
+                Cifx32dll.xDriverClose(dhandle);
+                throw;
+            }
+        }
+        private CyclicPortSlave[] OpenChannel()
+        {
             Cifx32dllChannelInfo info;
             // Channel 0 of this card is read only to check the firmware major version and to get
             // the board name that xChannelOpen needs.
