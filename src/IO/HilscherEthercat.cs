@@ -68,7 +68,24 @@ namespace Selvinex.IO
 		// Open
 		protected override CyclicPortSlave[] OpenCyclicPort()
 		{
+			// A failure after the driver was opened closes the handles opened so far again.
 			Cifx32dll.Assert(Cifx32dll.xDriverOpen(out dhandle));
+			chandle = IntPtr.Zero;
+			try
+			{
+				return OpenChannel();
+			}
+			catch
+			{
+				if (chandle != IntPtr.Zero)
+					Cifx32dll.xChannelClose(chandle);
+				Cifx32dll.xDriverClose(dhandle);
+				throw;
+			}
+		}
+
+		private CyclicPortSlave[] OpenChannel()
+		{
 			// The board name from channel 0's information is what xChannelOpen needs to open the
 			// channel.
 			Cifx32dll.Assert(Cifx32dll.xDriverEnumChannels(dhandle, Card, 0, Marshal.SizeOf(typeof(Cifx32dllChannelInfo)), out Cifx32dllChannelInfo cinfo));
