@@ -146,16 +146,28 @@ namespace Selvinex.IO
 
         /// <summary>
         /// Releases in the reverse order of OpenCyclicPort: bus off, host off, then channel, then
-        /// driver.
+        /// driver. The channel and driver are closed even if an earlier step throws.
         /// </summary>
         protected override void ClosePort()
         {
             Int32 state;
 
-            Cifx32dll.Assert(Cifx32dll.xChannelBusState(chandle, 0, out state, 100));
-            Cifx32dll.Assert(Cifx32dll.xChannelHostState(chandle, 0, out state, 100));
-            Cifx32dll.Assert(Cifx32dll.xChannelClose(chandle));
-            Cifx32dll.Assert(Cifx32dll.xDriverClose(dhandle));
+            try
+            {
+                Cifx32dll.Assert(Cifx32dll.xChannelBusState(chandle, 0, out state, 100));
+                Cifx32dll.Assert(Cifx32dll.xChannelHostState(chandle, 0, out state, 100));
+            }
+            finally
+            {
+                try
+                {
+                    Cifx32dll.Assert(Cifx32dll.xChannelClose(chandle));
+                }
+                finally
+                {
+                    Cifx32dll.Assert(Cifx32dll.xDriverClose(dhandle));
+                }
+            }
         }
 
         protected override void SendData(CyclicPortSlave slave, Byte[] data)
