@@ -81,9 +81,25 @@ namespace Selvinex.IO
 
         protected override CyclicPortSlave[] OpenCyclicPort()
         {
-            List<HilscherEthernetipSlave> slaves = new List<HilscherEthernetipSlave>();
-
+            // A failure after the driver was opened closes the handles opened so far again.
             Cifx32dll.Assert(Cifx32dll.xDriverOpen(out dhandle));
+            chandle = IntPtr.Zero;
+            try
+            {
+                return OpenChannel();
+            }
+            catch
+            {
+                if (chandle != IntPtr.Zero)
+                    Cifx32dll.xChannelClose(chandle);
+                Cifx32dll.xDriverClose(dhandle);
+                throw;
+            }
+        }
+
+        private CyclicPortSlave[] OpenChannel()
+        {
+            List<HilscherEthernetipSlave> slaves = new List<HilscherEthernetipSlave>();
 
             Cifx32dllChannelInfo channelInfo;
 
