@@ -800,41 +800,62 @@ namespace Selvinex.IO
 			// Copies Id into a local so that the ref argument of vciDeviceOpen cannot change the
 			// property.
 			var id = Id;
-			Vcinpl.Assert(Vcinpl.vciDeviceOpen(ref id, out device));
-			Vcinpl.Assert(Vcinpl.canControlOpen(device, 0, out controller));
-			// Each supported rate uses its own pair of timing values; any other rate throws
-			// NotSupportedException before the channel is opened.
-			switch (Rate)
+			device = controller = channel = IntPtr.Zero;
+			try
 			{
-			case CanPortBaudRate.KBaud50:
-				Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 0x09, 0x1C));
-				break;
-			case CanPortBaudRate.KBaud100:
-				Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 0x04, 0x1C));
-				break;
-			case CanPortBaudRate.KBaud125:
-				Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 0x03, 0x1C));
-				break;
-			case CanPortBaudRate.KBaud250:
-				Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 0x01, 0x1C));
-				break;
-			case CanPortBaudRate.KBaud500:
-				Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 0x00, 0x1C));
-				break;
-			case CanPortBaudRate.KBaud1000:
-				Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 0x00, 0x14));
-				break;
-			default:
-				throw new NotSupportedException();
+				Vcinpl.Assert(Vcinpl.vciDeviceOpen(ref id, out device));
+				Vcinpl.Assert(Vcinpl.canControlOpen(device, 0, out controller));
+				// Each supported rate uses its own pair of timing values; any other rate throws
+				// NotSupportedException before the channel is opened.
+				switch (Rate)
+				{
+				case CanPortBaudRate.KBaud50:
+					Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 0x09, 0x1C));
+					break;
+				case CanPortBaudRate.KBaud100:
+					Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 0x04, 0x1C));
+					break;
+				case CanPortBaudRate.KBaud125:
+					Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 0x03, 0x1C));
+					break;
+				case CanPortBaudRate.KBaud250:
+					Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 0x01, 0x1C));
+					break;
+				case CanPortBaudRate.KBaud500:
+					Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 0x00, 0x1C));
+					break;
+				case CanPortBaudRate.KBaud1000:
+					Vcinpl.Assert(Vcinpl.canControlInitialize(controller, 1, 0x00, 0x14));
+					break;
+				default:
+					throw new NotSupportedException();
+				}
+				// The filter is set before the controller starts; the channel is then opened,
+				// initialized and activated, and the controller is started last.
+				// The acceptance filter lets nothing pass: AcceptRange adds the identifiers wanted.
+				Vcinpl.Assert(Vcinpl.canControlSetAccFilter(controller, false, 0x80000000u, 0xFFFFFFFFu));
+				Vcinpl.Assert(Vcinpl.canChannelOpen(device, 0, false, out channel));
+				Vcinpl.Assert(Vcinpl.canChannelInitialize(channel, 1000, 1, 1, 1));
+				Vcinpl.Assert(Vcinpl.canChannelActivate(channel, true));
+				Vcinpl.Assert(Vcinpl.canControlStart(controller, true));
 			}
-			// The filter is set before the controller starts; the channel is then opened,
-			// initialized and activated, and the controller is started last.
-			// The acceptance filter lets nothing pass: AcceptRange adds the identifiers wanted.
-			Vcinpl.Assert(Vcinpl.canControlSetAccFilter(controller, false, 0x80000000u, 0xFFFFFFFFu));
-			Vcinpl.Assert(Vcinpl.canChannelOpen(device, 0, false, out channel));
-			Vcinpl.Assert(Vcinpl.canChannelInitialize(channel, 1000, 1, 1, 1));
-			Vcinpl.Assert(Vcinpl.canChannelActivate(channel, true));
-			Vcinpl.Assert(Vcinpl.canControlStart(controller, true));
+			catch
+			{
+				// A failed step closes the handles already opened, newest first.
+				if (channel != IntPtr.Zero)
+				{
+					Vcinpl.canChannelClose(channel);
+				}
+				if (controller != IntPtr.Zero)
+				{
+					Vcinpl.canControlClose(controller);
+				}
+				if (device != IntPtr.Zero)
+				{
+					Vcinpl.vciDeviceClose(device);
+				}
+				throw;
+			}
 		}
 
 		/// <summary>
