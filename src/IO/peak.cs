@@ -970,7 +970,7 @@ namespace Selvinex.IO
 			// The controller is stopped around the filter change and then restarted. Id and mask
 			// are shifted by one bit; the |1 makes the lowest bit of the filter always compared.
 			Vcinpl.Assert(Vcinpl.canControlStart(controller, false));
-			Vcinpl.Assert(Vcinpl.canControlAddFilterIds(controller, false, first << 1, ~mask | 1));
+			Vcinpl.Assert(Vcinpl.canControlAddFilterIds(controller, false, first << 1, ~(mask << 1) | 1));
 			Vcinpl.Assert(Vcinpl.canControlStart(controller, true));
 		}
 
