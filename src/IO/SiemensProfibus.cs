@@ -163,12 +163,12 @@ namespace Selvinex.IO
                         {
                             // Bit 5 marks output and bit 4 input; the low four bits plus one give
                             // the length, doubled when bit 6 is set, e.g. 0x63 gives (3 + 1) * 2 =
-                            // 8 output bytes, and a byte with both bits 4 and 5 set sets both
-                            // lengths.
+                            // 8 output bytes, and a byte with both bits 4 and 5 set adds to both
+                            // lengths; the lengths of all identifier bytes are summed.
                             if ((buffer.Data[j] & 0b_0010_0000) != 0)
-                                outputLength = (byte)((((buffer.Data[j] & 0b_0000_1111) + 1) * (((buffer.Data[j] & 0b_0100_0000) != 0) ? 2 : 1)));
+                                outputLength += (byte)((((buffer.Data[j] & 0b_0000_1111) + 1) * (((buffer.Data[j] & 0b_0100_0000) != 0) ? 2 : 1)));
                             if ((buffer.Data[j] & 0b_0001_0000) != 0)
-                                inputLength = (byte)((((buffer.Data[j] & 0b_0000_1111) + 1) * (((buffer.Data[j] & 0b_0100_0000) != 0) ? 2 : 1)));
+                                inputLength += (byte)((((buffer.Data[j] & 0b_0000_1111) + 1) * (((buffer.Data[j] & 0b_0100_0000) != 0) ? 2 : 1)));
                         }
                         // Diagnostic counter and access reference start at zero here; the access
                         // reference is only read by WriteData and ReadData, which throw on this
