@@ -423,11 +423,11 @@ namespace Selvinex.IXTEREN
 					}
 					else if (Descriptor.Elements[element].Type == JsonSocketDataType.BOOL && values[i].Equals(Localizer.GetBooleanString(false), StringComparison.InvariantCultureIgnoreCase)) SetValue(Convert.ToDouble(false), element, i);
 					else if (Descriptor.Elements[element].Type == JsonSocketDataType.BOOL && values[i].Equals(Localizer.GetBooleanString(true), StringComparison.InvariantCultureIgnoreCase)) SetValue(Convert.ToDouble(true), element, i);
-					else if (Descriptor.Elements[element].Type != JsonSocketDataType.FLOAT && Descriptor.Elements[element].Format == AdiParameterFormat.HEX && Regex.IsMatch(values[i].Trim(), "0[xX][A-Fa-f0-9]+$"))
+					else if (Descriptor.Elements[element].Type != JsonSocketDataType.FLOAT && Descriptor.Elements[element].Format == AdiParameterFormat.HEX && Regex.IsMatch(values[i].Trim(), "^0[xX][A-Fa-f0-9]+$"))
 					{
 						// Hex digits are left-padded to the full value width, e.g. "0x1F" for a
 						// UINT16 becomes "001F", before conversion to bytes.
-						var digits = values[i].Substring(2).TrimStart('0').PadLeft(Descriptor.Elements[element].SingleSize * 2, '0');
+						var digits = values[i].Trim().Substring(2).TrimStart('0').PadLeft(Descriptor.Elements[element].SingleSize * 2, '0');
 						if (digits.Length != Descriptor.Elements[element].SingleSize * 2) throw new OverflowException();
 						var b = Bytes.FromString(digits);
 						if (!JsonSocket.IsEndianDependent(Descriptor.Elements[element].Type) || IntelFormat) Array.Reverse(b);
