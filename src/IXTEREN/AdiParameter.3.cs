@@ -319,9 +319,9 @@ namespace Selvinex.IXTEREN
             else
             {
                 string[] values = text.Split(VALUE_SEPARATOR);
-                // Fewer values than Quantity leave the remaining slots unchanged; more values
-                // write past the element into later ones, or throw once past the end of Data.
-                for (int i = 0; i < values.Length; i++)
+                // Fewer values than Quantity leave the remaining slots unchanged; values beyond
+                // Quantity are ignored.
+                for (int i = 0; i < values.Length && i < Descriptor.Elements[element].Quantity; i++)
                 {
                     if (Descriptor.Enumeration.Length > 0)
                     {
@@ -338,7 +338,10 @@ namespace Selvinex.IXTEREN
                     {
                         // The digits are left-padded to two per byte, so "0x1" on UINT32 becomes
                         // "00000001" and fills all four bytes.
-                        var value = Bytes.FromString(values[i].Trim().Substring(2).PadLeft(Descriptor.Elements[element].SingleSize * 2, '0'));
+                        var digits = values[i].Trim().Substring(2).TrimStart('0').PadLeft(Descriptor.Elements[element].SingleSize * 2, '0');
+                        if (digits.Length != Descriptor.Elements[element].SingleSize * 2)
+                            throw new OverflowException();
+                        var value = Bytes.FromString(digits);
 
                         // The hex text is written most significant byte first, so it is reversed
                         // for single-byte types and left as is for multi-byte ones, which are
