@@ -143,6 +143,16 @@ namespace Selvinex.Tests
         }
 
         [Fact]
+        public void HexTextWithSpacesOrLeadingZerosFillsEachValueToItsWidth()
+        {
+            var descriptor = new AdiParameterDescriptor(P.command_code, T.UINT8, 3);
+            descriptor.Elements[0].Format = AdiParameterFormat.HEX;
+            var command = new AdiParameter(descriptor, true, false);
+            command.SetText("0x0A; 0x0B;0x000C");
+            Assert.Equal(new byte[] { 0x0A, 0x0B, 0x0C }, command.Data);
+        }
+
+        [Fact]
         public void DbcFileGivesMessagesSignalsValueTablesAndTypes()
         {
             var file = Path.Combine(dir, "gripper.dbc");
