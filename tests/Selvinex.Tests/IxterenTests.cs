@@ -153,6 +153,16 @@ namespace Selvinex.Tests
         }
 
         [Fact]
+        public void IssuesOfALimitedValueAreListedBesideAnOctetElement()
+        {
+            var descriptor = new AdiParameterDescriptor(P.build_info, T.OCTET, 4);
+            descriptor.Elements = new[] { descriptor.Elements[0], new AdiParameterElement(T.UINT8) { Maximum = 10 } };
+            var parameter = new AdiParameter(descriptor, true, false, new byte[] { 1, 2, 3, 4, 20 });
+            Assert.Equal(AdiParameterValidity.OutOfRange, parameter.GetValidity());
+            Assert.Contains("20", Assert.Single(parameter.GetIssues()));
+        }
+
+        [Fact]
         public void DbcFileGivesMessagesSignalsValueTablesAndTypes()
         {
             var file = Path.Combine(dir, "gripper.dbc");
