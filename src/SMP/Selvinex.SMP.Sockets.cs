@@ -322,9 +322,8 @@ namespace Selvinex.SMP
 
         public bool Query(RequestMessage request, out ResponseMessage response)
         {
-            // This call is not taken under the logger lock, unlike the other operations, so any
-            // exclusion a query needs is left to the QueryCommand override.
-            try { QueryCommand(request, out response); }
+            // Like the other operations, the query runs under the logger lock.
+            try { lock(logger) QueryCommand(request, out response); }
             catch(Exception e) { throw new ProtocolSocketError(ProtocolSocketErrorCode.QueryFailed, this, e); }
             if(response != null) onQuery(new QueryEvent(this, request, response));
             return (response != null);
