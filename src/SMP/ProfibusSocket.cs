@@ -6,8 +6,8 @@
  * ReceiveResponse polls the slaves in turn, reassembles incoming chains while acknowledging each
  * fragment, interprets plain frames, and raises events when the trailing counter, state or
  * position bytes change. The two methods call each other: acknowledgements are sent from inside
- * ReceiveResponse, and SendRequest polls ReceiveResponse while it waits, parking replies from
- * other slaves in a shared queue that ReceiveResponse hands out first.
+ * ReceiveResponse, and SendRequest polls ReceiveResponse while it waits, parking replies other
+ * than the acknowledgement in a shared queue that ReceiveResponse hands out first.
  */
 using System;
 using System.Collections.Generic;
@@ -280,23 +280,28 @@ internal class ProfibusSocketDevice
           if ((int) destinationArray[1] != 134)
           {
             DateTime deadline = DateTime.Now.AddMilliseconds(500.0);
+            List<ResponseMessage> deferred = new List<ResponseMessage>();
             ResponseMessage response;
             do
             {
               if (deadline <= DateTime.Now)
+              {
+                deferred.ForEach(this.responses.Enqueue);
                 throw new ErrorInfo(Localizer.GetString(ProfibusSocket.TEXT_NO_ACKNOWLEDGE), new string[0]);
+              }
               Thread.Sleep(1);
               // Polling goes through ReceiveResponse, so incoming fragments and events are
-              // processed while waiting. Replies from other slaves are parked for later; other
-              // replies from this slave that are not the matching acknowledgement are not kept.
+              // processed while waiting. Replies other than an acknowledgement from this slave are
+              // held and parked once the wait ends, so ReceiveResponse hands them out later.
               this.ReceiveResponse(out response);
-              if (response != null && response.Address != device.Slave.Address)
+              if (response != null && (response.Address != device.Slave.Address || response.Command != SmpCmdCode.FRAG_ACK))
               {
-                this.responses.Enqueue(response);
+                deferred.Add(response);
                 response = (ResponseMessage) null;
               }
             }
             while (response == null || response.Data.Length != 1 || (response.Command != SmpCmdCode.FRAG_ACK || (int) response.Data[0] != (int) destinationArray[0]));
+            deferred.ForEach(this.responses.Enqueue);
           }
         }
         while (i < request.Data.Length);
