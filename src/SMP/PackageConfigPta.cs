@@ -471,8 +471,9 @@ namespace Selvinex.SMP
 					// exclude user data as have to be set manually by user
 					&& (parameter.Descriptor.Code != SmpAdiParamCode.User))
 				{
-					// Values that the writer marked with "error: " keep their default, but the
-					// parameter is still listed and tagged.
+					// Values that the writer marked with "error: " or left empty keep their
+					// default, but the parameter is still listed and tagged; any other value
+					// that does not parse leaves the parameter out.
 					if (!entry[1].Contains("error: "))
 						try
 						{
@@ -487,9 +488,13 @@ namespace Selvinex.SMP
 							else
 								parameter.TextValue = entry[1];
 						}
-						catch {}
-					// The raw parsed parts are kept on Tag even when value parsing failed and the
-					// exception was swallowed.
+						catch
+						{
+							if (entry[1].Length > 0)
+								continue;
+						}
+					// The raw parsed parts are kept on Tag, also when an empty value did not
+					// parse.
 					parameter.Tag = entry;
 					list.Add(parameter);
 				}
