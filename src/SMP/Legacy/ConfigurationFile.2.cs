@@ -65,11 +65,10 @@ namespace Selvinex.SMP.Legacy {
 						else {
 							try {
 								// For SerialOptionConnect a value containing "-1" is stored as
-								// uint.MaxValue; values that fail to parse are skipped and then
-								// caught by the Validity check.
+								// uint.MaxValue; text the Storage setter rejects is kept in Tag.
 								parameter.Storage = ((parameter.Code == SmpAdiParamCode.SerialOptionConnect && tokens[1].Contains("-1")) ? uint.MaxValue.ToString() : tokens[1].Trim());
 							}
-							catch { }
+							catch { parameter.Tag = tokens[1].Trim(); }
 
 							if (tokens.Length > 2 && tokens[2].IndexOf("error ", StringComparison.InvariantCultureIgnoreCase) >= 0 && byte.TryParse(tokens[2].Substring(tokens[2].IndexOf("0x") + 2), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out errorvalue)) parameter.Tag = ((SmpErrorCode)errorvalue).ToString();
 							else if (parameter.Validity != ConfigurationParameterDataValidity.Ok) parameter.Tag = tokens[1].Trim();
