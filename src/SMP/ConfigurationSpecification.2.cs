@@ -131,8 +131,8 @@ namespace Selvinex.SMP
 		}
 
 		/// <summary>
-		/// Only tables named "Enum Extern" are read. The result is a flat list across all groups,
-		/// in file order, and each entry keeps its group name for later lookup.
+		/// Only tables named "Enum Extern" or "Enum Intern" are read. The result is a flat list
+		/// across all groups, in file order, and each entry keeps its group name for later lookup.
 		/// </summary>
 		private NamedValue<double>[] ParseEnumerations(XmlNode root)
 		{
@@ -147,7 +147,7 @@ namespace Selvinex.SMP
 						XmlAttribute attribute;
 						if ((attribute = node.Attributes[ConfigurationSpecification.TABLE_NAME_ATTRIBUTE]) != null)
 						{
-							if (attribute.Value == ConfigurationSpecification.TABLE_VALUE_ENUMERATIONS_EXTERNAL)
+							if (attribute.Value == ConfigurationSpecification.TABLE_VALUE_ENUMERATIONS_EXTERNAL || attribute.Value == ConfigurationSpecification.TABLE_VALUE_ENUMERATIONS_INTERNAL)
 							{
 								string group = string.Empty;
 								uint value = 0;
