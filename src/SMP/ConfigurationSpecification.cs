@@ -305,10 +305,10 @@ namespace Selvinex.SMP
                                     // e="4" yields the comparators [2, 4].
                                     for (int i = 3; i < subnode.Attributes.Count; i++)
                                     {
-                                        // double.TryParse follows the current culture's number
-                                        // format. Any text that does not parse as a number is
-                                        // treated as an enumeration name.
-                                        if (double.TryParse(subnode.Attributes[i].Value, out double comparator))
+                                        // Numbers are read in the invariant culture, with a
+                                        // point as decimal separator. Any text that does not parse
+                                        // as a number is treated as an enumeration name.
+                                        if (double.TryParse(subnode.Attributes[i].Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double comparator))
                                         {
                                             comparators.Add(comparator);
                                         }
@@ -369,7 +369,7 @@ namespace Selvinex.SMP
                                     // a, b, c="5" gives the single comparator 5.
                                     for (int i = 2; i < subnode.Attributes.Count; i++)
                                     {
-                                        if (double.TryParse(subnode.Attributes[i].Value, out double comparator))
+                                        if (double.TryParse(subnode.Attributes[i].Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double comparator))
                                         {
                                             comparators.Add(comparator);
                                         }
