@@ -8,6 +8,7 @@ using Selvinex.Common;
 using Selvinex.IO;
 using Selvinex.SMP;
 using Selvinex.SMP.Legacy;
+using Selvinex.Stubs;
 using Xunit;
 
 namespace Selvinex.Tests
@@ -221,6 +222,34 @@ namespace Selvinex.Tests
                     pipe.Terminate(3000);
                 }
                 Assert.False(pipe.Socket.Port.Active);
+            }
+        }
+
+        // S7
+        [Fact]
+        public void AFragmentedRequestIsAcknowledgedWhileAnotherSlaveAnswers()
+        {
+            using (var module = new SmpModuleStandIn())
+            using (var slave12 = new SmpProfibusModule(module.Port, 12))
+            using (var slave13 = new SmpProfibusModule(module.Port, 13))
+            {
+                var bus = new ProfibusBusPort("Card0");
+                bus.Attach(12, 2833, 8, 16, slave12);
+                bus.Attach(13, 3776, 8, 16, slave13);
+                var socket = ProtocolSocket.Create(bus);
+                socket.Initialize();
+                new ModuleConnection(socket, 12).ChangeUser(SmpUserType.USER_PROFI, "profi");
+                // Module 13 answers while the 14-byte write to module 12 waits for the acknowledgements of its fragments.
+                socket.Send(new RequestMessage(13, SmpCmdCode.GET_STATE, new byte[5]));
+                var write = BitConverter.GetBytes((ushort)SmpAdiParamCode.FlashData).Concat(new byte[] { (byte)SmpDataType.DT_BINARY, 10 }).Concat(new byte[10]).ToArray();
+                socket.Send(new RequestMessage(12, SmpCmdCode.SET_CONFIG_EXT, write));
+                var answers = new System.Collections.Generic.List<ResponseMessage>();
+                for (var end = DateTime.Now.AddSeconds(2); answers.Count < 2 && DateTime.Now < end;)
+                    if (socket.Receive(out var response)) answers.Add(response);
+                Assert.Equal(new byte[] { 13, 12 }, answers.Select(i => i.Address).ToArray());
+                Assert.Equal(new[] { SmpCmdCode.GET_STATE, SmpCmdCode.SET_CONFIG_EXT }, answers.Select(i => i.Command).ToArray());
+                Assert.IsNotType<ErrorNotification>(answers[1]);
+                socket.Deinitialize();
             }
         }
 
