@@ -622,11 +622,11 @@ namespace Selvinex.SMP
 				case SmpDataType.DT_INT64:
 					return long.Parse(value);
 				case SmpDataType.DT_FLOAT:
-					return float.Parse(value);
+					return float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 				case SmpDataType.DT_DOUBLE:
-					return double.Parse(value);
+					return double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 				case SmpDataType.DT_VAR32:
-					return float.Parse(value);
+					return float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 				}
 			}
 			catch

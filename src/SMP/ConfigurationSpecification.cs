@@ -750,13 +750,13 @@ namespace Selvinex.SMP
                                 // The float result is widened to double, so "0.1" becomes about
                                 // 0.100000001490116 rather than exactly 0.1. DT_VAR32 limits are
                                 // read the same way.
-                                return float.Parse(value);
+                                return float.Parse(value, CultureInfo.InvariantCulture);
 
                             case SmpDataType.DT_DOUBLE:
-                                return double.Parse(value);
+                                return double.Parse(value, CultureInfo.InvariantCulture);
 
                             case SmpDataType.DT_VAR32:
-                                return float.Parse(value);
+                                return float.Parse(value, CultureInfo.InvariantCulture);
                         }
                     }
                     catch
