@@ -68,7 +68,24 @@ namespace Selvinex.IO
 		// Open
 		protected override CyclicPortSlave[] OpenCyclicPort()
 		{
+			// A failure after the driver was opened closes the handles opened so far again.
 			Cifx32dll.Assert(Cifx32dll.xDriverOpen(out dhandle));
+			chandle = IntPtr.Zero;
+			try
+			{
+				return OpenChannel();
+			}
+			catch
+			{
+				if (chandle != IntPtr.Zero)
+					Cifx32dll.xChannelClose(chandle);
+				Cifx32dll.xDriverClose(dhandle);
+				throw;
+			}
+		}
+
+		private CyclicPortSlave[] OpenChannel()
+		{
 			// The board name from channel 0's information is what xChannelOpen needs to open the
 			// channel.
 			Cifx32dll.Assert(Cifx32dll.xDriverEnumChannels(dhandle, Card, 0, Marshal.SizeOf(typeof(Cifx32dllChannelInfo)), out Cifx32dllChannelInfo cinfo));
@@ -132,12 +149,24 @@ namespace Selvinex.IO
 		// Close
 		protected override void ClosePort()
 		{
-			// Shuts down in reverse order of opening. An Assert that fails throws before the later
-			// steps run.
-			Cifx32dll.Assert(Cifx32dll.xChannelBusState(chandle, 0, out _, 100));
-			Cifx32dll.Assert(Cifx32dll.xChannelHostState(chandle, 0, out _, 100));
-			Cifx32dll.Assert(Cifx32dll.xChannelClose(chandle));
-			Cifx32dll.Assert(Cifx32dll.xDriverClose(dhandle));
+			// Shuts down in reverse order of opening. The channel and driver are closed even if an
+			// earlier step throws.
+			try
+			{
+				Cifx32dll.Assert(Cifx32dll.xChannelBusState(chandle, 0, out _, 100));
+				Cifx32dll.Assert(Cifx32dll.xChannelHostState(chandle, 0, out _, 100));
+			}
+			finally
+			{
+				try
+				{
+					Cifx32dll.Assert(Cifx32dll.xChannelClose(chandle));
+				}
+				finally
+				{
+					Cifx32dll.Assert(Cifx32dll.xDriverClose(dhandle));
+				}
+			}
 		}
 
 		// Write Outputs

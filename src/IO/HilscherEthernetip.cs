@@ -81,9 +81,25 @@ namespace Selvinex.IO
 
         protected override CyclicPortSlave[] OpenCyclicPort()
         {
-            List<HilscherEthernetipSlave> slaves = new List<HilscherEthernetipSlave>();
-
+            // A failure after the driver was opened closes the handles opened so far again.
             Cifx32dll.Assert(Cifx32dll.xDriverOpen(out dhandle));
+            chandle = IntPtr.Zero;
+            try
+            {
+                return OpenChannel();
+            }
+            catch
+            {
+                if (chandle != IntPtr.Zero)
+                    Cifx32dll.xChannelClose(chandle);
+                Cifx32dll.xDriverClose(dhandle);
+                throw;
+            }
+        }
+
+        private CyclicPortSlave[] OpenChannel()
+        {
+            List<HilscherEthernetipSlave> slaves = new List<HilscherEthernetipSlave>();
 
             Cifx32dllChannelInfo channelInfo;
 
@@ -146,16 +162,28 @@ namespace Selvinex.IO
 
         /// <summary>
         /// Releases in the reverse order of OpenCyclicPort: bus off, host off, then channel, then
-        /// driver.
+        /// driver. The channel and driver are closed even if an earlier step throws.
         /// </summary>
         protected override void ClosePort()
         {
             Int32 state;
 
-            Cifx32dll.Assert(Cifx32dll.xChannelBusState(chandle, 0, out state, 100));
-            Cifx32dll.Assert(Cifx32dll.xChannelHostState(chandle, 0, out state, 100));
-            Cifx32dll.Assert(Cifx32dll.xChannelClose(chandle));
-            Cifx32dll.Assert(Cifx32dll.xDriverClose(dhandle));
+            try
+            {
+                Cifx32dll.Assert(Cifx32dll.xChannelBusState(chandle, 0, out state, 100));
+                Cifx32dll.Assert(Cifx32dll.xChannelHostState(chandle, 0, out state, 100));
+            }
+            finally
+            {
+                try
+                {
+                    Cifx32dll.Assert(Cifx32dll.xChannelClose(chandle));
+                }
+                finally
+                {
+                    Cifx32dll.Assert(Cifx32dll.xDriverClose(dhandle));
+                }
+            }
         }
 
         protected override void SendData(CyclicPortSlave slave, Byte[] data)

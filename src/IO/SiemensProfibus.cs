@@ -163,12 +163,12 @@ namespace Selvinex.IO
                         {
                             // Bit 5 marks output and bit 4 input; the low four bits plus one give
                             // the length, doubled when bit 6 is set, e.g. 0x63 gives (3 + 1) * 2 =
-                            // 8 output bytes, and a byte with both bits 4 and 5 set sets both
-                            // lengths.
+                            // 8 output bytes, and a byte with both bits 4 and 5 set adds to both
+                            // lengths; the lengths of all identifier bytes are summed.
                             if ((buffer.Data[j] & 0b_0010_0000) != 0)
-                                outputLength = (byte)((((buffer.Data[j] & 0b_0000_1111) + 1) * (((buffer.Data[j] & 0b_0100_0000) != 0) ? 2 : 1)));
+                                outputLength += (byte)((((buffer.Data[j] & 0b_0000_1111) + 1) * (((buffer.Data[j] & 0b_0100_0000) != 0) ? 2 : 1)));
                             if ((buffer.Data[j] & 0b_0001_0000) != 0)
-                                inputLength = (byte)((((buffer.Data[j] & 0b_0000_1111) + 1) * (((buffer.Data[j] & 0b_0100_0000) != 0) ? 2 : 1)));
+                                inputLength += (byte)((((buffer.Data[j] & 0b_0000_1111) + 1) * (((buffer.Data[j] & 0b_0100_0000) != 0) ? 2 : 1)));
                         }
                         // Diagnostic counter and access reference start at zero here; the access
                         // reference is only read by WriteData and ReadData, which throw on this
@@ -222,7 +222,7 @@ namespace Selvinex.IO
                             // Vendor comes from parameter bytes 4 and 5 as on the legacy path;
                             // output and input lengths are the words 2 and 4 bytes past the
                             // checked word of the same 16-byte entry.
-                            slaves.Add(new SiemensProfibusSlave(i, (ushort)((input[4] << 8) | input[5]), (byte)Marshal.ReadInt16(pointer, 425988 + (16 * i)), (byte)Marshal.ReadInt16(pointer, 425990 + (16 * i)), Marshal.ReadInt16(pointer, 360694 + (256 * i)), reference));
+                            slaves.Add(new SiemensProfibusSlave(i, (ushort)((input[4] << 8) | input[5]), (byte)Marshal.ReadInt16(pointer, 425988 + (16 * i)), (byte)Marshal.ReadInt16(pointer, 425990 + (16 * i)), Marshal.ReadInt16(pointer, 360696 + (256 * i)), reference));
                         }
                     }
                 // Brings the master to Operate, passing through intermediate modes as SetMode

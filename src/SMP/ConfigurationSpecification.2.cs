@@ -131,8 +131,8 @@ namespace Selvinex.SMP
 		}
 
 		/// <summary>
-		/// Only tables named "Enum Extern" are read. The result is a flat list across all groups,
-		/// in file order, and each entry keeps its group name for later lookup.
+		/// Only tables named "Enum Extern" or "Enum Intern" are read. The result is a flat list
+		/// across all groups, in file order, and each entry keeps its group name for later lookup.
 		/// </summary>
 		private NamedValue<double>[] ParseEnumerations(XmlNode root)
 		{
@@ -147,7 +147,7 @@ namespace Selvinex.SMP
 						XmlAttribute attribute;
 						if ((attribute = node.Attributes[ConfigurationSpecification.TABLE_NAME_ATTRIBUTE]) != null)
 						{
-							if (attribute.Value == ConfigurationSpecification.TABLE_VALUE_ENUMERATIONS_EXTERNAL)
+							if (attribute.Value == ConfigurationSpecification.TABLE_VALUE_ENUMERATIONS_EXTERNAL || attribute.Value == ConfigurationSpecification.TABLE_VALUE_ENUMERATIONS_INTERNAL)
 							{
 								string group = string.Empty;
 								uint value = 0;
@@ -256,7 +256,7 @@ namespace Selvinex.SMP
 											for (int i = 3; i < subnode.Attributes.Count; i++)
 											{
 												double value;
-												if (double.TryParse(subnode.Attributes[i].Value, out value))
+												if (double.TryParse(subnode.Attributes[i].Value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out value))
 												{
 													values.Add(value);
 												}
@@ -320,7 +320,7 @@ namespace Selvinex.SMP
 											for (int i = 2; i < subnode.Attributes.Count; i++)
 											{
 												double value;
-												if (double.TryParse(subnode.Attributes[i].Value, out value))
+												if (double.TryParse(subnode.Attributes[i].Value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out value))
 												{
 													values.Add(value);
 												}
@@ -622,11 +622,11 @@ namespace Selvinex.SMP
 				case SmpDataType.DT_INT64:
 					return long.Parse(value);
 				case SmpDataType.DT_FLOAT:
-					return float.Parse(value);
+					return float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 				case SmpDataType.DT_DOUBLE:
-					return double.Parse(value);
+					return double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 				case SmpDataType.DT_VAR32:
-					return float.Parse(value);
+					return float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 				}
 			}
 			catch

@@ -200,10 +200,10 @@ namespace Selvinex.SMP
             {
                 foreach (XmlNode node in root.ChildNodes)
                 {
-                    // Only tables named "Enum Extern" are read, and the name must match exactly,
-                    // case included. When several such tables exist, their rows are appended in
-                    // document order.
-                    if (node.Name == TABLE_NODE_NAME && node.Attributes[TABLE_NAME_ATTRIBUTE] is XmlAttribute nameAttribute && nameAttribute.Value == TABLE_VALUE_ENUMERATIONS_EXTERNAL)
+                    // Only tables named "Enum Extern" or "Enum Intern" are read, and the name must
+                    // match exactly, case included. When several such tables exist, their rows are
+                    // appended in document order.
+                    if (node.Name == TABLE_NODE_NAME && node.Attributes[TABLE_NAME_ATTRIBUTE] is XmlAttribute nameAttribute && (nameAttribute.Value == TABLE_VALUE_ENUMERATIONS_EXTERNAL || nameAttribute.Value == TABLE_VALUE_ENUMERATIONS_INTERNAL))
                     {
                         // Group and running index are kept per table. A row without attribute a
                         // keeps the previous row's group, and the index counts up within a group
@@ -305,10 +305,10 @@ namespace Selvinex.SMP
                                     // e="4" yields the comparators [2, 4].
                                     for (int i = 3; i < subnode.Attributes.Count; i++)
                                     {
-                                        // double.TryParse follows the current culture's number
-                                        // format. Any text that does not parse as a number is
-                                        // treated as an enumeration name.
-                                        if (double.TryParse(subnode.Attributes[i].Value, out double comparator))
+                                        // Numbers are read in the invariant culture, with a
+                                        // point as decimal separator. Any text that does not parse
+                                        // as a number is treated as an enumeration name.
+                                        if (double.TryParse(subnode.Attributes[i].Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double comparator))
                                         {
                                             comparators.Add(comparator);
                                         }
@@ -369,7 +369,7 @@ namespace Selvinex.SMP
                                     // a, b, c="5" gives the single comparator 5.
                                     for (int i = 2; i < subnode.Attributes.Count; i++)
                                     {
-                                        if (double.TryParse(subnode.Attributes[i].Value, out double comparator))
+                                        if (double.TryParse(subnode.Attributes[i].Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double comparator))
                                         {
                                             comparators.Add(comparator);
                                         }
@@ -750,13 +750,13 @@ namespace Selvinex.SMP
                                 // The float result is widened to double, so "0.1" becomes about
                                 // 0.100000001490116 rather than exactly 0.1. DT_VAR32 limits are
                                 // read the same way.
-                                return float.Parse(value);
+                                return float.Parse(value, CultureInfo.InvariantCulture);
 
                             case SmpDataType.DT_DOUBLE:
-                                return double.Parse(value);
+                                return double.Parse(value, CultureInfo.InvariantCulture);
 
                             case SmpDataType.DT_VAR32:
-                                return float.Parse(value);
+                                return float.Parse(value, CultureInfo.InvariantCulture);
                         }
                     }
                     catch

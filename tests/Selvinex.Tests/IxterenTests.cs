@@ -143,6 +143,26 @@ namespace Selvinex.Tests
         }
 
         [Fact]
+        public void HexTextWithSpacesOrLeadingZerosFillsEachValueToItsWidth()
+        {
+            var descriptor = new AdiParameterDescriptor(P.command_code, T.UINT8, 3);
+            descriptor.Elements[0].Format = AdiParameterFormat.HEX;
+            var command = new AdiParameter(descriptor, true, false);
+            command.SetText("0x0A; 0x0B;0x000C");
+            Assert.Equal(new byte[] { 0x0A, 0x0B, 0x0C }, command.Data);
+        }
+
+        [Fact]
+        public void IssuesOfALimitedValueAreListedBesideAnOctetElement()
+        {
+            var descriptor = new AdiParameterDescriptor(P.build_info, T.OCTET, 4);
+            descriptor.Elements = new[] { descriptor.Elements[0], new AdiParameterElement(T.UINT8) { Maximum = 10 } };
+            var parameter = new AdiParameter(descriptor, true, false, new byte[] { 1, 2, 3, 4, 20 });
+            Assert.Equal(AdiParameterValidity.OutOfRange, parameter.GetValidity());
+            Assert.Contains("20", Assert.Single(parameter.GetIssues()));
+        }
+
+        [Fact]
         public void DbcFileGivesMessagesSignalsValueTablesAndTypes()
         {
             var file = Path.Combine(dir, "gripper.dbc");
