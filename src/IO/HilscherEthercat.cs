@@ -97,10 +97,10 @@ namespace Selvinex.IO
 			byte[] data = AcyclicQuery(32, 12040, BitConverter.GetBytes((uint)1));
 			if (data.Length / 4 - 1 < 1)
 				throw new ErrorInfo(Localizer.GetString(TEXT_NO_SLAVES_CONFIGURED));
-			// data2 is read as a record count at offset 4 followed by 26-byte records starting at
+			// areas is read as a record count at offset 4 followed by 26-byte records starting at
 			// offset 8. Each record holds a kind at +0, a station address at +2, an offset at +10
 			// and a length at +14.
-			byte[] data2 = AcyclicQuery(32, 40486, BitConverter.GetBytes((uint)0));
+			byte[] areas = AcyclicQuery(32, 40486, BitConverter.GetBytes((uint)0));
 			for (int i = 1; i < data.Length / 4; ++i)
 			{
 				uint handle = BitConverter.ToUInt32(data, i * 4);
@@ -118,19 +118,19 @@ namespace Selvinex.IO
 					// Records that match the station address fill the input area (kind 1) or
 					// output area (kind 2), divided by 8, so a 64 becomes 8 bytes. A later match
 					// overwrites an earlier one, and a slave with no match keeps zero lengths.
-					for (int j = 0; j < BitConverter.ToUInt32(data2, 4); ++j)
+					for (int j = 0; j < BitConverter.ToUInt32(areas, 4); ++j)
 					{
-						if (BitConverter.ToUInt16(data2, j * 26 + 10) == device.StationAddress)
+						if (BitConverter.ToUInt16(areas, j * 26 + 10) == device.StationAddress)
 						{
-							if (BitConverter.ToUInt16(data2, j * 26 + 8) == 1)
+							if (BitConverter.ToUInt16(areas, j * 26 + 8) == 1)
 							{
-								inputLength = (ushort)(BitConverter.ToUInt32(data2, j * 26 + 22) / 8);
-								inputOffset = (ushort)(BitConverter.ToUInt32(data2, j * 26 + 18) / 8);
+								inputLength = (ushort)(BitConverter.ToUInt32(areas, j * 26 + 22) / 8);
+								inputOffset = (ushort)(BitConverter.ToUInt32(areas, j * 26 + 18) / 8);
 							}
-							else if (BitConverter.ToUInt16(data2, j * 26 + 8) == 2)
+							else if (BitConverter.ToUInt16(areas, j * 26 + 8) == 2)
 							{
-								outputLength = (ushort)(BitConverter.ToUInt32(data2, j * 26 + 22) / 8);
-								outputOffset = (ushort)(BitConverter.ToUInt32(data2, j * 26 + 18) / 8);
+								outputLength = (ushort)(BitConverter.ToUInt32(areas, j * 26 + 22) / 8);
+								outputOffset = (ushort)(BitConverter.ToUInt32(areas, j * 26 + 18) / 8);
 							}
 						}
 					}
