@@ -174,7 +174,7 @@ namespace Selvinex.IO
 		{
 			// The length is the smaller of the data and the slave's output area; for example, 10
 			// bytes into an 8-byte area writes 8.
-			Cifx32dll.Assert(Cifx32dll.xChannelIOWrite(chandle, 0, slave.OutputOffset, Math.Min(data.Length, (int)slave.OutputLength), data, 100));
+			Cifx32dll.Assert(Cifx32dll.xChannelIOWrite(chandle, 0, slave.OutputOffset, Math.Min(data.Length, slave.OutputLength), data, 100));
 		}
 
 		// Read Inputs
@@ -193,11 +193,11 @@ namespace Selvinex.IO
 					// created.
 					Cifx32dll.Assert(Cifx32dll.xChannelIORead(chandle, 0, slave.InputOffset, slave.InputLength, ((HilscherEthercatSlave)slave).Buffer, 100));
 					if (slave.Input == null)
-						data = slave.Input = Bytes.Extract(((HilscherEthercatSlave)slave).Buffer, (int)slave.InputLength);
+						data = slave.Input = Bytes.Extract(((HilscherEthercatSlave)slave).Buffer, slave.InputLength);
 					else
 						if (!Bytes.Identical(slave.Input, ((HilscherEthercatSlave)slave).Buffer))
 						{
-							Buffer.BlockCopy(((HilscherEthercatSlave)slave).Buffer, 0, slave.Input, 0, (int)slave.InputLength);
+							Buffer.BlockCopy(((HilscherEthercatSlave)slave).Buffer, 0, slave.Input, 0, slave.InputLength);
 							data = slave.Input;
 						}
 					return;

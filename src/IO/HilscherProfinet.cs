@@ -341,7 +341,7 @@ namespace Selvinex.IO
         {
             // Only as many bytes as fit the slave's output area are written. Longer data is cut at
             // OutputLength, and shorter data updates just its own prefix.
-            Cifx32dll.Assert(Cifx32dll.xChannelIOWrite(chandle, 0 /* CIFX_PROCESSDATA_OUTPUT */, slave.OutputOffset, (int)Math.Min(data.Length, slave.OutputLength), data, 100));
+            Cifx32dll.Assert(Cifx32dll.xChannelIOWrite(chandle, 0 /* CIFX_PROCESSDATA_OUTPUT */, slave.OutputOffset, Math.Min(data.Length, slave.OutputLength), data, 100));
             // The byte right after the output area is set to 128 on every send. ReceiveData writes
             // a zero there when the slave is not among the current handles.
             Cifx32dll.Assert(Cifx32dll.xChannelIOWrite(chandle, 0 /* CIFX_PROCESSDATA_OUTPUT */, slave.OutputOffset + slave.OutputLength, 1, new byte[] { 128 }, 100));
@@ -387,13 +387,13 @@ namespace Selvinex.IO
                     // null tells the caller that nothing is new.
                     if (slave.Input == null)
                     {
-                        slave.Input = (slave as HilscherProfinetSlave).Buffer.Extract((int)slave.InputLength);
+                        slave.Input = (slave as HilscherProfinetSlave).Buffer.Extract(slave.InputLength);
                         data = slave.Input;
                     }
                     else if (!slave.Input.Identical((slave as HilscherProfinetSlave).Buffer))
                     {
                         // BlockCopy supports overlap regions.
-                        Buffer.BlockCopy((slave as HilscherProfinetSlave).Buffer, 0, slave.Input, 0, (int)slave.InputLength);
+                        Buffer.BlockCopy((slave as HilscherProfinetSlave).Buffer, 0, slave.Input, 0, slave.InputLength);
                         data = slave.Input;
                     }
 
