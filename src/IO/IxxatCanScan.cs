@@ -25,10 +25,10 @@ namespace Selvinex.IO
         {
             var result = new List<long>();
 
-            if ((uint)Vcinpl.vciEnumDeviceOpen(out IntPtr handle) == 0)
+            if (Vcinpl.vciEnumDeviceOpen(out IntPtr handle) == VcinplReturnCode.Ok)
             {
-                if ((uint)Vcinpl.vciEnumDeviceReset(handle) == 0)
-                while ((uint)Vcinpl.vciEnumDeviceNext(handle, out VcinplDeviceInfo item) == 0)
+                if (Vcinpl.vciEnumDeviceReset(handle) == VcinplReturnCode.Ok)
+                while (Vcinpl.vciEnumDeviceNext(handle, out VcinplDeviceInfo item) == VcinplReturnCode.Ok)
                 {
                     result.Add(item.ObjectIdentifier);
                 }

@@ -192,7 +192,7 @@ namespace Selvinex.IO
                     {
                         buffer.Address = slave.Address;
                         buffer.Length = 255;
-                        if ((short)Dplib.dpn_in_slv(ref buffer) == (short)DplibReturnCode.Ok)
+                        if (Dplib.dpn_in_slv(ref buffer) == DplibReturnCode.Ok)
                             slave.Input = Bytes.Extract(buffer.Data, slave.InputLength);
                     }
             }
@@ -213,7 +213,7 @@ namespace Selvinex.IO
                     {
                         // The length goes in as the buffer size and comes back as the bytes read.
                         ushort result = (ushort)input.Length;
-                        if ((int)Dpbase.DP_read_slv_par(handle, i, 1, ref result, input, out DpbaseErrorInfo readInfo) == (int)DpbaseErrorClass.Ok)
+                        if (Dpbase.DP_read_slv_par(handle, i, 1, ref result, input, out DpbaseErrorInfo readInfo) == DpbaseErrorClass.Ok)
                         {
                             // Fetches the access reference that WriteData and ReadData later put
                             // into their acyclic messages for this slave.
@@ -289,7 +289,7 @@ namespace Selvinex.IO
             {
                 if ((ushort)Marshal.ReadInt16(pointer, 428032) != (ushort)DpbaseDpMode.Operate)
                     throw new ErrorInfo(Localizer.GetString(TEXT_MASTER_NOT_READY));
-                if ((short)Marshal.ReadInt16(pointer, 425992 + (16 * ((SiemensProfibusSlave)slave).Address)) != 1)
+                if (Marshal.ReadInt16(pointer, 425992 + (16 * ((SiemensProfibusSlave)slave).Address)) != 1)
                     throw new ErrorInfo(Localizer.GetString(TEXT_SLAVE_NOT_READY, ((SiemensProfibusSlave)slave).Address));
                 // Copies all of data into this address's 256-byte slot from 327680, e.g. address 5
                 // starts at 328960; the address is written to 65536 after the copy, the same pair
@@ -326,7 +326,7 @@ namespace Selvinex.IO
                     Dplib.Assert(Dplib.dpn_slv_diag(ref buffer));
                     // A diagnosis that returns state zero or NotActive yields no diagnostics
                     // object.
-                    if ((byte)buffer.Slave != 0 && buffer.Slave != DplibSlaveState.NotActive)
+                    if (buffer.Slave != DplibSlaveState.Offline && buffer.Slave != DplibSlaveState.NotActive)
                     {
                         diagnostics = new ProfibusPortDiagnostics(buffer.Data, 0, buffer.Length);
                         if (((ProfibusPortDiagnostics)diagnostics).State.HasFlag(ProfibusPortSlaveState.NonExistent) ||

@@ -60,7 +60,7 @@ namespace Selvinex.IO
                     {
                         var buffer = new DplibExchangeBuffer { Reference = card, Rights = DplibAccessRights.SystemNotCentral | DplibAccessRights.RoleNotCentral };
                         Dplib.dpn_get_mode(ref buffer);
-                        if ((short)Dplib.dpn_init(ref buffer) == (short)DplibReturnCode.Ok)
+                        if (Dplib.dpn_init(ref buffer) == DplibReturnCode.Ok)
                         {
                             cards.Add(card);
                             Dplib.dpn_reset(ref buffer);

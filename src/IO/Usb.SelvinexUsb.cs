@@ -180,7 +180,7 @@ namespace Selvinex.IO
 
       do
       {
-        if ((int)Lmdfu.LMDFUDeviceOpen(index, out info, out handle) == 0)
+        if (Lmdfu.LMDFUDeviceOpen(index, out info, out handle) == LmdfuReturnCode.Ok)
         {
           return info.DfuMode;
         }
