@@ -185,13 +185,13 @@ namespace Selvinex.IO
 
             if (dpmState.Mode == Cif32dllOperationMode.Operate)
             {
-                Boolean p = (dpmState.Operations[((HilscherProfibusSlave)slave).Address / 8] & 1 << ((HilscherProfibusSlave)slave).Address % 8) != 0;
+                Boolean operating = (dpmState.Operations[((HilscherProfibusSlave)slave).Address / 8] & 1 << ((HilscherProfibusSlave)slave).Address % 8) != 0;
 
                 // Diagnostics are fetched when the slave's diagnostic bit is set, unless the slave
                 // is out of operation and its last diagnostics already said NonExistent. A missing
                 // slave is therefore not queried again on every cycle.
                 if ((dpmState.Diagnostics[((HilscherProfibusSlave)slave).Address / 8] & (1 << ((HilscherProfibusSlave)slave).Address % 8)) != 0 &&
-                    (p || ((HilscherProfibusSlave)slave).Diagnostics == null || !((HilscherProfibusSlave)slave).Diagnostics.State.HasFlag(ProfibusPortSlaveState.NonExistent)))
+                    (operating || ((HilscherProfibusSlave)slave).Diagnostics == null || !((HilscherProfibusSlave)slave).Diagnostics.State.HasFlag(ProfibusPortSlaveState.NonExistent)))
                 {
                     // Command 66 for the slave's address; the diagnostic data starts at byte 8,
                     // with its length taken from reply byte 5.
@@ -203,11 +203,11 @@ namespace Selvinex.IO
                     if (((HilscherProfibusSlave)slave).Diagnostics == null || !Bytes.Identical(((HilscherProfibusSlave)slave).Diagnostics.Data, diagnostics.Data))
                     {
                         // When the slave is NonExistent or NotReady, its outputs are overwritten
-                        // with zeros and p is cleared, so Input is reset in this same call.
+                        // with zeros and operating is cleared, so Input is reset in this same call.
                         if (((ProfibusPortDiagnostics)diagnostics).State.HasFlag(ProfibusPortSlaveState.NonExistent) || ((ProfibusPortDiagnostics)diagnostics).State.HasFlag(ProfibusPortSlaveState.NotReady))
                         {
                             Cif32dll.DevExchangeIO(Card, slave.OutputOffset, slave.OutputLength, new Byte[slave.OutputLength], 0, 0, null, 0);
-                            p = false;
+                            operating = false;
                         }
                         ((HilscherProfibusSlave)slave).Diagnostics = (ProfibusPortDiagnostics)diagnostics;
                     }
@@ -217,7 +217,7 @@ namespace Selvinex.IO
                     }
                 }
 
-                if (p)
+                if (operating)
                 {
                     // Same two-step read as at open. If the second read fails, the host state is
                     // set again and Input is kept.

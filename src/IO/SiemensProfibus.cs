@@ -374,10 +374,10 @@ namespace Selvinex.IO
                     ((SiemensProfibusSlave)slave).DiagCounter = diagCounter;
                     // The word two bytes before the counter gives the block length, and the block
                     // starts at 360448 + 256 * address.
-                    byte[] data2 = new byte[Marshal.ReadInt16(pointer, 360694 + (256 * ((SiemensProfibusSlave)slave).Address))];
-                    Marshal.Copy(IntPtr.Add(pointer, 360448 + (256 * ((SiemensProfibusSlave)slave).Address)), data2, 0, data2.Length);
+                    byte[] block = new byte[Marshal.ReadInt16(pointer, 360694 + (256 * ((SiemensProfibusSlave)slave).Address))];
+                    Marshal.Copy(IntPtr.Add(pointer, 360448 + (256 * ((SiemensProfibusSlave)slave).Address)), block, 0, block.Length);
                     Marshal.WriteInt16(pointer, 98304, -1);
-                    diagnostics = new ProfibusPortDiagnostics(data2, 0, data2.Length);
+                    diagnostics = new ProfibusPortDiagnostics(block, 0, block.Length);
                     if (((ProfibusPortDiagnostics)diagnostics).State.HasFlag(ProfibusPortSlaveState.NonExistent) ||
                         ((ProfibusPortDiagnostics)diagnostics).State.HasFlag(ProfibusPortSlaveState.NotReady))
                     {

@@ -146,8 +146,8 @@ namespace Selvinex.IO
                 Canl2CanMessage message = new Canl2CanMessage();
                 // At most one data frame is returned per call; bus status messages are consumed
                 // and the loop goes on until a data frame or the reported level is reached.
-                ushort ui = (ushort)count;
-                for (ushort i = 0; i < ui; i++)
+                ushort level = (ushort)count;
+                for (ushort i = 0; i < level; i++)
                 {
                     Canl2.Assert(count = Canl2.CANL2_read_ac(handle, message));
 

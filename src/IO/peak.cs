@@ -449,14 +449,14 @@ namespace Selvinex.IO
 		public static bool TryParse(string s, out IolinkPort result)
 		{
 			result = null;
-			if (TmgIolink.TryParse(s, out TmgIolink port1))
+			if (TmgIolink.TryParse(s, out TmgIolink tmg))
 			{
-				result = port1;
+				result = tmg;
 			}
 			else
-			if (Iq2Iolink.TryParse(s, out Iq2Iolink port2))
+			if (Iq2Iolink.TryParse(s, out Iq2Iolink iq2))
 			{
-				result = port2;
+				result = iq2;
 			}
 			return result != null;
 		}
