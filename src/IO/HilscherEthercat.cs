@@ -242,8 +242,8 @@ namespace Selvinex.IO
 			// A nonzero State throws. A packet that does not match destination, source, Id and
 			// command plus one is dropped and polling goes on. Sleep(0) yields between polls.
 			Cifx32dll.Assert(Cifx32dll.xChannelPutPacket(chandle, ref request, 100));
-			DateTime start = DateTime.Now.AddMilliseconds(500);
-			while (start > DateTime.Now)
+			DateTime timeout = DateTime.Now.AddMilliseconds(500);
+			while (timeout > DateTime.Now)
 			{
 				Cifx32dllReturnCode r = Cifx32dll.xChannelGetPacket(chandle, Marshal.SizeOf(typeof(Cifx32dllPacket)), out Cifx32dllPacket packet, 0);
 				if (r != Cifx32dllReturnCode.DevGetNoPacket)

@@ -165,9 +165,9 @@ namespace Selvinex.IO
             using (var udp = new UdpClient(new IPEndPoint(IPAddress.Any, PORT_NUMBER)))
             {
                 SendPing();
-                DateTime now = DateTime.Now.AddSeconds(2.0);
+                DateTime deadline = DateTime.Now.AddSeconds(2.0);
 
-                while (now > DateTime.Now)
+                while (deadline > DateTime.Now)
                 {
                     // Available is polled rather than blocking in Receive, so the loop can stop at
                     // the deadline. The one-millisecond sleep keeps it from spinning.
@@ -200,8 +200,8 @@ namespace Selvinex.IO
             using (var udp = new UdpClient(new IPEndPoint(IPAddress.Any, PORT_NUMBER)))
             {
                 SendPing();
-                var now = DateTime.Now.AddSeconds(2.0);
-                while (now > DateTime.Now)
+                var deadline = DateTime.Now.AddSeconds(2.0);
+                while (deadline > DateTime.Now)
                 {
                     if (udp.Available > 0)
                     {
@@ -234,9 +234,9 @@ namespace Selvinex.IO
             {
                 SendPing();
 
-                DateTime now = DateTime.Now.AddSeconds(2.0);
+                DateTime deadline = DateTime.Now.AddSeconds(2.0);
 
-                while (now > DateTime.Now)
+                while (deadline > DateTime.Now)
                 {
                     if (udp.Available > 0)
                     {
@@ -283,9 +283,9 @@ namespace Selvinex.IO
             using (var udp = new UdpClient(new IPEndPoint(IPAddress.Any, PORT_NUMBER)))
             {
                 SendPing();
-                var now = DateTime.Now.AddSeconds(2.0);
+                var deadline = DateTime.Now.AddSeconds(2.0);
 
-                while (now > DateTime.Now)
+                while (deadline > DateTime.Now)
                 {
                     if (udp.Available > 0)
                     {
@@ -320,9 +320,9 @@ namespace Selvinex.IO
                                    sender.Send(packet, packet.Length, new IPEndPoint(IPAddress.Broadcast, PORT_NUMBER));
                                 // The shared deadline is reset here, so once this stage lapses the
                                 // outer wait ends too.
-                                now = DateTime.Now.AddSeconds(2.0);
+                                deadline = DateTime.Now.AddSeconds(2.0);
 
-                                while (now > DateTime.Now)
+                                while (deadline > DateTime.Now)
                                 {
                                     if (udp.Available > 0)
                                     {
@@ -381,9 +381,9 @@ namespace Selvinex.IO
                                             // When this window lapses, the enclosing wait ends as
                                             // well because it shares the deadline, and the method
                                             // returns false.
-                                            now = DateTime.Now.AddSeconds(2.0);
+                                            deadline = DateTime.Now.AddSeconds(2.0);
 
-                                            while (now > DateTime.Now)
+                                            while (deadline > DateTime.Now)
                                             {
                                                 // Each parse overwrites result, so after a timeout
                                                 // it holds whatever the last packet produced.
@@ -440,9 +440,9 @@ namespace Selvinex.IO
                     udp.Send(packet, packet.Length, new IPEndPoint(IPAddress.Broadcast, PORT_NUMBER));
                     IPEndPoint remoteEP = new IPEndPoint(IPAddress.Any, PORT_NUMBER);
 
-                    var now = DateTime.Now.AddSeconds(2.0);
+                    var deadline = DateTime.Now.AddSeconds(2.0);
 
-                    while (now > DateTime.Now)
+                    while (deadline > DateTime.Now)
                     {
                         if (receiver.Available > 0)
                         {
