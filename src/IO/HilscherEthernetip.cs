@@ -388,16 +388,16 @@ namespace Selvinex.IO
             List<byte> boardIndices = new List<byte>();
             IntPtr dhandle;
 
-            if ((UInt32)Cifx32dll.xDriverOpen(out dhandle) == 0)
+            if (Cifx32dll.xDriverOpen(out dhandle) == Cifx32dllReturnCode.Ok)
             {
                 Cifx32dllDriverInfo driverInfo;
 
-                if ((UInt32)Cifx32dll.xDriverGetInformation(dhandle, Marshal.SizeOf(typeof(Cifx32dllDriverInfo)), out driverInfo) == 0)
+                if (Cifx32dll.xDriverGetInformation(dhandle, Marshal.SizeOf(typeof(Cifx32dllDriverInfo)), out driverInfo) == Cifx32dllReturnCode.Ok)
                 {
                     for (Int32 i = 0; i < driverInfo.BoardCount; i++)
                     {
                         Cifx32dllChannelInfo channelInfo;
-                        if ((UInt32)Cifx32dll.xDriverEnumChannels(dhandle, i, 0, Marshal.SizeOf(typeof(Cifx32dllChannelInfo)), out channelInfo) == 0)
+                        if (Cifx32dll.xDriverEnumChannels(dhandle, i, 0, Marshal.SizeOf(typeof(Cifx32dllChannelInfo)), out channelInfo) == Cifx32dllReturnCode.Ok)
                         {
                             if (channelInfo.FirmwareName.Contains("EtherNet/IP Scanner"))
                             {

@@ -143,7 +143,7 @@ namespace Selvinex.IO
                 {
                     Cif32dll.DevExchangeIO(Card, 0, 0, null, slave.InputOffset, slave.InputLength, slave.Buffer, 0);
                     Thread.Sleep(1);
-                    if ((Int16)Cif32dll.DevExchangeIO(Card, 0, 0, null, slave.InputOffset, slave.InputLength, slave.Buffer, 0) == 0)
+                    if (Cif32dll.DevExchangeIO(Card, 0, 0, null, slave.InputOffset, slave.InputLength, slave.Buffer, 0) == Cif32dllReturnCode.Ok)
                     {
                         slave.Input = slave.Buffer.Extract(slave.InputLength);
                     }
@@ -163,7 +163,7 @@ namespace Selvinex.IO
         {
             // The whole data array is written at the slave's offset. After a failure the host
             // state is set again and the write retried once, and Assert checks only the retry.
-            if ((Int16)Cif32dll.DevExchangeIO(Card, slave.OutputOffset, (UInt16)data.Length, data, 0, 0, null, 100) != 0)
+            if (Cif32dll.DevExchangeIO(Card, slave.OutputOffset, (UInt16)data.Length, data, 0, 0, null, 100) != Cif32dllReturnCode.Ok)
             {
                 Cif32dll.DevSetHostState(Card, 1, 0);
                 Cif32dll.Assert(Cif32dll.DevExchangeIO(Card, slave.OutputOffset, (UInt16)data.Length, data, 0, 0, null, 100));
@@ -223,7 +223,7 @@ namespace Selvinex.IO
                     // set again and Input is kept.
                     Cif32dll.DevExchangeIO(Card, 0, 0, null, slave.InputOffset, slave.InputLength, ((HilscherProfibusSlave)slave).Buffer, 0);
                     Thread.Sleep(1);
-                    if ((Int16)Cif32dll.DevExchangeIO(Card, 0, 0, null, slave.InputOffset, slave.InputLength, ((HilscherProfibusSlave)slave).Buffer, 0) == 0)
+                    if (Cif32dll.DevExchangeIO(Card, 0, 0, null, slave.InputOffset, slave.InputLength, ((HilscherProfibusSlave)slave).Buffer, 0) == Cif32dllReturnCode.Ok)
                     {
                         if (slave.Input == null)
                         {
@@ -365,11 +365,11 @@ namespace Selvinex.IO
         {
             List<byte> boardIndices = new List<byte>();
 
-            if ((Int16)Cif32dll.DevOpenDriver(0) == 0)
+            if (Cif32dll.DevOpenDriver(0) == Cif32dllReturnCode.Ok)
             {
                 Cif32dllDriverInfo driverInfo;
 
-                if ((Int16)Cif32dll.DevGetBoardInfo(0, (UInt16)Marshal.SizeOf(typeof(Cif32dllDriverInfo)), out driverInfo) == 0)
+                if (Cif32dll.DevGetBoardInfo(0, (UInt16)Marshal.SizeOf(typeof(Cif32dllDriverInfo)), out driverInfo) == Cif32dllReturnCode.Ok)
                 {
                     foreach (Cif32dllBoardInfo i in driverInfo.Boards)
                     {
