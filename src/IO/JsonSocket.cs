@@ -473,7 +473,7 @@ namespace Selvinex.IO
                         // be shorter than the reply.
                         if (!string.IsNullOrEmpty(node[i]["string"]))
                         {
-                            result.Add(new NamedValue<int>((int)node[i]["value"].AsInt, (string)node[i]["string"]));
+                            result.Add(new NamedValue<int>(node[i]["value"].AsInt, (string)node[i]["string"]));
                         }
                     }
                 }
