@@ -154,7 +154,7 @@ namespace Selvinex.IO {
 			// Nets 0 to 9 are probed; a net counts as available when it can be opened.
 			for (byte port = 0; port < 10; port++) {
 				IntPtr handle;
-				if (Ntcan.canOpen(port, 0, -1, -1, 0, 0, out handle) == 0) {
+				if (Ntcan.canOpen(port, 0, -1, -1, 0, 0, out handle) == NtcanReturnCode.Ok) {
 					result.Add(port);
 					Ntcan.canClose(handle);
 				}
