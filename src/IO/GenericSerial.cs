@@ -25,7 +25,7 @@ namespace Selvinex.IO
 
 		internal const string COM_PREFIX = "COM";
 
-		private const string Rate_PREFIX = "@";
+		private const string RATE_PREFIX = "@";
 
 		public byte Com { get; private set; }
 
@@ -42,14 +42,14 @@ namespace Selvinex.IO
 		public static bool TryParse(string s, out GenericSerial result)
 		{
 			result = null;
-			string[] w = Strings.GetWords(s);
-			if (w.Length == 4)
-				if (w[0] == CommunicationPortInterfaceType.Serial.ToString())
-					if (w[1] == INTERFACE_VENDOR.ToString())
-						if (w[2].StartsWith(COM_PREFIX))
-							if (byte.TryParse(w[2].Substring(COM_PREFIX.Length), out byte com))
-								if (w[3].StartsWith(Rate_PREFIX))
-									if (Enum.TryParse(w[3].Substring(Rate_PREFIX.Length), out SerialPortBaudRate rate))
+			string[] words = Strings.GetWords(s);
+			if (words.Length == 4)
+				if (words[0] == CommunicationPortInterfaceType.Serial.ToString())
+					if (words[1] == INTERFACE_VENDOR.ToString())
+						if (words[2].StartsWith(COM_PREFIX))
+							if (byte.TryParse(words[2].Substring(COM_PREFIX.Length), out byte com))
+								if (words[3].StartsWith(RATE_PREFIX))
+									if (Enum.TryParse(words[3].Substring(RATE_PREFIX.Length), out SerialPortBaudRate rate))
 										result = new GenericSerial(com, rate);
 			return result != null;
 		}
