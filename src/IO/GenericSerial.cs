@@ -102,7 +102,7 @@ namespace Selvinex.IO
 
 		protected override void ClosePort()
 		{
-			Kernel32.ClearCommError(handle, out uint e, out Kernel32CommStat s);
+			Kernel32.ClearCommError(handle, out uint errors, out Kernel32CommStat state);
 			Kernel32.CloseHandle(handle);
 		}
 
@@ -143,7 +143,7 @@ namespace Selvinex.IO
 		protected override void ReceiveData(int limit, out byte[] data)
 		{
 			data = null;
-			if (!Kernel32.ClearCommError(handle, out uint command, out Kernel32CommStat state))
+			if (!Kernel32.ClearCommError(handle, out uint errors, out Kernel32CommStat state))
 				throw new Win32Exception(Marshal.GetLastWin32Error());
 			// Reads at most what the driver already holds, capped by limit. Example: 10 bytes
 			// queued with limit 4 reads 4 bytes; an empty queue skips the read and leaves data
