@@ -46,12 +46,12 @@ namespace Selvinex.IO
 		public static bool TryParse(string s, out HilscherEthercat result)
 		{
 			result = null;
-			string[] w = Strings.GetWords(s);
-			if (w.Length == 3)
-				if (w[0] == CommunicationPortInterfaceType.EtherCAT.ToString())
-					if (w[1] == INTERFACE_VENDOR.ToString())
-						if (w[2].StartsWith(CARD_PREFIX))
-							if (byte.TryParse(w[2].Substring(CARD_PREFIX.Length), out byte card))
+			string[] words = Strings.GetWords(s);
+			if (words.Length == 3)
+				if (words[0] == CommunicationPortInterfaceType.EtherCAT.ToString())
+					if (words[1] == INTERFACE_VENDOR.ToString())
+						if (words[2].StartsWith(CARD_PREFIX))
+							if (byte.TryParse(words[2].Substring(CARD_PREFIX.Length), out byte card))
 								result = new HilscherEthercat(card);
 			return result != null;
 		}

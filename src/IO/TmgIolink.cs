@@ -52,9 +52,9 @@ namespace Selvinex.IO
         public static bool TryParse(string s, out TmgIolink result)
         {
             result = null;
-            var ss = Strings.GetWords(s);
-            if (ss.Length == 3 && ss[0] == INTERFACE_TYPE.ToString() && ss[1] == INTERFACE_VENDOR.ToString())
-                result = new TmgIolink(ss[2]);
+            var words = Strings.GetWords(s);
+            if (words.Length == 3 && words[0] == INTERFACE_TYPE.ToString() && words[1] == INTERFACE_VENDOR.ToString())
+                result = new TmgIolink(words[2]);
             return result != null;
         }
 

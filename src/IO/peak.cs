@@ -278,13 +278,13 @@ namespace Selvinex.IO
 			{
 				if (Receive(out response))
 				{
-					var ss = response.Split(',');
+					var fields = response.Split(',');
 					// A five-field reply with "30" first and "4" fourth is reported as an overflow
 					// of the channels in the third field and is not taken as the answer, so
 					// polling goes on.
-					if ((ss.Length == 5) && (ss[0] == "30") && (ss[3] == "4"))
+					if ((fields.Length == 5) && (fields[0] == "30") && (fields[3] == "4"))
 					{
-						OnOverflow(new OverflowEvent(this, ss[2]));
+						OnOverflow(new OverflowEvent(this, fields[2]));
 					}
 					else
 					{
@@ -638,14 +638,14 @@ namespace Selvinex.IO
 		public static bool TryParse(string s, out Iq2Iolink result)
 		{
 			result = null;
-			var ss = Strings.GetWords(s);
-			if (ss.Length == 3)
+			var words = Strings.GetWords(s);
+			if (words.Length == 3)
 			{
-				if (ss[0] == INTERFACE_TYPE.ToString())
+				if (words[0] == INTERFACE_TYPE.ToString())
 				{
-					if (ss[1] == INTERFACE_VENDOR.ToString())
+					if (words[1] == INTERFACE_VENDOR.ToString())
 					{
-						result = new Iq2Iolink(ss[2]);
+						result = new Iq2Iolink(words[2]);
 					}
 				}
 			}
@@ -781,12 +781,12 @@ namespace Selvinex.IO
 		public static bool TryParse(string s, out IxxatCan result)
 		{
 			result = null;
-			var ss = Strings.GetWords(s);
-			if (ss.Length == 4)
+			var words = Strings.GetWords(s);
+			if (words.Length == 4)
 			{
-				if (ss[0] == INTERFACE_TYPE.ToString())
+				if (words[0] == INTERFACE_TYPE.ToString())
 				{
-					if (ss[1] == INTERFACE_VENDOR.ToString() && ss[2].StartsWith(ID_PREFIX) && long.TryParse(ss[2].Substring(ID_PREFIX.Length), out long id) && ss[3].StartsWith("@") && Enum.TryParse(ss[3].Substring("@".Length), out CanPortBaudRate rate))
+					if (words[1] == INTERFACE_VENDOR.ToString() && words[2].StartsWith(ID_PREFIX) && long.TryParse(words[2].Substring(ID_PREFIX.Length), out long id) && words[3].StartsWith("@") && Enum.TryParse(words[3].Substring("@".Length), out CanPortBaudRate rate))
 					{
 						result = new IxxatCan(id, rate);
 					}
