@@ -35,7 +35,7 @@ namespace Selvinex.IO {
 			CanPortBaudRate rate;
 
 			string[] words = Strings.GetWords(s);
-			if (words.Length == 4 && words[0] == CommunicationPortInterfaceType.CAN.ToString() && words[1] == CommunicationPortInterfaceVendor.ESD.ToString() && words[2].StartsWith(NET_PREFIX) && byte.TryParse(words[2].Substring(NET_PREFIX.Length), out net) && words[3].StartsWith("@") && Enum.TryParse<CanPortBaudRate>(words[3].Substring("@".Length), out rate)) {
+			if (words.Length == 4 && words[0] == CommunicationPortInterfaceType.CAN.ToString() && words[1] == CommunicationPortInterfaceVendor.ESD.ToString() && words[2].StartsWith(NET_PREFIX) && byte.TryParse(words[2].Substring(NET_PREFIX.Length), out net) && words[3].StartsWith(BAUD_PREFIX) && Enum.TryParse<CanPortBaudRate>(words[3].Substring(BAUD_PREFIX.Length), out rate)) {
 				result = new EsdCan(net, rate);
 			}
 

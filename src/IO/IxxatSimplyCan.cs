@@ -76,11 +76,11 @@ namespace Selvinex.IO
                             // to COM255 are accepted while COM256 fails.
                             if (byte.TryParse(words[2].Substring(COM_PREFIX.Length), out byte com))
                             {
-                                if (words[3].StartsWith("@"))
+                                if (words[3].StartsWith(BAUD_PREFIX))
                                 {
                                     // Enum.TryParse accepts either a CanPortBaudRate member name
                                     // or an integer string after the @.
-                                    if (Enum.TryParse(words[3].Substring("@".Length), out CanPortBaudRate baud))
+                                    if (Enum.TryParse(words[3].Substring(BAUD_PREFIX.Length), out CanPortBaudRate baud))
                                     {
                                         result = new IxxatSimplyCan(com, baud);
                                     }

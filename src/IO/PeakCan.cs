@@ -44,8 +44,8 @@ namespace Selvinex.IO
                 {
                     if (words[1] == CommunicationPortInterfaceVendor.PEAK.ToString() &&
                         Enum.TryParse(words[2], out device) &&
-                        words[3].StartsWith("@") &&
-                            Enum.TryParse(words[3].Substring("@".Length), out rate))
+                        words[3].StartsWith(BAUD_PREFIX) &&
+                            Enum.TryParse(words[3].Substring(BAUD_PREFIX.Length), out rate))
                     {
                         result = new PeakCan(
                             device: device,

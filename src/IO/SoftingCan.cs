@@ -90,8 +90,8 @@ namespace Selvinex.IO
             if (tokens.Length == 4 &&
                 tokens[0] == CommunicationPortInterfaceType.CAN.ToString() &&
                 tokens[1] == CommunicationPortInterfaceVendor.Softing.ToString() &&
-                tokens[3].StartsWith("@") &&
-                Enum.TryParse<CanPortBaudRate>(tokens[3].Substring("@".Length), out rate))
+                tokens[3].StartsWith(BAUD_PREFIX) &&
+                Enum.TryParse<CanPortBaudRate>(tokens[3].Substring(BAUD_PREFIX.Length), out rate))
                 result = new SoftingCan(tokens[2], rate);
 
             return (result != null);

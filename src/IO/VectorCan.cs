@@ -51,8 +51,8 @@ namespace Selvinex.IO
         words[1] == CommunicationPortInterfaceVendor.Vector.ToString() &&
         words[2].StartsWith(CHANNEL_PREFIX) &&
         Byte.TryParse(words[2].Substring(CHANNEL_PREFIX.Length), out index) &&
-        words[3].StartsWith("@") &&
-        Enum.TryParse(words[3].Substring("@".Length), out br))
+        words[3].StartsWith(BAUD_PREFIX) &&
+        Enum.TryParse(words[3].Substring(BAUD_PREFIX.Length), out br))
       {
         result = new VectorCan(index, br);
       }

@@ -786,7 +786,7 @@ namespace Selvinex.IO
 			{
 				if (words[0] == INTERFACE_TYPE.ToString())
 				{
-					if (words[1] == INTERFACE_VENDOR.ToString() && words[2].StartsWith(ID_PREFIX) && long.TryParse(words[2].Substring(ID_PREFIX.Length), out long id) && words[3].StartsWith("@") && Enum.TryParse(words[3].Substring("@".Length), out CanPortBaudRate rate))
+					if (words[1] == INTERFACE_VENDOR.ToString() && words[2].StartsWith(ID_PREFIX) && long.TryParse(words[2].Substring(ID_PREFIX.Length), out long id) && words[3].StartsWith(BAUD_PREFIX) && Enum.TryParse(words[3].Substring(BAUD_PREFIX.Length), out CanPortBaudRate rate))
 					{
 						result = new IxxatCan(id, rate);
 					}
