@@ -197,11 +197,11 @@ namespace Selvinex.IO
     /// <returns>The serial numbers of the devices found.</returns>
     public static String[] Find()
     {
-      var result= new SelvinexUsbScan();
-      result.Launch();
+      var scan= new SelvinexUsbScan();
+      scan.Launch();
       // Waits up to 3000 ms; a scan that is still running then leaves Result as the empty default.
-      result.Terminate(3000);
-      return result.Result;
+      scan.Terminate(3000);
+      return scan.Result;
     }
     #endregion
     #region Interop
