@@ -55,11 +55,11 @@ namespace Selvinex.IO
 
         public WinUsbPipe(string path)
         {
-            var unit = (Path = path).Split('#');
-            Vid = UInt16.Parse(unit[1].Substring(unit[1].IndexOf("VID_", StringComparison.InvariantCultureIgnoreCase) + 4, 4), NumberStyles.HexNumber);
-            Pid = UInt16.Parse(unit[1].Substring(unit[1].IndexOf("PID_", StringComparison.InvariantCultureIgnoreCase) + 4, 4), NumberStyles.HexNumber);
-            Unique = unit[2];
-            Guid = Guid.Parse(unit[3]);
+            var parts = (Path = path).Split('#');
+            Vid = UInt16.Parse(parts[1].Substring(parts[1].IndexOf("VID_", StringComparison.InvariantCultureIgnoreCase) + 4, 4), NumberStyles.HexNumber);
+            Pid = UInt16.Parse(parts[1].Substring(parts[1].IndexOf("PID_", StringComparison.InvariantCultureIgnoreCase) + 4, 4), NumberStyles.HexNumber);
+            Unique = parts[2];
+            Guid = Guid.Parse(parts[3]);
         }
 
         public override string ToString()
