@@ -69,10 +69,8 @@ namespace Selvinex.IO
       Vxlapi.Assert(Vxlapi.xlGetDriverConfig(ref configuration));
 
       // Only a non-virtual CAN channel whose mask equals Access is opened; the first match wins.
-      foreach (var i in configuration.Channels)
+      foreach (var channelInfo in configuration.Channels)
       {
-        var channelInfo = i;
-
         if (channelInfo.ChannelMask == Access && channelInfo.BusOptions.Bus == VxlapiBusType.Can && channelInfo.ChannelType != VxlapiHardwareType.Virtual)
         {
           // Init access is requested only when the channel's bitrate differs from Rate, the only
@@ -160,7 +158,7 @@ namespace Selvinex.IO
 
           if (size > 0)
           {
-            if (messages[0].Type == VxlapiMessageType.ReceiveMessage && (UInt16)messages[0].Data.Can.Flags == 0)
+            if (messages[0].Type == VxlapiMessageType.ReceiveMessage && messages[0].Data.Can.Flags == VxlapiCanFlags.None)
             {
               // The length is clamped to 8 for the first length argument and to 15 for the second.
               frame = new CanFrame(messages[0].Data.Can.Identifier, (int)Math.Min(messages[0].Data.Can.Length, (UInt16)8), (int)Math.Min(messages[0].Data.Can.Length, (UInt16)15), messages[0].Data.Can.Frame);
