@@ -39,7 +39,7 @@ namespace Selvinex.IO
       result = null;
 
       Byte index;
-      CanPortBaudRate br;
+      CanPortBaudRate rate;
 
       // Needs exactly four words: "CAN", "Vector", "Channel<n>" with n a byte, and "@" followed by
       // a CanPortBaudRate value.
@@ -52,9 +52,9 @@ namespace Selvinex.IO
         words[2].StartsWith(CHANNEL_PREFIX) &&
         Byte.TryParse(words[2].Substring(CHANNEL_PREFIX.Length), out index) &&
         words[3].StartsWith(BAUD_PREFIX) &&
-        Enum.TryParse(words[3].Substring(BAUD_PREFIX.Length), out br))
+        Enum.TryParse(words[3].Substring(BAUD_PREFIX.Length), out rate))
       {
-        result = new VectorCan(index, br);
+        result = new VectorCan(index, rate);
       }
 
       return result != null;
