@@ -78,9 +78,9 @@ namespace Selvinex.IO
             Pcanbasic.Assert(
                 Pcanbasic.CAN_Initialize(Device, rate, 0, 0, 0));
 
-            uint temp = 0;
+            uint filter = 0;
             Pcanbasic.Assert(
-                Pcanbasic.CAN_SetValue(Device, PcanbasicParameterType.MessageFilter, ref temp, sizeof(uint)));
+                Pcanbasic.CAN_SetValue(Device, PcanbasicParameterType.MessageFilter, ref filter, sizeof(uint)));
         }
 
         protected sealed override void ClosePort()

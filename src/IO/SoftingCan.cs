@@ -181,13 +181,13 @@ namespace Selvinex.IO
             // Ranges accumulate, so the filter widens with every call until reopened.
             filter.Add(((ulong)first << 32) | last);
 
-            // min is actually the largest "last" of all ranges, used as the reference identifier.
-            uint min = 0x00;
+            // reference is the largest "last" of all ranges, used as the reference identifier.
+            uint reference = 0x00;
             foreach (var value in filter)
             {
-                var f = (uint)value;
-                if (min < f)
-                    min = f;
+                var upper = (uint)value;
+                if (reference < upper)
+                    reference = upper;
             }
 
             uint mask = 0;
@@ -198,23 +198,23 @@ namespace Selvinex.IO
             foreach (var value in filter)
             {
                 for (uint i = (uint)(value >> 32); i <= (uint)value; i++)
-                    mask |= min ^ i;
+                    mask |= reference ^ i;
             }
             mask = ~mask;
 
 
             // A reference within 11 bits selects the standard filter and blocks extended frames;
             // otherwise the reverse.
-            if (min <= 2047u)
+            if (reference <= 2047u)
             {
-                settings.AccCodeStd = (int)(min & mask & 2047u);
+                settings.AccCodeStd = (int)(reference & mask & 2047u);
                 settings.AccMaskStd = (int)(mask & 2047u);
                 settings.AccCodeExt = settings.AccMaskExt = -1;
             }
             else
             {
                 settings.AccCodeStd = settings.AccMaskStd = -1;
-                settings.AccCodeExt = (int)(min & mask);
+                settings.AccCodeExt = (int)(reference & mask);
                 settings.AccMaskExt = (int)mask;
             }
 
