@@ -284,10 +284,10 @@ namespace Selvinex.IO
             }
 
             // Host:=COMMUNICATION READY ; Config:=ENABLED
-            Cifx32dll.Assert(Cifx32dll.xChannelHostState(chandle, 1 /* CIFX_HOST_STATE_READY */, out int timeout, 100));
+            Cifx32dll.Assert(Cifx32dll.xChannelHostState(chandle, 1 /* CIFX_HOST_STATE_READY */, out int state, 100));
 
             // assemble
-            Cifx32dll.Assert(Cifx32dll.xChannelConfigLock(chandle, 0 /* CIFX_CONFIGURATION_CONFIGURATION_LOCK */, out timeout, 100));
+            Cifx32dll.Assert(Cifx32dll.xChannelConfigLock(chandle, 0 /* CIFX_CONFIGURATION_CONFIGURATION_LOCK */, out state, 100));
 
             // reset
             Cifx32dll.Assert(Cifx32dll.xChannelReset(chandle, 1 /* CIFX_SYSTEM_START */, 100));
@@ -298,10 +298,10 @@ namespace Selvinex.IO
               BitConverter.GetBytes(1u), BitConverter.GetBytes(-2)));
 
             // set configured state
-            Cifx32dll.Assert(Cifx32dll.xChannelConfigLock(chandle, 1 /* CIFX_CONFIGURATION_CONFIGURATION_UNLOCK */, out timeout, 100));
+            Cifx32dll.Assert(Cifx32dll.xChannelConfigLock(chandle, 1 /* CIFX_CONFIGURATION_CONFIGURATION_UNLOCK */, out state, 100));
 
             // wait (up to 6 s) for cyclic data exchange
-            Cifx32dllReturnCode code = Cifx32dll.xChannelBusState(chandle, 1 /* CIFX_BUS_STATE_ON */, out timeout, 6000);
+            Cifx32dllReturnCode code = Cifx32dll.xChannelBusState(chandle, 1 /* CIFX_BUS_STATE_ON */, out state, 6000);
             // DevNoComFlag is tolerated, so opening succeeds even if cyclic exchange has not
             // started yet. Any other non-OK code throws.
             if (code != Cifx32dllReturnCode.DevNoComFlag)
@@ -322,8 +322,8 @@ namespace Selvinex.IO
             try
             {
                 AcyclicQuery(32 /* MODULE */, 12050 /* RCX_SET_CONFIG_MODE_REQ */);
-                Cifx32dll.Assert(Cifx32dll.xChannelBusState(chandle, 0 /* CIFX_BUS_STATE_OFF */, out int timeout, 100));
-                Cifx32dll.Assert(Cifx32dll.xChannelHostState(chandle, 0 /* CIFX_HOST_STATE_NOT_READY */, out timeout, 100));
+                Cifx32dll.Assert(Cifx32dll.xChannelBusState(chandle, 0 /* CIFX_BUS_STATE_OFF */, out int state, 100));
+                Cifx32dll.Assert(Cifx32dll.xChannelHostState(chandle, 0 /* CIFX_HOST_STATE_NOT_READY */, out state, 100));
             }
             finally
             {
