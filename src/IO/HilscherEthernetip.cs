@@ -258,9 +258,9 @@ namespace Selvinex.IO
         {
             Cifx32dll.Assert(Cifx32dll.xChannelPutPacket(chandle, ref request, 100));
 
-            DateTime time = DateTime.Now.AddMilliseconds(500);
+            DateTime deadline = DateTime.Now.AddMilliseconds(500);
 
-            while (time > DateTime.Now)
+            while (deadline > DateTime.Now)
             {
                 Cifx32dllPacket response;
                 Cifx32dllReturnCode rc = Cifx32dll.xChannelGetPacket(chandle, Marshal.SizeOf(typeof(Cifx32dllPacket)), out response, 0);

@@ -116,14 +116,14 @@ namespace Selvinex.IO
             // The 8-second deadline is taken before the reset, which may itself wait up to 8000
             // ms. If the reset uses the whole time, the loop throws on its first pass without
             // reading the state.
-            DateTime time = DateTime.Now.AddSeconds(8);
+            DateTime deadline = DateTime.Now.AddSeconds(8);
 
             Cif32dll.Assert(Cif32dll.DevReset(Card, Cif32dllResetMode.Warm, 8000));
 
             // Reads task 2 state every 100 ms until the master reports Operate.
             do
             {
-                if (time > DateTime.Now)
+                if (deadline > DateTime.Now)
                 {
                     Thread.Sleep(100);
                     Cif32dll.Assert(Cif32dll.DevGetTaskState(Card, 2, (UInt16)Marshal.SizeOf(typeof(Cif32dllDpmState)), out dpmState));
