@@ -51,13 +51,13 @@ namespace Selvinex.IO
             // The list is taken first so that the returned summary describes the same position
             // that FT_Open uses. Index must be below the number of listed devices for the lookup
             // at the end to succeed.
-            FtdiDeviceSummary[] summary = GetDeviceList();
+            FtdiDeviceSummary[] summaries = GetDeviceList();
 
             // The handle written here is kept in the field and reused by every other instance
             // method until Close.
             Wrapping.Ftd2xx.Assert(Wrapping.Ftd2xx.FT_Open(Index, out handle));
 
-            return summary[Index];
+            return summaries[Index];
         }
 
         /// <summary>
