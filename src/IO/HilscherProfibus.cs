@@ -195,8 +195,8 @@ namespace Selvinex.IO
                 {
                     // Command 66 for the slave's address; the diagnostic data starts at byte 8,
                     // with its length taken from reply byte 5.
-                    Byte[] command = BoardQuery(66, new Byte[] { ((HilscherProfibusSlave)slave).Address, 0, 0, 0, 0, 0, 10, 1 });
-                    diagnostics = new ProfibusPortDiagnostics(command, 8, command[5]);
+                    Byte[] reply = BoardQuery(66, new Byte[] { ((HilscherProfibusSlave)slave).Address, 0, 0, 0, 0, 0, 10, 1 });
+                    diagnostics = new ProfibusPortDiagnostics(reply, 8, reply[5]);
 
                     // New diagnostics are reported and stored only when they differ from the
                     // stored ones; unchanged diagnostics yield null.
@@ -266,9 +266,9 @@ namespace Selvinex.IO
         {
             // Command 80; byte 3 of the reply is a rate code mapped to bits per second. Code 5 and
             // any unknown code give 0.
-            Byte[] command = BoardQuery(80, new Byte[] { 0, 127, 0, 0, 4 });
+            Byte[] reply = BoardQuery(80, new Byte[] { 0, 127, 0, 0, 4 });
 
-            switch (command[3])
+            switch (reply[3])
             {
                 case 0: return 9600;
                 case 1: return 19200;

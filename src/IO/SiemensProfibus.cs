@@ -212,8 +212,8 @@ namespace Selvinex.IO
                     if (Marshal.ReadInt16(pointer, 425986 + (16 * i)) != 0)
                     {
                         // The length goes in as the buffer size and comes back as the bytes read.
-                        ushort result = (ushort)input.Length;
-                        if (Dpbase.DP_read_slv_par(handle, i, 1, ref result, input, out DpbaseErrorInfo readInfo) == DpbaseErrorClass.Ok)
+                        ushort length = (ushort)input.Length;
+                        if (Dpbase.DP_read_slv_par(handle, i, 1, ref length, input, out DpbaseErrorInfo readInfo) == DpbaseErrorClass.Ok)
                         {
                             // Fetches the access reference that WriteData and ReadData later put
                             // into their acyclic messages for this slave.
