@@ -126,7 +126,6 @@ namespace Selvinex.IO
         {
             SimplycanCanMessage frame = new SimplycanCanMessage();
 
-            int result;
             sbyte code;
 
             // Frames are read and discarded while simply_receive returns a positive code. A zero
@@ -135,11 +134,10 @@ namespace Selvinex.IO
             do
             {
                 code = Simplycan.simply_receive(ref frame);
-                result = code;
             }
             while (code > 0);
 
-            Simplycan.Assert(result == 0);
+            Simplycan.Assert(code == 0);
         }
 
         /// <summary>
