@@ -8,7 +8,7 @@ namespace Selvinex.Tests
 {
     public class IoTests
     {
-        // P1: every port family's text is recognised as its own class and printed back as given.
+        // Every port family's text is recognised as its own class and printed back as given.
         [Theory]
         [InlineData("Serial Generic COM3 @115200", typeof(GenericSerial))]
         [InlineData("Serial SELVINEX USB2 @9600", typeof(SelvinexSerial))]

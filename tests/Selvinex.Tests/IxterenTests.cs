@@ -48,7 +48,6 @@ namespace Selvinex.Tests
             return file;
         }
 
-        // X3
         [Fact]
         public void VirtualSocketFromAParameterSetReadsWritesLogsInAndDecodesStatus()
         {
@@ -111,7 +110,6 @@ namespace Selvinex.Tests
                 socket.EncodeControl(IxterenControlFlags.FastStop, 258, 3, -4));
         }
 
-        // X4
         [Fact]
         public void ParameterSetSavesAndLoadsRawDataAndConvertsByteOrder()
         {
@@ -205,7 +203,6 @@ namespace Selvinex.Tests
             return socket;
         }
 
-        // X1
         [Fact]
         public void GripperOverEthernetIdentifiesLogsInTakesAuthorityMovesGripsAndKeepsFiles()
         {

@@ -17,7 +17,7 @@ using Xunit;
 namespace Selvinex.Tests
 {
     /// <summary>
-    /// P2-P5: TCP, HTTP/FTP, the module JSON API and the HMS IP-config protocol against stand-ins on this machine.
+    /// TCP, HTTP/FTP, the module JSON API and the HMS IP-config protocol against stand-ins on this machine.
     /// GenericEthernet fixes ports 80 and 21, so every test class that serves them joins this collection.
     /// </summary>
     [Collection(NetworkTests.FixedPorts)]

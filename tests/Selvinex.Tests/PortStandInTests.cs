@@ -30,7 +30,6 @@ namespace Selvinex.Tests
             Assert.Equal(250.0, check.NumericValue);
         }
 
-        // S7, S4
         [Fact]
         public void SmpRunsOverCanAndProfibusStandInPorts()
         {
@@ -63,7 +62,7 @@ namespace Selvinex.Tests
                 connection.ExecuteCommand(SmpCmdCode.CMD_STOP);
                 Assert.Equal(5.5f, positions.Last());
 
-                // S4 over Profibus: two callers, each on a thread of its own, query modules 12 and 13 at once through the pipe;
+                // Over Profibus, two callers, each on a thread of its own, query modules 12 and 13 at once through the pipe;
                 // every answer is from the module asked.
                 var pipe = new ProtocolPipe(socket);
                 pipe.Launch();
@@ -82,7 +81,6 @@ namespace Selvinex.Tests
             }
         }
 
-        // F5
         [Fact]
         public void FlashingRunsOverCanAndProfibusStandInPorts()
         {
@@ -121,7 +119,6 @@ namespace Selvinex.Tests
             }
         }
 
-        // D1
         [Fact]
         public void SdpMemberRunsOverAStandInCyclicPort()
         {
@@ -210,7 +207,6 @@ namespace Selvinex.Tests
             Assert.Equal((IxterenControlFlags.FastStop | IxterenControlFlags.PosAbsolute, 5000), (control, target));
         }
 
-        // X2
         [Fact]
         public void GripperRunsOverCanServiceFieldbusAndIolinkStandInPorts()
         {

@@ -53,7 +53,6 @@ namespace Selvinex.Tests
 
     public class SmpTests
     {
-        // S1
         [Fact]
         public void SearchFindsTheModulesAndGetConfigGivesTheIdentity()
         {
@@ -112,7 +111,6 @@ namespace Selvinex.Tests
             Assert.False(new RequestMessage(1, SmpCmdCode.GET_STATE).CanTrigger(ResponseMessage.Interpret(1, SmpCmdCode.CMD_ERROR, new byte[] { 4 })));
         }
 
-        // S2
         [Fact]
         public void ModuleCommandsRunAgainstTheModule()
         {
@@ -149,7 +147,6 @@ namespace Selvinex.Tests
             }
         }
 
-        // S3
         [Fact]
         public void ParametersAreReadAndWrittenIncludingALongOne()
         {
@@ -195,7 +192,6 @@ namespace Selvinex.Tests
             Assert.False(FragmentationSocket.ValidFragment(new byte[] { 4, 134, 0, 0, 0 }, 8));
         }
 
-        // S4
         [Fact]
         public void ThePipeQueriesAndSearchesOnItsWorkerThread()
         {
@@ -225,7 +221,6 @@ namespace Selvinex.Tests
             }
         }
 
-        // S7
         [Fact]
         public void AFragmentedRequestIsAcknowledgedWhileAnotherSlaveAnswers()
         {
@@ -253,7 +248,6 @@ namespace Selvinex.Tests
             }
         }
 
-        // L1
         [Fact]
         public void LegacyModulesAreIdentifiedAndCommanded()
         {
@@ -313,7 +307,6 @@ namespace Selvinex.Tests
   <table name=""Writing Order""><row a=""0x7D75"" b=""0x7D24"" /></table>
 </meta>";
 
-        // S5
         [Fact]
         public void SpecificationMakesAConfigurationThatConvertsUnitsAndRoundTripsThroughAFile()
         {
@@ -360,7 +353,6 @@ namespace Selvinex.Tests
             finally { File.Delete(file); }
         }
 
-        // S6
         [Fact]
         public void PtaRecordKeepsItsChecksumsAndListsItsSettings()
         {
@@ -391,7 +383,6 @@ namespace Selvinex.Tests
             Assert.Equal("5", settings.First(i => i.Parameter == SmpLegacyParameter.Id).Value);
         }
 
-        // L2
         [Fact]
         public void LegacyConfigurationFilesRoundTripAndDatesReadAsWritten()
         {
