@@ -264,7 +264,7 @@ namespace Selvinex.IOL
                 while (endTime > DateTime.Now);
 
                 // The state stays on error.
-                if (Error != 0)
+                if (Error != SmpErrorCode.NO_ERROR)
                 {
                     // Error is read after both rounds, so it reflects the last input polled, and
                     // {0} receives its value.
@@ -331,7 +331,7 @@ namespace Selvinex.IOL
                     {
                         // The connection broke down, for example because the module needs maintenance service.
 
-                        if (Error != 0)
+                        if (Error != SmpErrorCode.NO_ERROR)
                         {
                             throw new ErrorInfo(Localizer.GetString(TEXT_ACKNOWLEDGE_ERROR_CODE_FAILED, Error));
                         }
@@ -427,7 +427,7 @@ namespace Selvinex.IOL
                     {
                         // The connection broke down, for example because the module needs maintenance service.
 
-                        if (Error != 0)
+                        if (Error != SmpErrorCode.NO_ERROR)
                         {
                             throw new ErrorInfo(Localizer.GetString(TEXT_ACKNOWLEDGE_ERROR_CODE_FAILED, Error));
                         }
@@ -521,7 +521,7 @@ namespace Selvinex.IOL
                     {
                         // The connection broke down, for example because the module needs maintenance service.
 
-                        if (Error != 0)
+                        if (Error != SmpErrorCode.NO_ERROR)
                         {
                             throw new ErrorInfo(Localizer.GetString(TEXT_ACKNOWLEDGE_ERROR_CODE_FAILED, Error));
                         }
@@ -609,7 +609,7 @@ namespace Selvinex.IOL
                     {
                         // The connection broke down, for example because the module needs maintenance service.
 
-                        if (Error != 0)
+                        if (Error != SmpErrorCode.NO_ERROR)
                         {
                             throw new ErrorInfo(Localizer.GetString(TEXT_ACKNOWLEDGE_ERROR_CODE_FAILED, Error));
                         }
