@@ -97,10 +97,10 @@ namespace Selvinex.IOL {
       this.enumeration = enumeration;
 
       foreach(var item in Enum.GetValues(this.enumeration)) {
-        var i = (Enum) item;
+        var member = (Enum) item;
 
         // Convert.ToUInt32 throws OverflowException for an enum member with a negative value.
-        Keys.Add(new NamedValue<uint>(Convert.ToUInt32(i), i.ToString(), i.GetEnglishString(), i.GetGermanString(), string.Empty));
+        Keys.Add(new NamedValue<uint>(Convert.ToUInt32(member), member.ToString(), member.GetEnglishString(), member.GetGermanString(), string.Empty));
       }
     }
 
