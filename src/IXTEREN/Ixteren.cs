@@ -265,7 +265,7 @@ namespace Selvinex.IXTEREN
             string abbreviation;
 
             // fieldbus suffix for electric grippers
-            if ((int) gripper >= 6 && (int) gripper <= 27
+            if (gripper >= IxterenGripperType.EGU50NB && gripper <= IxterenGripperType.EGU80MSD
                 && fieldbus != null && GetFieldbusAbbreviation(fieldbus.Value, out abbreviation))
                 return Localizer.GetString(gripper).Insert(6, "-" + abbreviation);
             else
@@ -280,8 +280,7 @@ namespace Selvinex.IXTEREN
         /// </param>
         public static bool IsEGI(IxterenGripperType type)
         {
-            // Numeric value 0 is tested directly, and EGI_80 is tested by name.
-            return (int) type == 0 || type == IxterenGripperType.EGI_80;
+            return type == IxterenGripperType.EGI_40 || type == IxterenGripperType.EGI_80;
         }
 
         /// <summary>
@@ -294,8 +293,8 @@ namespace Selvinex.IXTEREN
         {
             // Two separate ranges, 6 to 13 and 20 to 27, with IsEGK's 14 to 19 falling between
             // them, so no type number is in both IsEGU and IsEGK.
-            return ((int) type >= 6 && (int) type <= 13) ||
-                   ((int) type >= 20 && (int) type <= 27);
+            return (type >= IxterenGripperType.EGU50NB && type <= IxterenGripperType.EGU80MB) ||
+                   (type >= IxterenGripperType.EGU50NSD && type <= IxterenGripperType.EGU80MSD);
         }
 
         /// <summary>
@@ -307,7 +306,7 @@ namespace Selvinex.IXTEREN
         public static bool IsEGK(IxterenGripperType type)
         {
             // Covers exactly the gap of 14 to 19 that IsEGU leaves out.
-            return (int) type >= 14 && (int) type <= 19;
+            return type >= IxterenGripperType.EGK25NB && type <= IxterenGripperType.EGK50MB;
         }
 
         /// <summary>
@@ -321,9 +320,9 @@ namespace Selvinex.IXTEREN
             // Three named types plus the upper four numbers of each block: 10 to 13 and 24 to 27
             // from the IsEGU ranges, and 17 to 19 from the IsEGK range.
             return type == IxterenGripperType.EGI_80 || type == IxterenGripperType.EGL2_90 || type == IxterenGripperType.EGL_C
-                   || ((int) type >= 10 && (int) type <= 13)
-                   || ((int) type >= 17 && (int) type <= 19)
-                   || ((int) type >= 24 && (int) type <= 27);
+                   || (type >= IxterenGripperType.EGU50MB && type <= IxterenGripperType.EGU80MB)
+                   || (type >= IxterenGripperType.EGK25MB && type <= IxterenGripperType.EGK50MB)
+                   || (type >= IxterenGripperType.EGU50MSD && type <= IxterenGripperType.EGU80MSD);
         }
 
         /// <summary>
@@ -335,7 +334,7 @@ namespace Selvinex.IXTEREN
         public static bool HasDustSeal(IxterenGripperType type)
         {
             // Equal to the upper IsEGU range, so every type with a dust seal also counts as IsEGU.
-            return (int) type >= 20 && (int) type <= 27;
+            return type >= IxterenGripperType.EGU50NSD && type <= IxterenGripperType.EGU80MSD;
         }
 
         /// <summary>
