@@ -513,20 +513,20 @@ namespace Selvinex.IXTEREN
         {
             // The order follows the sorted resource list, so callers receive the versions in the
             // same order as GetParameterMetadataResources.
-            var filenames = new List<Version>();
+            var versions = new List<Version>();
 
             foreach (string resource in GetParameterMetadataResources())
             {
                 // LastIndexOf finds the file name closest to the end, so a namespace prefix before
                 // it does not matter.
                 int begin = resource.LastIndexOf(PARAMETER_FILE_NAME);
-                Version filename;
+                Version version;
                 
-                if (Version.TryParse(resource.Substring(begin + PARAMETER_FILE_NAME.Length + 1, resource.Length - begin - PARAMETER_FILE_NAME.Length - PARAMETER_FILE_EXTENSION.Length - 2), out filename))
-                    filenames.Add(filename);
+                if (Version.TryParse(resource.Substring(begin + PARAMETER_FILE_NAME.Length + 1, resource.Length - begin - PARAMETER_FILE_NAME.Length - PARAMETER_FILE_EXTENSION.Length - 2), out version))
+                    versions.Add(version);
             }
 
-            return filenames.ToArray();
+            return versions.ToArray();
         }
 
         #endregion
