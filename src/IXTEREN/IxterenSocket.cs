@@ -778,7 +778,7 @@ namespace Selvinex.IXTEREN
             try
             {
                 // When gpe is false the added term is 0, so the flags are just FastStop.
-                var flags = (IxterenControlFlags)(IxterenControlFlags.FastStop | (gpe ? IxterenControlFlags.ActivateGpe : 0));
+                var flags = IxterenControlFlags.FastStop | (gpe ? IxterenControlFlags.ActivateGpe : 0);
 
                 WriteControl(flags);
                 WriteControl(flags | IxterenControlFlags.Ref);
@@ -820,10 +820,10 @@ namespace Selvinex.IXTEREN
         {
             try
             {
-                var flags = (IxterenControlFlags)(IxterenControlFlags.FastStop | (gpe ? IxterenControlFlags.ActivateGpe : 0));
+                var flags = IxterenControlFlags.FastStop | (gpe ? IxterenControlFlags.ActivateGpe : 0);
 
                 WriteControl(flags, (int)(position * 1000), (int)(velocity * 1000), null);
-                WriteControl((IxterenControlFlags)((uint)flags | (uint)(relative ? IxterenControlFlags.PosRelative : IxterenControlFlags.PosAbsolute)));
+                WriteControl(flags | (relative ? IxterenControlFlags.PosRelative : IxterenControlFlags.PosAbsolute));
 
                 var limit = DateTime.Now.AddMilliseconds(timeout);
 
@@ -866,10 +866,10 @@ namespace Selvinex.IXTEREN
         {
             try
             {
-                var flags = (IxterenControlFlags)(IxterenControlFlags.FastStop | (gpe ? IxterenControlFlags.ActivateGpe : 0));
+                var flags = IxterenControlFlags.FastStop | (gpe ? IxterenControlFlags.ActivateGpe : 0);
 
                 WriteControl(flags, null, (int)(velocity * 1000), null);
-                WriteControl((IxterenControlFlags)((uint)flags | (uint)(positive ? IxterenControlFlags.JogPositive : IxterenControlFlags.JogNegative)));
+                WriteControl(flags | (positive ? IxterenControlFlags.JogPositive : IxterenControlFlags.JogNegative));
 
                 var limit = DateTime.Now.AddMilliseconds(timeout);
 
@@ -927,7 +927,7 @@ namespace Selvinex.IXTEREN
         {
             try
             {
-                var flags = (IxterenControlFlags)(IxterenControlFlags.FastStop | (force < 0 ? IxterenControlFlags.GripDir : 0) | (gpe ? IxterenControlFlags.ActivateGpe : 0));
+                var flags = IxterenControlFlags.FastStop | (force < 0 ? IxterenControlFlags.GripDir : 0) | (gpe ? IxterenControlFlags.ActivateGpe : 0);
 
                 WriteControl(flags, null, IsLegacy ? null : 0, (int)(IsLegacy ? Math.Abs(force) * 1000 : Math.Abs(force)));
                 WriteControl(flags | IxterenControlFlags.GrpWp);
@@ -987,7 +987,7 @@ namespace Selvinex.IXTEREN
         {
             try
             {
-                var flags = (IxterenControlFlags)(IxterenControlFlags.FastStop | (force < 0 ? IxterenControlFlags.GripDir : 0) | (gpe ? IxterenControlFlags.ActivateGpe : 0));
+                var flags = IxterenControlFlags.FastStop | (force < 0 ? IxterenControlFlags.GripDir : 0) | (gpe ? IxterenControlFlags.ActivateGpe : 0);
 
                 WriteControl(flags, null, IsLegacy ? null : 0, (int)(IsLegacy ? Math.Abs(force) * 1000 : Math.Abs(force)));
                 WriteControl(flags | IxterenControlFlags.GrpWp);
@@ -1036,7 +1036,7 @@ namespace Selvinex.IXTEREN
         {
             try
             {
-                var flags = (IxterenControlFlags)(IxterenControlFlags.FastStop | (force < 0 ? IxterenControlFlags.GripDir : 0) | (gpe ? IxterenControlFlags.ActivateGpe : 0));
+                var flags = IxterenControlFlags.FastStop | (force < 0 ? IxterenControlFlags.GripDir : 0) | (gpe ? IxterenControlFlags.ActivateGpe : 0);
 
                 WriteControl(flags, null, (int)(Math.Abs(velocity) * 1000), (int)(IsLegacy ? Math.Abs(force) * 1000 : Math.Abs(force)));
                 WriteControl(flags | IxterenControlFlags.GrpWp);
