@@ -17,7 +17,6 @@ using System.Threading;
 using Selvinex.Common;
 using Selvinex.IO;
 using static Selvinex.Common.Localizer;
-using Z = Selvinex.Common.Bytes;
 
 namespace Selvinex.IXTEREN
 {
@@ -402,7 +401,7 @@ namespace Selvinex.IXTEREN
 
                         if (parameter.Descriptor.Write == IxterenUserLevel.NO_ACCESS && parameter.Descriptor.Read != IxterenUserLevel.NO_ACCESS)
                             ex.AddNotice(GetString(writeFormatRight, parameter.Descriptor.Write));
-                        else if (@lastReceivedUser != null && @lastReceivedUser < parameter.Descriptor.Write)
+                        else if (lastReceivedUser != null && lastReceivedUser < parameter.Descriptor.Write)
                         {
                             ex.AddNotice(GetString(("The current user is {0}", "Der aktuelle Nutzer ist {0}"), lastReceivedUser));
                             ex.AddNotice(GetString(writeFormatRight, parameter.Descriptor.Write));
@@ -605,10 +604,10 @@ namespace Selvinex.IXTEREN
                 throw new ErrorInfo(GetString(("The status data is not valid because of the wrong length {0}!", "Die Statusdaten sind wegen der falschen Länge {0} nicht gültig!"), data.Length));
             }
 
-            flags = (IxterenStatusFlags)BitConverter.ToUInt32(Z.Extract(data, 0, 4, true), 0);
-            warning = (IxterenErrorCode)(BitConverter.ToUInt32(Z.Extract(data, 12, 4, !HasIntelLittleEndian), 0) >> 16);
-            error = (IxterenErrorCode)(BitConverter.ToUInt32(Z.Extract(data, 12, 4, !HasIntelLittleEndian), 0) & 0x0000FFFF);
-            position = BitConverter.ToInt32(Z.Extract(data, 4, 4, !HasIntelLittleEndian), 0);
+            flags = (IxterenStatusFlags)BitConverter.ToUInt32(Bytes.Extract(data, 0, 4, true), 0);
+            warning = (IxterenErrorCode)(BitConverter.ToUInt32(Bytes.Extract(data, 12, 4, !HasIntelLittleEndian), 0) >> 16);
+            error = (IxterenErrorCode)(BitConverter.ToUInt32(Bytes.Extract(data, 12, 4, !HasIntelLittleEndian), 0) & 0x0000FFFF);
+            position = BitConverter.ToInt32(Bytes.Extract(data, 4, 4, !HasIntelLittleEndian), 0);
         }
 
         /// <summary>
@@ -650,11 +649,11 @@ namespace Selvinex.IXTEREN
         /// </summary>
         public byte[] EncodeControl(IxterenControlFlags flags, int position, int velocity, int force)
         {
-            return Z.Combine(
-                Z.Extract(BitConverter.GetBytes((uint)flags), 0, 4, true),
-                Z.Extract(BitConverter.GetBytes(position), 0, 4, !HasIntelLittleEndian),
-                Z.Extract(BitConverter.GetBytes(velocity), 0, 4, !HasIntelLittleEndian),
-                Z.Extract(BitConverter.GetBytes(force), 0, 4, !HasIntelLittleEndian));
+            return Bytes.Combine(
+                Bytes.Extract(BitConverter.GetBytes((uint)flags), 0, 4, true),
+                Bytes.Extract(BitConverter.GetBytes(position), 0, 4, !HasIntelLittleEndian),
+                Bytes.Extract(BitConverter.GetBytes(velocity), 0, 4, !HasIntelLittleEndian),
+                Bytes.Extract(BitConverter.GetBytes(force), 0, 4, !HasIntelLittleEndian));
         }
 
         /// <summary>
@@ -667,10 +666,10 @@ namespace Selvinex.IXTEREN
                 throw new ErrorInfo(GetString(("The control data is not valid because of the wrong length {0}!", "Die Steuerdaten sind wegen der falschen Länge {0} nicht gültig!"), data.Length));
             }
 
-            flags = (IxterenControlFlags)BitConverter.ToUInt32(Z.Extract(data, 0, 4, true), 0);
-            position = BitConverter.ToInt32(Z.Extract(data, 4, 4, !HasIntelLittleEndian), 0);
-            velocity = BitConverter.ToInt32(Z.Extract(data, 8, 4, !HasIntelLittleEndian), 0);
-            force = BitConverter.ToInt32(Z.Extract(data, 12, 4, !HasIntelLittleEndian), 0);
+            flags = (IxterenControlFlags)BitConverter.ToUInt32(Bytes.Extract(data, 0, 4, true), 0);
+            position = BitConverter.ToInt32(Bytes.Extract(data, 4, 4, !HasIntelLittleEndian), 0);
+            velocity = BitConverter.ToInt32(Bytes.Extract(data, 8, 4, !HasIntelLittleEndian), 0);
+            force = BitConverter.ToInt32(Bytes.Extract(data, 12, 4, !HasIntelLittleEndian), 0);
         }
 
         /// <summary>
