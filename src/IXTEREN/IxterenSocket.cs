@@ -1134,7 +1134,7 @@ namespace Selvinex.IXTEREN
 
             // The raw value goes through the numeric WriteParameter overload rather than
             // SendCommand, so a failure is reported as a failed parameter write.
-            WriteParameter(IxterenParameterCode.command_code, 230);
+            WriteParameter(IxterenParameterCode.command_code, (byte)IxterenCommandCode.PrepareShutdown);
 
             var limit = DateTime.Now.AddSeconds(2);
 
