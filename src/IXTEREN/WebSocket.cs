@@ -207,7 +207,7 @@ namespace Selvinex.IXTEREN
 		/// </summary>
 		public void PingHost(double timeout)
 		{
-			DateTime init = DateTime.Now.AddMilliseconds(timeout);
+			DateTime deadline = DateTime.Now.AddMilliseconds(timeout);
 
 			do
 			{
@@ -216,7 +216,7 @@ namespace Selvinex.IXTEREN
 					return;
 				}
 			}
-			while (init > DateTime.Now);
+			while (deadline > DateTime.Now);
 
 			throw new ErrorInfo(Localizer.GetString(
 				(LocalizerText)new ValueTuple<string, string>("No ping response from IP address {0}!", "Keine Ping-Antwort von der IP-Adresse {0}!"), Json.Host));
