@@ -51,9 +51,9 @@ namespace Selvinex.IXTEREN
 
             (Port as CanPort).Send(new CanFrame(PARAMETER_REQUEST, 8) { }); // MAGIC NUMBER
 
-            byte[] frame, response;
+            byte[] response;
             // Skips information frames until one whose first word is 0.
-            for (response = null; BitConverter.ToUInt16(response = ReceiveFrame(PARAMETER_INFORMATION), 0) != 0; frame = response) { }  // MAGIC NUMBER
+            for (response = null; BitConverter.ToUInt16(response = ReceiveFrame(PARAMETER_INFORMATION), 0) != 0; ) { }  // MAGIC NUMBER
 
             // Bytes 2-3 of that frame give the descriptor count. The next request, with first word
             // 1, is answered by that many descriptor frames, one per parameter.
@@ -92,10 +92,10 @@ namespace Selvinex.IXTEREN
 
             (Port as CanPort).Send(new CanFrame(PARAMETER_REQUEST, Bytes.Combine(BitConverter.GetBytes((ushort)3), BitConverter.GetBytes((ushort)parameter.Descriptor.Code), new byte[4]))); // MAGIC NUMBERS
 
-            byte[] frame, response;
+            byte[] response;
             // Waits for the information frame whose first word echoes the requested code. Bytes
             // 2-3 of that frame hold the value length.
-            for (response = null; BitConverter.ToUInt16(response = ReceiveFrame(PARAMETER_INFORMATION), 0) != (ushort)parameter.Descriptor.Code; frame = response) { } // MAGIC NUMBER
+            for (response = null; BitConverter.ToUInt16(response = ReceiveFrame(PARAMETER_INFORMATION), 0) != (ushort)parameter.Descriptor.Code; ) { } // MAGIC NUMBER
 
             ushort length = BitConverter.ToUInt16(response, 2);  // MAGIC NUMBER
 
