@@ -42,15 +42,15 @@ namespace Selvinex.SDP
 		{
 			// Numeric values are always sent as a four-byte float, whatever Type says.
 			if ( IsNumeric ) {
-				byte[]				array =
+				byte[]				bytes =
 									Bytes.Combine(	new byte[]{ (byte) Type, 4 },
 													BitConverter.GetBytes( Value )
 									) ;
 				// Big Endian
-				Array.Reverse( array, 2, 4 ) ;
+				Array.Reverse( bytes, 2, 4 ) ;
 				// Layout: type, length, value bytes; data longer than 255 bytes would truncate the
 				// length byte.
-				return array ;
+				return bytes ;
 			}
 			else
 				return Bytes.Combine(	new byte[]{ (byte) Type, (byte) Data.Length },

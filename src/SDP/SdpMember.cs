@@ -202,11 +202,11 @@ namespace Selvinex.SDP
                         throw x;
                 }
 
-                var f = (SmpUserType)(int)Socket.GetAcyclic(this, SmpAdiParamCode.User).Value;
+                var reported = (SmpUserType)(int)Socket.GetAcyclic(this, SmpAdiParamCode.User).Value;
                 // User is updated with the level read back even when it differs from the requested
                 // one, so it reflects the device after a failed change too.
-                User = f;
-                if (f != user)
+                User = reported;
+                if (reported != user)
                     throw new ErrorInfo(Localizer.GetString(SdpMemberErrorCode.UnexpectedUserType, Localizer.GetString(User)));
             }
             catch (Exception x)

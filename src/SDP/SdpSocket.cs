@@ -345,7 +345,7 @@ namespace Selvinex.SDP
 					if (!Port.Active)
 						Port.Open();
 
-					var aux = new List<SdpMember>();
+					var found = new List<SdpMember>();
 
 					// A slave counts as a member only if its output length is 24 bytes, its input
 					// length is 18 bytes, and its vendor code is one of the two listed values; all
@@ -356,11 +356,11 @@ namespace Selvinex.SDP
 							Array.Exists(
 								new ushort[] { 0xEC0, 0x2C3 },
 								(ushort i) => i == slave.Vendor))
-							aux.Add(new SdpMember(this, slave));
+							found.Add(new SdpMember(this, slave));
 
 					// Members is replaced only after the whole scan succeeds, so an exception
 					// leaves the previous member list in place.
-					Members = aux.ToArray();
+					Members = found.ToArray();
 				}
 			}
 			catch (Exception x)
@@ -504,7 +504,7 @@ namespace Selvinex.SDP
 		{	
 			// Search only checks the members found by the last Initialize; it does not rescan the
 			// bus and does not change Members.
-			var aux = new List<SdpMember>();
+			var active = new List<SdpMember>();
 
 			lock (logger)
 				foreach (var member in Members)
@@ -513,15 +513,15 @@ namespace Selvinex.SDP
 						// Reads index 0x109 with length 16 and throws the result away; only
 						// whether the read succeeds decides if the member counts as active.
 						Port.Read(member.Slave, (ushort)(0x100 + 0x09), 16);
-						aux.Add(member);
+						active.Add(member);
 					}
 					catch (Exception) { }
 
 			// Any exception during the probe drops the member silently. The event and the return
 			// value each get their own array with the same content.
-			OnSearch(new SearchEvent(this, aux.ToArray()));
+			OnSearch(new SearchEvent(this, active.ToArray()));
 
-			return aux.ToArray();
+			return active.ToArray();
 		}
 
 		/// <summary>
