@@ -38,7 +38,7 @@ namespace Selvinex.SDP {
                 // A payload becomes a float only when its length is exactly 4 and the type is
                 // nonzero and neither string nor binary. Every other case is kept as raw bytes.
                 if(
-                        Type != 0 && Type != SmpDataType.DT_STRING
+                        Type != SmpDataType.DT_UNKNOWN && Type != SmpDataType.DT_STRING
                             && Type != SmpDataType.DT_BINARY && source[offset + 3] == 4) {
                     Array.Reverse(source, offset + 12, 4);
                     Value = BitConverter.ToSingle(source, offset + 12);
