@@ -270,9 +270,9 @@ namespace Selvinex.Common
         public static string GetString(LocalizerText text, params object[] args)
         {
             // Every culture that is not German receives the English text.
-            var text2 = IsGerman ? text.German : text.English;
-            if (text2 == null) text2 = string.Empty;
-            return string.Format(text2, args);
+            var translation = IsGerman ? text.German : text.English;
+            if (translation == null) translation = string.Empty;
+            return string.Format(translation, args);
         }
 
         public static string GetEnglishString(Enum entry, params object[] args) => GetString(ENGLISH_CULTURE, entry, args);
