@@ -17,18 +17,18 @@ namespace Selvinex.GUI
             const int ARIB_BAR_HEIGHT = 56;
             #region lavender top bar
             // Passing Enabled lets the colours dim while the window is disabled.
-            SolidBrush barTopBrush = new SolidBrush(
+            SolidBrush barBrush = new SolidBrush(
                 new SelvinexColor(SelvinexColorBrandDye.LayoutLavender, Enabled).Color);
             try {
                 // draw arib top bar
-                e.Graphics.FillRectangle(barTopBrush,
+                e.Graphics.FillRectangle(barBrush,
                     0,
                     ARIB_TOP_VERTICAL_POSITION,
                     ClientRectangle.Width - 1,
                     ARIB_BAR_HEIGHT);
 
                 // draw arib bottom bar
-                e.Graphics.FillRectangle(barTopBrush,
+                e.Graphics.FillRectangle(barBrush,
                     0,
                     ClientRectangle.Height - 1 - ARIB_BAR_HEIGHT,
                     ClientRectangle.Width - 1,
@@ -37,30 +37,30 @@ namespace Selvinex.GUI
             finally {
                 // GDI brushes and pens hold native handles, so they are disposed even if drawing
                 // throws.
-                barTopBrush.Dispose();
+                barBrush.Dispose();
             }
             #endregion
             #region top border line
             // The lines share the bands' offsets, so changing either constant moves both lines
             // too.
-            Pen topBorderPen = new Pen(new SelvinexColor(SelvinexColorBrandDye.SecondaryDarkGray, Enabled).Color);
+            Pen linePen = new Pen(new SelvinexColor(SelvinexColorBrandDye.SecondaryDarkGray, Enabled).Color);
             try {
                 // top line
-                e.Graphics.DrawLine(topBorderPen,
+                e.Graphics.DrawLine(linePen,
                     0,
                     ARIB_TOP_VERTICAL_POSITION + ARIB_BAR_HEIGHT,
                     ClientRectangle.Width - 1,
                     ARIB_TOP_VERTICAL_POSITION + ARIB_BAR_HEIGHT);
 
                 // bottom line
-                e.Graphics.DrawLine(topBorderPen,
+                e.Graphics.DrawLine(linePen,
                     0,
                     ClientRectangle.Height - 1 - ARIB_BAR_HEIGHT,
                     ClientRectangle.Width - 1,
                     ClientRectangle.Height - 1 - ARIB_BAR_HEIGHT);
             }
             finally {
-                topBorderPen.Dispose();
+                linePen.Dispose();
             }
             #endregion
         }
