@@ -170,7 +170,7 @@ namespace Selvinex.GUI
     {
       // Wrapping breaks at words; otherwise overflow ends in an ellipsis. TopLeft adds no flags
       // because left and top are the defaults.
-      var format = (TextFormatFlags)(TextFormatFlags.NoPrefix | (wrap ? TextFormatFlags.WordBreak : TextFormatFlags.EndEllipsis));
+      var format = TextFormatFlags.NoPrefix | (wrap ? TextFormatFlags.WordBreak : TextFormatFlags.EndEllipsis);
 
       if (alignment == ContentAlignment.TopCenter) format |= TextFormatFlags.HorizontalCenter;
       else if (alignment == ContentAlignment.TopRight) format |= TextFormatFlags.Right;
@@ -188,7 +188,7 @@ namespace Selvinex.GUI
     private static FontFamily LoadFont()
     {
       var type = typeof(SelvinexGraphics);
-      var data = new Byte[0] as Byte[];
+      var data = new Byte[0];
 
       // The font is an embedded resource in this type's namespace: "Selvinex.GUI.SelvinexGraphics"
       // becomes "Selvinex.GUI.SelvinexFont.ttf".
