@@ -204,11 +204,11 @@ namespace Selvinex.GUI
 
       collection = new PrivateFontCollection();
 
-      var foo = UInt32.MinValue;
+      var fontCount = UInt32.MinValue;
 
       // Registering the font with GDI as well lets TextRenderer, which draws through GDI, use it
       // along with GDI+.
-      Gdi32.AddFontMemResourceEx(ptr, (UInt32)data.Length, IntPtr.Zero, ref foo);
+      Gdi32.AddFontMemResourceEx(ptr, (UInt32)data.Length, IntPtr.Zero, ref fontCount);
       collection.AddMemoryFont(ptr, data.Length);
 
       // The memory is never freed: the static collection reads the font from it until the
