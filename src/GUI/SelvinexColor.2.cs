@@ -175,8 +175,8 @@ namespace Selvinex.GUI
             // The result is always fully opaque. The disabled state is expressed by a different
             // dye value here, while the bool constructor lowers opacity instead.
             return inverted ?
-                   new SelvinexColor((SelvinexColorBrandDye)(enabled ? 0xFFFFFF : 0xD7E2ED)) :
-                   new SelvinexColor((SelvinexColorBrandDye)(enabled ? 0x191919 : 0x999999));
+                   new SelvinexColor(enabled ? SelvinexColorBrandDye.PrimaryText : SelvinexColorBrandDye.LayoutLavender) :
+                   new SelvinexColor(enabled ? SelvinexColorBrandDye.LayoutText : SelvinexColorBrandDye.SecondaryGray);
         }
 
         /// <summary>
