@@ -37,9 +37,9 @@ namespace Selvinex.WPF
         /// </summary>
         public static int ColorToArgb(Color color)
         {
-            int argb = (int)color.A << 24;
-            argb |= (int)color.R << 16;
-            argb |= (int)color.G << 8;
+            int argb = color.A << 24;
+            argb |= color.R << 16;
+            argb |= color.G << 8;
             argb |= color.B;
 
             return argb;
