@@ -80,33 +80,33 @@ namespace Selvinex.WPF
 			// One line step is the font's line spacing times the font size, plus two units of
 			// padding.
 			var height = BrandStyle.FONT_SIZE_REGULAR * BrandStyle.FONT_FAMILY_CALIBRI.LineSpacing + 2;
-			var heights = new List<int>();
-			var sheight = -height;
+			var breaks = new List<int>();
+			var space = -height;
 			// A page ends after row i when the next row is a First row or when the page is full.
 			// When there is a header, header.Count plus 4 line steps are kept free for it;
-			// otherwise 2 are kept. heights stores the index of the last row on each page,
+			// otherwise 2 are kept. breaks stores the index of the last row on each page,
 			// inclusive.
 			for (var i = 0; i < rowsNext.Count - 1; i++)
 			{
-				if (rowsNext[i + 1].Type == TextReportRow.RowType.First || sheight + height > text.Height - (header.Count > 0 ? header.Count + 4 : 2) * height)
+				if (rowsNext[i + 1].Type == TextReportRow.RowType.First || space + height > text.Height - (header.Count > 0 ? header.Count + 4 : 2) * height)
 				{
-					heights.Add(i);
-					sheight = -height;
+					breaks.Add(i);
+					space = -height;
 				}
 				else
-					sheight += height;
+					space += height;
 			}
 			// The final range always ends at the last body row. With no body rows this adds -1,
 			// giving one page that has only the header and the footer.
-			heights.Add(rowsNext.Count - 1);
+			breaks.Add(rowsNext.Count - 1);
 
 			var index = 0;
-			for (var i = 0; i < heights.Count; i++)
+			for (var i = 0; i < breaks.Count; i++)
 			{
 				var visual = new DrawingVisual();
 				using (var ctx = visual.RenderOpen())
 				{
-					sheight = -height;
+					space = -height;
 					foreach (var row in header)
 					{
 						foreach (var item in row.Items)
@@ -122,8 +122,8 @@ namespace Selvinex.WPF
 								font = fonts[1];
 							// Each header item takes its own line, shifted right by Indent percent
 							// of the text width.
-							ctx.DrawText(FormatText(item.Text, font, item.Argb, text.Width, height, TextAlignment.Left), new Point(text.X + text.Width * item.Indent / 100, text.Y + sheight));
-							sheight += height;
+							ctx.DrawText(FormatText(item.Text, font, item.Argb, text.Width, height, TextAlignment.Left), new Point(text.X + text.Width * item.Indent / 100, text.Y + space));
+							space += height;
 						}
 					}
 					var pen = new Pen(new SolidColorBrush(Colors.Black), 1.0);
@@ -131,15 +131,15 @@ namespace Selvinex.WPF
 					// header rows exist.
 					if (header.Count > 0)
 					{
-						sheight += height;
-						ctx.DrawLine(pen, new Point(text.X, text.Y + sheight), new Point(text.X + text.Width, text.Y + sheight));
-						sheight += height / 2;
+						space += height;
+						ctx.DrawLine(pen, new Point(text.X, text.Y + space), new Point(text.X + text.Width, text.Y + space));
+						space += height / 2;
 					}
-					// Draws the body rows from the end of the previous page through heights[i],
+					// Draws the body rows from the end of the previous page through breaks[i],
 					// one line per row.
-					for (var j = index; j <= heights[i]; j++)
+					for (var j = index; j <= breaks[i]; j++)
 					{
-						sheight += height;
+						space += height;
 						for (var k = 0; k < rowsNext[j].Items.Count; k++)
 						{
 							var font = fonts[0];
@@ -153,18 +153,18 @@ namespace Selvinex.WPF
 							// or to the right edge for the last item. With a width of 500 and
 							// indents 0 and 40, the columns are 200 and 300 wide.
 							var width = text.Width * ((k + 1 < rowsNext[j].Items.Count ? rowsNext[j].Items[k + 1].Indent / 100.0 : 1.0) - rowsNext[j].Items[k].Indent / 100.0);
-							ctx.DrawText(FormatText(rowsNext[j].Items[k].Text, font, rowsNext[j].Items[k].Argb, width, height, TextAlignment.Left), new Point(text.X + text.Width * rowsNext[j].Items[k].Indent / 100, text.Y + sheight));
+							ctx.DrawText(FormatText(rowsNext[j].Items[k].Text, font, rowsNext[j].Items[k].Argb, width, height, TextAlignment.Left), new Point(text.X + text.Width * rowsNext[j].Items[k].Indent / 100, text.Y + space));
 						}
 					}
 					// The footer sits just below the text rectangle: a rule, the company name in
 					// the left half and "page/total" right-aligned in the right half.
 					ctx.DrawLine(pen, new Point(text.X, text.Y + text.Height), new Point(text.X + text.Width, text.Y + text.Height));
 					ctx.DrawText(FormatText(Utils.GetAppCompany(), fonts[0], Colors.Black, text.Width / 2, height, TextAlignment.Left), new Point(text.X, text.Y + text.Height + height / 2));
-					ctx.DrawText(FormatText($"{i + 1}/{heights.Count}", fonts[0], Colors.Black, text.Width / 2, height, TextAlignment.Right), new Point(text.X + text.Width / 2, text.Y + text.Height + height / 2));
+					ctx.DrawText(FormatText($"{i + 1}/{breaks.Count}", fonts[0], Colors.Black, text.Width / 2, height, TextAlignment.Right), new Point(text.X + text.Width / 2, text.Y + text.Height + height / 2));
 				}
 				pages.Add(new DocumentPage(visual, size, new Rect(size), new Rect(size)));
 				// The next page starts right after the last row drawn on this one.
-				index = heights[i] + 1;
+				index = breaks[i] + 1;
 			}
 			return pages.ToArray();
 		}
