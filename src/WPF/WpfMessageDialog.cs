@@ -31,7 +31,7 @@ namespace Selvinex.WPF
 		{
 			// Every WpfButton in the visual tree gets the same handler, and OnClick tells the
 			// buttons apart by their Tag.
-			foreach (var plush in Helpers.FindVisualChildren<WpfButton>(this)) plush.Click += OnClick;
+			foreach (var button in Helpers.FindVisualChildren<WpfButton>(this)) button.Click += OnClick;
 
 			CaptionButtonOk = Localizer.GetString(Localizer.TEXT_BUTTON_OK);
 			CaptionButtonYes = Localizer.GetString(Localizer.TEXT_BUTTON_YES);
