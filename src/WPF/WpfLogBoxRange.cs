@@ -30,13 +30,13 @@ namespace Selvinex.WPF
         /// </summary>
         public void SetSelected(bool enable)
         {
-            var loop = Begin;
+            var item = Begin;
             do
             {
-                loop.IsSelected = enable;
-                loop = loop.Next;
+                item.IsSelected = enable;
+                item = item.Next;
             }
-            while (loop != null && loop != End.Next);
+            while (item != null && item != End.Next);
         }
     }
 }
