@@ -39,24 +39,24 @@ namespace Selvinex.WPF
                         Items.Add(new WpfPortDialogItem(new SelvinexSerial(number, rate)));
 
             if (filter.HasFlag(WpfPortDialogFilter.EsdCan))
-                foreach (var hande in EsdCan.Find())
+                foreach (var device in EsdCan.Find())
                     foreach (CanPortBaudRate rate in System.Enum.GetValues(typeof(CanPortBaudRate)))
-                        Items.Add(new WpfPortDialogItem(new EsdCan(hande, rate)));
+                        Items.Add(new WpfPortDialogItem(new EsdCan(device, rate)));
 
             if (filter.HasFlag(WpfPortDialogFilter.VectorCan))
-                foreach (var hande in VectorCan.Find())
+                foreach (var device in VectorCan.Find())
                     foreach (CanPortBaudRate rate in System.Enum.GetValues(typeof(CanPortBaudRate)))
-                        Items.Add(new WpfPortDialogItem(new VectorCan(hande, rate)));
+                        Items.Add(new WpfPortDialogItem(new VectorCan(device, rate)));
 
             if (filter.HasFlag(WpfPortDialogFilter.PeakCan))
-                foreach (var hande in PeakCan.Find())
+                foreach (var device in PeakCan.Find())
                     foreach (CanPortBaudRate rate in System.Enum.GetValues(typeof(CanPortBaudRate)))
-                        Items.Add(new WpfPortDialogItem(new PeakCan(hande, rate)));
+                        Items.Add(new WpfPortDialogItem(new PeakCan(device, rate)));
 
             if (filter.HasFlag(WpfPortDialogFilter.IxxatCan))
-                foreach (var hande in IxxatCan.Find())
+                foreach (var device in IxxatCan.Find())
                     foreach (CanPortBaudRate rate in System.Enum.GetValues(typeof(CanPortBaudRate)))
-                        Items.Add(new WpfPortDialogItem(new IxxatCan(hande, rate)));
+                        Items.Add(new WpfPortDialogItem(new IxxatCan(device, rate)));
 
             if (filter.HasFlag(WpfPortDialogFilter.SoftingCan))
                 foreach (var name in SoftingCan.Find())
