@@ -79,13 +79,13 @@ namespace Selvinex.WPF
         private void OnInterfaceChanged(WpfComboBoxSelectionChanged e)
         {
             wpfComboBoxRate.Items.Clear();
-            List<WpfPortDialogItem> interfaces = task.Items.FindAll(i => e.Item.Equals(i.Port.Name));
-            interfaces.ForEach(i => wpfComboBoxRate.Items.Add(i));
+            List<WpfPortDialogItem> items = task.Items.FindAll(i => e.Item.Equals(i.Port.Name));
+            items.ForEach(i => wpfComboBoxRate.Items.Add(i));
 
-            WpfPortDialogItem port;
-            if ((port = interfaces.Find(i => i.Port.ToString() == preselection)) != null || (port = interfaces.Find(i => i.IsDefault)) != null)
+            WpfPortDialogItem item;
+            if ((item = items.Find(i => i.Port.ToString() == preselection)) != null || (item = items.Find(i => i.IsDefault)) != null)
             {
-                wpfComboBoxRate.SelectedItem = port;
+                wpfComboBoxRate.SelectedItem = item;
             }
             else
             {
