@@ -37,10 +37,9 @@ namespace Selvinex.WPF
 		public override string ToString()
 		{
 			// イベント生起時間 Check
-			string str = Strings.WordSequence(new object[] { base.ToString(), Check });
 			// The text is the base event's text followed by the Check value, joined by
 			// Strings.WordSequence.
-			return str;
+			return Strings.WordSequence(new object[] { base.ToString(), Check });
 		}
 	}
 }
