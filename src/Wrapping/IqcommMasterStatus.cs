@@ -10,7 +10,7 @@ namespace Selvinex.Wrapping
         public IqcommMasterOperatingState OperatingState
         {
             // Bits 0-2 hold the operating state, bits 3-7 the individual flags below.
-            get { return (IqcommMasterOperatingState)(byte)(Data & 0x07); }
+            get { return (IqcommMasterOperatingState)(Data & 0x07); }
         }
 
         public bool ProcessDataOutputInvalid
