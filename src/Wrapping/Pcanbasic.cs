@@ -55,7 +55,7 @@ namespace Selvinex.Wrapping
         public static void Assert(PcanbasicReturnCode code)
         {
             if (code != PcanbasicReturnCode.Ok)
-                throw new ErrorInfo(Localizer.GetString(code), new string[0]);
+                throw new ErrorInfo(Localizer.GetString(code));
         }
     }
 }
