@@ -216,23 +216,23 @@ internal class ProfibusSocketDevice
       ProfibusSocketDevice device = this.devices.Find((Predicate<ProfibusSocketDevice>) (i => i.Slave.Address == request.Address));
       if (device == null)
         throw new ErrorInfo(Localizer.GetString(ProfibusSocket.TEXT_UNKNOWN_SLAVE, new object[1]{ (object) request.Address }), new string[0]);
-      byte[] destinationArray = new byte[(int) device.Slave.OutputLength];
+      byte[] frame = new byte[(int) device.Slave.OutputLength];
       // The request fits when the data leaves room for the length and command bytes, e.g. up to 6
       // data bytes in an 8-byte output.
-      if (request.Data.Length <= destinationArray.Length - 2)
+      if (request.Data.Length <= frame.Length - 2)
       {
         // The length counts the command byte plus the data, so 3 data bytes give 4.
-        destinationArray[0] = (byte) (request.Data.Length + 1);
-        destinationArray[1] = (byte) request.Command;
-        Buffer.BlockCopy((Array) request.Data, 0, (Array) destinationArray, 2, request.Data.Length);
+        frame[0] = (byte) (request.Data.Length + 1);
+        frame[1] = (byte) request.Command;
+        Buffer.BlockCopy((Array) request.Data, 0, (Array) frame, 2, request.Data.Length);
         // If the data leaves the last byte unused, that byte becomes the previous frame's last
         // byte plus one (wrapping at 255), so two identical requests still produce different
         // frames. The increment also changes the old Output array in place.
-        if (request.Data.Length < destinationArray.Length - 2 && device.Output != null)
-          destinationArray[destinationArray.Length - 1] = ++device.Output[destinationArray.Length - 1];
-        (this.Port as ProfibusPort).Send(device.Slave, destinationArray);
+        if (request.Data.Length < frame.Length - 2 && device.Output != null)
+          frame[frame.Length - 1] = ++device.Output[frame.Length - 1];
+        (this.Port as ProfibusPort).Send(device.Slave, frame);
         // Stored so the next send can derive its rolling last byte from it.
-        device.Output = destinationArray;
+        device.Output = frame;
       }
       else
       {
@@ -246,20 +246,20 @@ internal class ProfibusSocketDevice
           // 132, the command in byte 2 and L - 3 data bytes.
           if (i == 0)
           {
-            destinationArray[0] = (byte) (request.Data.Length + 1);
-            destinationArray[1] = (byte) 132;
-            destinationArray[2] = (byte) request.Command;
-            Buffer.BlockCopy((Array) request.Data, i, (Array) destinationArray, 3, destinationArray.Length - 3);
-            i += destinationArray.Length - 3;
+            frame[0] = (byte) (request.Data.Length + 1);
+            frame[1] = (byte) 132;
+            frame[2] = (byte) request.Command;
+            Buffer.BlockCopy((Array) request.Data, i, (Array) frame, 3, frame.Length - 3);
+            i += frame.Length - 3;
           }
-          else if (request.Data.Length - i <= destinationArray.Length - 2)
+          else if (request.Data.Length - i <= frame.Length - 2)
           {
             // Final fragment, chosen when the rest fits after the two header bytes: the length is
             // the remaining byte count and the marker is 134. Bytes after the copied data keep
             // what the previous fragment left in the reused array.
-            destinationArray[0] = (byte) (request.Data.Length - i);
-            destinationArray[1] = (byte) 134;
-            Buffer.BlockCopy((Array) request.Data, i, (Array) destinationArray, 2, request.Data.Length - i);
+            frame[0] = (byte) (request.Data.Length - i);
+            frame[1] = (byte) 134;
+            Buffer.BlockCopy((Array) request.Data, i, (Array) frame, 2, request.Data.Length - i);
             i = request.Data.Length;
           }
           else
@@ -267,17 +267,17 @@ internal class ProfibusSocketDevice
             // Middle fragment: the length is again the count still to send, including this
             // fragment, with marker 133 and L - 2 data bytes. ReceiveResponse applies the same
             // count rule to incoming chains.
-            destinationArray[0] = (byte) (request.Data.Length - i);
-            destinationArray[1] = (byte) 133;
-            Buffer.BlockCopy((Array) request.Data, i, (Array) destinationArray, 2, destinationArray.Length - 2);
-            i += destinationArray.Length - 2;
+            frame[0] = (byte) (request.Data.Length - i);
+            frame[1] = (byte) 133;
+            Buffer.BlockCopy((Array) request.Data, i, (Array) frame, 2, frame.Length - 2);
+            i += frame.Length - 2;
           }
-          (this.Port as ProfibusPort).Send(device.Slave, destinationArray);
-          device.Output = destinationArray;
+          (this.Port as ProfibusPort).Send(device.Slave, frame);
+          device.Output = frame;
           // Each fragment except the final one must be acknowledged within 500 ms by a one-byte
           // FRAG_ACK from this slave that echoes the fragment's length byte. Otherwise ErrorInfo
           // is thrown and the rest of the chain is not sent.
-          if ((int) destinationArray[1] != 134)
+          if ((int) frame[1] != 134)
           {
             DateTime deadline = DateTime.Now.AddMilliseconds(500.0);
             List<ResponseMessage> deferred = new List<ResponseMessage>();
@@ -300,7 +300,7 @@ internal class ProfibusSocketDevice
                 response = (ResponseMessage) null;
               }
             }
-            while (response == null || response.Data.Length != 1 || (response.Command != SmpCmdCode.FRAG_ACK || (int) response.Data[0] != (int) destinationArray[0]));
+            while (response == null || response.Data.Length != 1 || (response.Command != SmpCmdCode.FRAG_ACK || (int) response.Data[0] != (int) frame[0]));
             deferred.ForEach(this.responses.Enqueue);
           }
         }
@@ -322,74 +322,74 @@ internal class ProfibusSocketDevice
       for (int index = 0; index < this.devices.Count && response == null; ++index)
       {
         ProfibusSocketDevice device = this.devices[(int) this.access++ % this.devices.Count];
-        byte[] destinationArray;
-        if ((this.Port as ProfibusPort).Receive(device.Slave, out destinationArray))
+        byte[] frame;
+        if ((this.Port as ProfibusPort).Receive(device.Slave, out frame))
         {
-          if (FragmentationSocket.ValidFragment(destinationArray, device.Slave.InputLength))
+          if (FragmentationSocket.ValidFragment(frame, device.Slave.InputLength))
           {
             // Start of an incoming chain: any unfinished chain is reported as trash, the frame is
             // kept, the one-second expiry starts and the length byte is echoed in a FRAG_ACK. That
             // acknowledgement is a one-byte request, so SendRequest sends it as a single frame
             // without waiting.
-            if ((int) destinationArray[1] == 132)
+            if ((int) frame[1] == 132)
             {
               this.FlushFragmentation(device);
-              device.Fragments.Add((byte[]) destinationArray.Clone());
+              device.Fragments.Add((byte[]) frame.Clone());
               device.Expiration = DateTime.Now.AddSeconds(1.0);
               this.SendRequest(new RequestMessage(device.Slave.Address, SmpCmdCode.FRAG_ACK, new byte[1]
               {
-                destinationArray[0]
+                frame[0]
               }));
             }
-            else if ((int) destinationArray[1] == 133)
+            else if ((int) frame[1] == 133)
             {
               // Continuity rule: the previous fragment's length byte minus this one must equal the
               // previous frame's length minus 2. With 16 input bytes and 30 data bytes, the first
               // fragment reads 31 and carries the command plus 13 bytes, so the next must read 17;
               // that one carries 14, so the one after must read 3.
-              if (device.Fragments.Count > 0 && (int) device.Fragments[device.Fragments.Count - 1][0] - (int) destinationArray[0] == device.Fragments[device.Fragments.Count - 1].Length - 2)
+              if (device.Fragments.Count > 0 && (int) device.Fragments[device.Fragments.Count - 1][0] - (int) frame[0] == device.Fragments[device.Fragments.Count - 1].Length - 2)
               {
-                device.Fragments.Add((byte[]) destinationArray.Clone());
+                device.Fragments.Add((byte[]) frame.Clone());
                 device.Expiration = DateTime.Now.AddSeconds(1.0);
                 this.SendRequest(new RequestMessage(device.Slave.Address, SmpCmdCode.FRAG_ACK, new byte[1]
                 {
-                  destinationArray[0]
+                  frame[0]
                 }));
               }
               else
               {
                 // A middle fragment that breaks the chain, or that arrives with no chain started,
                 // is added and then reported as trash together with the rest.
-                device.Fragments.Add((byte[]) destinationArray.Clone());
+                device.Fragments.Add((byte[]) frame.Clone());
                 this.FlushFragmentation(device);
               }
             }
-            else if ((int) destinationArray[1] == 134)
+            else if ((int) frame[1] == 134)
             {
-              if (device.Fragments.Count > 0 && (int) device.Fragments[device.Fragments.Count - 1][0] - (int) destinationArray[0] == device.Fragments[device.Fragments.Count - 1].Length - 2)
+              if (device.Fragments.Count > 0 && (int) device.Fragments[device.Fragments.Count - 1][0] - (int) frame[0] == device.Fragments[device.Fragments.Count - 1].Length - 2)
               {
                 // The first fragment's length byte is the data plus the command, so the buffer
                 // holds exactly the data: bytes from index 3 of the first fragment, from index 2
                 // of each middle one, and as many bytes of the final one as its length byte gives
                 // (13 + 14 + 3 = 30 in the example above). The command is taken from byte 2 of the
                 // first fragment.
-                byte[] destinationArray1 = new byte[(int) device.Fragments[0][0] - 1];
-                int destinationIndex = device.Fragments[0].Length - 3;
-                Buffer.BlockCopy((Array) device.Fragments[0], 3, (Array) destinationArray1, 0, destinationIndex);
-                for (int index1 = 1; index1 < device.Fragments.Count; ++index1)
+                byte[] data = new byte[(int) device.Fragments[0][0] - 1];
+                int offset = device.Fragments[0].Length - 3;
+                Buffer.BlockCopy((Array) device.Fragments[0], 3, (Array) data, 0, offset);
+                for (int j = 1; j < device.Fragments.Count; ++j)
                 {
-                  Buffer.BlockCopy((Array) device.Fragments[index1], 2, (Array) destinationArray1, destinationIndex, device.Fragments[index1].Length - 2);
-                  destinationIndex += device.Fragments[index1].Length - 2;
+                  Buffer.BlockCopy((Array) device.Fragments[j], 2, (Array) data, offset, device.Fragments[j].Length - 2);
+                  offset += device.Fragments[j].Length - 2;
                 }
-                Buffer.BlockCopy((Array) destinationArray, 2, (Array) destinationArray1, destinationIndex, (int) destinationArray[0]);
-                response = ResponseMessage.Interpret(device.Slave.Address, (SmpCmdCode) device.Fragments[0][2], destinationArray1);
+                Buffer.BlockCopy((Array) frame, 2, (Array) data, offset, (int) frame[0]);
+                response = ResponseMessage.Interpret(device.Slave.Address, (SmpCmdCode) device.Fragments[0][2], data);
                 // The completed chain is cleared without trash events. Expiration is left
                 // unchanged, so a later expiry finds an empty list and only resets the deadline.
                 device.Fragments.Clear();
               }
               else
               {
-                device.Fragments.Add((byte[]) destinationArray.Clone());
+                device.Fragments.Add((byte[]) frame.Clone());
                 this.FlushFragmentation(device);
               }
             }
@@ -402,25 +402,25 @@ internal class ProfibusSocketDevice
               // input over byte0 + 1 bytes. This test must run before Counter is updated below.
               // The payload starts at byte 2 and is byte0 - 1 long, because the length counts the
               // command.
-              if ((int) device.Counter != (int) destinationArray[destinationArray.Length - 1] || device.Input == null || !Bytes.Identical(device.Input, destinationArray, destinationArray[0] + 1))
-                response = ResponseMessage.Interpret(device.Slave.Address, (SmpCmdCode) destinationArray[1], destinationArray, 2, (int) destinationArray[0] - 1);
+              if ((int) device.Counter != (int) frame[frame.Length - 1] || device.Input == null || !Bytes.Identical(device.Input, frame, frame[0] + 1))
+                response = ResponseMessage.Interpret(device.Slave.Address, (SmpCmdCode) frame[1], frame, 2, (int) frame[0] - 1);
               // Each stored value is assigned inside the event argument, before the event is
               // raised, so handlers already see the new value on the device.
-              if ((int) device.Counter != (int) destinationArray[destinationArray.Length - 1])
-                this.OnCounterChange(new ProfibusSocket.CounterChangeEvent(this, device.Slave, device.Counter = destinationArray[destinationArray.Length - 1]));
-              if ((int) device.State != (int) destinationArray[destinationArray.Length - 2])
-                this.OnStateChange(new ProfibusSocket.StateChangeEvent(this, device.Slave, device.State = destinationArray[destinationArray.Length - 2]));
+              if ((int) device.Counter != (int) frame[frame.Length - 1])
+                this.OnCounterChange(new ProfibusSocket.CounterChangeEvent(this, device.Slave, device.Counter = frame[frame.Length - 1]));
+              if ((int) device.State != (int) frame[frame.Length - 2])
+                this.OnStateChange(new ProfibusSocket.StateChangeEvent(this, device.Slave, device.State = frame[frame.Length - 2]));
               // The Int32 is read only if the payload ends before it. With 16 input bytes the
               // length byte must be at most 9, since 16 - 9 = 7 > 6.
-              if (destinationArray.Length - (int) destinationArray[0] > 6 && device.Position != BitConverter.ToInt32(destinationArray, destinationArray.Length - 6))
-                this.OnPositionChange(new ProfibusSocket.PositionChangeEvent(this, device.Slave, device.Position = BitConverter.ToInt32(destinationArray, destinationArray.Length - 6)));
+              if (frame.Length - (int) frame[0] > 6 && device.Position != BitConverter.ToInt32(frame, frame.Length - 6))
+                this.OnPositionChange(new ProfibusSocket.PositionChangeEvent(this, device.Slave, device.Position = BitConverter.ToInt32(frame, frame.Length - 6)));
                         }
           }
-          else if (Array.Exists<byte>(destinationArray, (Predicate<byte>) (value => (uint) value > 0U)))
-            this.OnDataTrash(new ProfibusSocket.DataTrashEvent(this, device.Slave, destinationArray));
+          else if (Array.Exists<byte>(frame, (Predicate<byte>) (value => (uint) value > 0U)))
+            this.OnDataTrash(new ProfibusSocket.DataTrashEvent(this, device.Slave, frame));
           // Every frame read, valid or not, becomes the comparison base for the next one. An
           // all-zero invalid frame raises no DataTrash event but is still stored.
-          device.Input = (byte[]) destinationArray.Clone();
+          device.Input = (byte[]) frame.Clone();
         }
         else if (device.Expiration < DateTime.Now)
         {
@@ -442,8 +442,8 @@ internal class ProfibusSocketDevice
       this.Send(request);
       ProfibusSocketDevice device = this.devices.Find((Predicate<ProfibusSocketDevice>) (i => i.Slave.Address == request.Address));
       byte counter = device.Counter;
-      DateTime dateTime = DateTime.Now.AddMilliseconds((double) Math.Max(request.Processing, 1000));
-      while (dateTime > DateTime.Now)
+      DateTime deadline = DateTime.Now.AddMilliseconds((double) Math.Max(request.Processing, 1000));
+      while (deadline > DateTime.Now)
       {
         if (this.Receive(out response) && (request.CanTrigger(response) || device.Counter != counter))
           return;
@@ -461,7 +461,7 @@ internal class ProfibusSocketDevice
     [SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope", Justification = "The serial port must keep active after the method returns.")]
     protected override byte[] SearchMembers(SmpCmdCode command)
     {
-      List<byte> byteList = new List<byte>();
+      List<byte> addresses = new List<byte>();
       this.responses.Clear();
       foreach (ProfibusSocketDevice device in this.devices)
       {
@@ -470,24 +470,24 @@ internal class ProfibusSocketDevice
         // failing slave is left out of the result.
         try
         {
-          byte[] destinationArray = new byte[(int) device.Slave.OutputLength];
-          destinationArray[0] = (byte) 1;
-          destinationArray[1] = (byte) command;
+          byte[] frame = new byte[(int) device.Slave.OutputLength];
+          frame[0] = (byte) 1;
+          frame[1] = (byte) command;
           // The same rolling last byte as in SendRequest.
           if (device.Output != null)
-            destinationArray[destinationArray.Length - 1] = ++device.Output[destinationArray.Length - 1];
-          (this.Port as ProfibusPort).Send(device.Slave, destinationArray);
-          device.Output = destinationArray;
+            frame[frame.Length - 1] = ++device.Output[frame.Length - 1];
+          (this.Port as ProfibusPort).Send(device.Slave, frame);
+          device.Output = frame;
           Thread.Sleep(50);
           byte[] input;
           if ((this.Port as ProfibusPort).Receive(device.Slave, out input) && FragmentationSocket.ValidFragment(input, device.Slave.InputLength))
-            byteList.Add(device.Slave.Address);
+            addresses.Add(device.Slave.Address);
         }
         catch
         {
         }
       }
-      return byteList.ToArray();
+      return addresses.ToArray();
     }
 
     /// <summary>
