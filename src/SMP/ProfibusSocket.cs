@@ -134,27 +134,27 @@ internal class ProfibusSocketDevice
     /// <summary>
     /// Event indicates a change of the <see cref="P:Selvinex.SMP.Notification.Counter" />.
     /// </summary>
-    public event Action<ProfibusSocket.CounterChangeEvent> OnCounterChange = (Action<ProfibusSocket.CounterChangeEvent>) (a => {});
+    public event Action<ProfibusSocket.CounterChangeEvent> OnCounterChange = a => {};
 
     /// <summary>
     /// Event indicates a change of the <see cref="P:Selvinex.SMP.Notification.State" />.
     /// </summary>
-    public event Action<ProfibusSocket.StateChangeEvent> OnStateChange = (Action<ProfibusSocket.StateChangeEvent>) (a => {});
+    public event Action<ProfibusSocket.StateChangeEvent> OnStateChange = a => {};
 
     /// <summary>
     /// Event indicates a change of the <see cref="P:Selvinex.SMP.Notification.Position" />.
     /// </summary>
-    public event Action<ProfibusSocket.PositionChangeEvent> OnPositionChange = (Action<ProfibusSocket.PositionChangeEvent>) (a => {});
+    public event Action<ProfibusSocket.PositionChangeEvent> OnPositionChange = a => {};
     
         /// <summary>
         /// Event provides information about invalid data are received.
         /// </summary>
-        public event Action<ProfibusSocket.DataTrashEvent> OnDataTrash = (Action<ProfibusSocket.DataTrashEvent>)(a => { });
+        public event Action<ProfibusSocket.DataTrashEvent> OnDataTrash = a => { };
 
         /// <summary>
         /// Event provides information about trashed fragments.
         /// </summary>
-        public event Action<ProfibusSocket.FragmentationTrashEvent> OnFragmentationTrash = (Action<ProfibusSocket.FragmentationTrashEvent>)(a => { });
+        public event Action<ProfibusSocket.FragmentationTrashEvent> OnFragmentationTrash = a => { };
     
     private readonly static LocalizerText TEXT_NO_SLAVES = ("The bus configuration does not include supported slaves!", "Die Bus-Konfiguration beinhaltet keine unterstützten Slaves!");
     private readonly static LocalizerText TEXT_UNKNOWN_SLAVE = ("An access to the non-configured slave {0}!", "Ein Zugriff auf den nicht konfigurierten Slave {0}!");
@@ -181,13 +181,13 @@ internal class ProfibusSocketDevice
         // A slave is accepted only with exactly 8 output bytes, 16 input bytes and a Vendor in the
         // listed set; the frame handling in SendRequest and ReceiveResponse works with these image
         // sizes.
-        if ((int) item.OutputLength == 8 && (int) item.InputLength == 16 && Array.Exists<ushort>(new ushort[4]{(ushort) 2833, (ushort) 3333, (ushort) 3475, (ushort) 3776}, (Predicate<ushort>) (i => (int) i == (int) item.Vendor)))
+        if (item.OutputLength == 8 && item.InputLength == 16 && Array.Exists<ushort>(new ushort[4]{2833, 3333, 3475, 3776}, i => i == item.Vendor))
           this.devices.Add(new ProfibusSocketDevice(item));
       }
       // Throws when no slave qualifies, so later code can rely on at least one device;
       // ReceiveResponse divides by the count.
       if (this.devices.Count == 0)
-        throw new ErrorInfo(Localizer.GetString(ProfibusSocket.TEXT_NO_SLAVES), new string[0]);
+        throw new ErrorInfo(Localizer.GetString(ProfibusSocket.TEXT_NO_SLAVES));
     }
 
     /// <summary>
@@ -213,10 +213,10 @@ internal class ProfibusSocketDevice
     protected override void SendRequest(RequestMessage request)
     {
       // Throws for an address that InitializeSocket did not accept.
-      ProfibusSocketDevice device = this.devices.Find((Predicate<ProfibusSocketDevice>) (i => i.Slave.Address == request.Address));
+      ProfibusSocketDevice device = this.devices.Find(i => i.Slave.Address == request.Address);
       if (device == null)
-        throw new ErrorInfo(Localizer.GetString(ProfibusSocket.TEXT_UNKNOWN_SLAVE, new object[1]{ (object) request.Address }), new string[0]);
-      byte[] frame = new byte[(int) device.Slave.OutputLength];
+        throw new ErrorInfo(Localizer.GetString(ProfibusSocket.TEXT_UNKNOWN_SLAVE, new object[1]{ request.Address }));
+      byte[] frame = new byte[device.Slave.OutputLength];
       // The request fits when the data leaves room for the length and command bytes, e.g. up to 6
       // data bytes in an 8-byte output.
       if (request.Data.Length <= frame.Length - 2)
@@ -224,7 +224,7 @@ internal class ProfibusSocketDevice
         // The length counts the command byte plus the data, so 3 data bytes give 4.
         frame[0] = (byte) (request.Data.Length + 1);
         frame[1] = (byte) request.Command;
-        Buffer.BlockCopy((Array) request.Data, 0, (Array) frame, 2, request.Data.Length);
+        Buffer.BlockCopy(request.Data, 0, frame, 2, request.Data.Length);
         // If the data leaves the last byte unused, that byte becomes the previous frame's last
         // byte plus one (wrapping at 255), so two identical requests still produce different
         // frames. The increment also changes the old Output array in place.
@@ -249,7 +249,7 @@ internal class ProfibusSocketDevice
             frame[0] = (byte) (request.Data.Length + 1);
             frame[1] = (byte) 132;
             frame[2] = (byte) request.Command;
-            Buffer.BlockCopy((Array) request.Data, i, (Array) frame, 3, frame.Length - 3);
+            Buffer.BlockCopy(request.Data, i, frame, 3, frame.Length - 3);
             i += frame.Length - 3;
           }
           else if (request.Data.Length - i <= frame.Length - 2)
@@ -259,7 +259,7 @@ internal class ProfibusSocketDevice
             // what the previous fragment left in the reused array.
             frame[0] = (byte) (request.Data.Length - i);
             frame[1] = (byte) 134;
-            Buffer.BlockCopy((Array) request.Data, i, (Array) frame, 2, request.Data.Length - i);
+            Buffer.BlockCopy(request.Data, i, frame, 2, request.Data.Length - i);
             i = request.Data.Length;
           }
           else
@@ -269,7 +269,7 @@ internal class ProfibusSocketDevice
             // count rule to incoming chains.
             frame[0] = (byte) (request.Data.Length - i);
             frame[1] = (byte) 133;
-            Buffer.BlockCopy((Array) request.Data, i, (Array) frame, 2, frame.Length - 2);
+            Buffer.BlockCopy(request.Data, i, frame, 2, frame.Length - 2);
             i += frame.Length - 2;
           }
           (this.Port as ProfibusPort).Send(device.Slave, frame);
@@ -277,7 +277,7 @@ internal class ProfibusSocketDevice
           // Each fragment except the final one must be acknowledged within 500 ms by a one-byte
           // FRAG_ACK from this slave that echoes the fragment's length byte. Otherwise ErrorInfo
           // is thrown and the rest of the chain is not sent.
-          if ((int) frame[1] != 134)
+          if (frame[1] != 134)
           {
             DateTime deadline = DateTime.Now.AddMilliseconds(500.0);
             List<ResponseMessage> deferred = new List<ResponseMessage>();
@@ -287,7 +287,7 @@ internal class ProfibusSocketDevice
               if (deadline <= DateTime.Now)
               {
                 deferred.ForEach(this.responses.Enqueue);
-                throw new ErrorInfo(Localizer.GetString(ProfibusSocket.TEXT_NO_ACKNOWLEDGE), new string[0]);
+                throw new ErrorInfo(Localizer.GetString(ProfibusSocket.TEXT_NO_ACKNOWLEDGE));
               }
               Thread.Sleep(1);
               // Polling goes through ReceiveResponse, so incoming fragments and events are
@@ -297,10 +297,10 @@ internal class ProfibusSocketDevice
               if (response != null && (response.Address != device.Slave.Address || response.Command != SmpCmdCode.FRAG_ACK))
               {
                 deferred.Add(response);
-                response = (ResponseMessage) null;
+                response = null;
               }
             }
-            while (response == null || response.Data.Length != 1 || (response.Command != SmpCmdCode.FRAG_ACK || (int) response.Data[0] != (int) frame[0]));
+            while (response == null || response.Data.Length != 1 || (response.Command != SmpCmdCode.FRAG_ACK || response.Data[0] != frame[0]));
             deferred.ForEach(this.responses.Enqueue);
           }
         }
@@ -318,10 +318,10 @@ internal class ProfibusSocketDevice
     [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity", Justification = "Provide a monolithic implementation of the complete IO processing.")]
     protected override void ReceiveResponse(out ResponseMessage response)
     {
-      response = this.responses.Count > 0 ? this.responses.Dequeue() : (ResponseMessage) null;
+      response = this.responses.Count > 0 ? this.responses.Dequeue() : null;
       for (int index = 0; index < this.devices.Count && response == null; ++index)
       {
-        ProfibusSocketDevice device = this.devices[(int) this.access++ % this.devices.Count];
+        ProfibusSocketDevice device = this.devices[this.access++ % this.devices.Count];
         byte[] frame;
         if ((this.Port as ProfibusPort).Receive(device.Slave, out frame))
         {
@@ -331,7 +331,7 @@ internal class ProfibusSocketDevice
             // kept, the one-second expiry starts and the length byte is echoed in a FRAG_ACK. That
             // acknowledgement is a one-byte request, so SendRequest sends it as a single frame
             // without waiting.
-            if ((int) frame[1] == 132)
+            if (frame[1] == 132)
             {
               this.FlushFragmentation(device);
               device.Fragments.Add((byte[]) frame.Clone());
@@ -341,13 +341,13 @@ internal class ProfibusSocketDevice
                 frame[0]
               }));
             }
-            else if ((int) frame[1] == 133)
+            else if (frame[1] == 133)
             {
               // Continuity rule: the previous fragment's length byte minus this one must equal the
               // previous frame's length minus 2. With 16 input bytes and 30 data bytes, the first
               // fragment reads 31 and carries the command plus 13 bytes, so the next must read 17;
               // that one carries 14, so the one after must read 3.
-              if (device.Fragments.Count > 0 && (int) device.Fragments[device.Fragments.Count - 1][0] - (int) frame[0] == device.Fragments[device.Fragments.Count - 1].Length - 2)
+              if (device.Fragments.Count > 0 && device.Fragments[device.Fragments.Count - 1][0] - frame[0] == device.Fragments[device.Fragments.Count - 1].Length - 2)
               {
                 device.Fragments.Add((byte[]) frame.Clone());
                 device.Expiration = DateTime.Now.AddSeconds(1.0);
@@ -364,24 +364,24 @@ internal class ProfibusSocketDevice
                 this.FlushFragmentation(device);
               }
             }
-            else if ((int) frame[1] == 134)
+            else if (frame[1] == 134)
             {
-              if (device.Fragments.Count > 0 && (int) device.Fragments[device.Fragments.Count - 1][0] - (int) frame[0] == device.Fragments[device.Fragments.Count - 1].Length - 2)
+              if (device.Fragments.Count > 0 && device.Fragments[device.Fragments.Count - 1][0] - frame[0] == device.Fragments[device.Fragments.Count - 1].Length - 2)
               {
                 // The first fragment's length byte is the data plus the command, so the buffer
                 // holds exactly the data: bytes from index 3 of the first fragment, from index 2
                 // of each middle one, and as many bytes of the final one as its length byte gives
                 // (13 + 14 + 3 = 30 in the example above). The command is taken from byte 2 of the
                 // first fragment.
-                byte[] data = new byte[(int) device.Fragments[0][0] - 1];
+                byte[] data = new byte[device.Fragments[0][0] - 1];
                 int offset = device.Fragments[0].Length - 3;
-                Buffer.BlockCopy((Array) device.Fragments[0], 3, (Array) data, 0, offset);
+                Buffer.BlockCopy(device.Fragments[0], 3, data, 0, offset);
                 for (int j = 1; j < device.Fragments.Count; ++j)
                 {
-                  Buffer.BlockCopy((Array) device.Fragments[j], 2, (Array) data, offset, device.Fragments[j].Length - 2);
+                  Buffer.BlockCopy(device.Fragments[j], 2, data, offset, device.Fragments[j].Length - 2);
                   offset += device.Fragments[j].Length - 2;
                 }
-                Buffer.BlockCopy((Array) frame, 2, (Array) data, offset, (int) frame[0]);
+                Buffer.BlockCopy(frame, 2, data, offset, frame[0]);
                 response = ResponseMessage.Interpret(device.Slave.Address, (SmpCmdCode) device.Fragments[0][2], data);
                 // The completed chain is cleared without trash events. Expiration is left
                 // unchanged, so a later expiry finds an empty list and only resets the deadline.
@@ -402,21 +402,21 @@ internal class ProfibusSocketDevice
               // input over byte0 + 1 bytes. This test must run before Counter is updated below.
               // The payload starts at byte 2 and is byte0 - 1 long, because the length counts the
               // command.
-              if ((int) device.Counter != (int) frame[frame.Length - 1] || device.Input == null || !Bytes.Identical(device.Input, frame, frame[0] + 1))
-                response = ResponseMessage.Interpret(device.Slave.Address, (SmpCmdCode) frame[1], frame, 2, (int) frame[0] - 1);
+              if (device.Counter != frame[frame.Length - 1] || device.Input == null || !Bytes.Identical(device.Input, frame, frame[0] + 1))
+                response = ResponseMessage.Interpret(device.Slave.Address, (SmpCmdCode) frame[1], frame, 2, frame[0] - 1);
               // Each stored value is assigned inside the event argument, before the event is
               // raised, so handlers already see the new value on the device.
-              if ((int) device.Counter != (int) frame[frame.Length - 1])
+              if (device.Counter != frame[frame.Length - 1])
                 this.OnCounterChange(new ProfibusSocket.CounterChangeEvent(this, device.Slave, device.Counter = frame[frame.Length - 1]));
-              if ((int) device.State != (int) frame[frame.Length - 2])
+              if (device.State != frame[frame.Length - 2])
                 this.OnStateChange(new ProfibusSocket.StateChangeEvent(this, device.Slave, device.State = frame[frame.Length - 2]));
               // The Int32 is read only if the payload ends before it. With 16 input bytes the
               // length byte must be at most 9, since 16 - 9 = 7 > 6.
-              if (frame.Length - (int) frame[0] > 6 && device.Position != BitConverter.ToInt32(frame, frame.Length - 6))
+              if (frame.Length - frame[0] > 6 && device.Position != BitConverter.ToInt32(frame, frame.Length - 6))
                 this.OnPositionChange(new ProfibusSocket.PositionChangeEvent(this, device.Slave, device.Position = BitConverter.ToInt32(frame, frame.Length - 6)));
                         }
           }
-          else if (Array.Exists<byte>(frame, (Predicate<byte>) (value => (uint) value > 0U)))
+          else if (Array.Exists<byte>(frame, value => value != 0))
             this.OnDataTrash(new ProfibusSocket.DataTrashEvent(this, device.Slave, frame));
           // Every frame read, valid or not, becomes the comparison base for the next one. An
           // all-zero invalid frame raises no DataTrash event but is still stored.
@@ -440,16 +440,16 @@ internal class ProfibusSocketDevice
     protected override void QueryCommand(RequestMessage request, out ResponseMessage response)
     {
       this.Send(request);
-      ProfibusSocketDevice device = this.devices.Find((Predicate<ProfibusSocketDevice>) (i => i.Slave.Address == request.Address));
+      ProfibusSocketDevice device = this.devices.Find(i => i.Slave.Address == request.Address);
       byte counter = device.Counter;
-      DateTime deadline = DateTime.Now.AddMilliseconds((double) Math.Max(request.Processing, 1000));
+      DateTime deadline = DateTime.Now.AddMilliseconds(Math.Max(request.Processing, 1000));
       while (deadline > DateTime.Now)
       {
         if (this.Receive(out response) && (request.CanTrigger(response) || device.Counter != counter))
           return;
         Thread.Sleep(0);
       }
-      response = (ResponseMessage) null;
+      response = null;
     }
 
     /// <summary>
@@ -470,8 +470,8 @@ internal class ProfibusSocketDevice
         // failing slave is left out of the result.
         try
         {
-          byte[] frame = new byte[(int) device.Slave.OutputLength];
-          frame[0] = (byte) 1;
+          byte[] frame = new byte[device.Slave.OutputLength];
+          frame[0] = 1;
           frame[1] = (byte) command;
           // The same rolling last byte as in SendRequest.
           if (device.Output != null)
@@ -557,7 +557,7 @@ internal class ProfibusSocketDevice
 
             public override string ToString()
       {
-        return Strings.WordSequence(new object[3]{ (object) base.ToString(), (object) this.Slave.Address, (object) this.Counter.ToString("X2") });
+        return Strings.WordSequence(new object[3]{ base.ToString(), this.Slave.Address, this.Counter.ToString("X2") });
       }
     }
 
@@ -585,7 +585,7 @@ internal class ProfibusSocketDevice
 
       public override string ToString()
       {
-        return Strings.WordSequence(new object[3]{ (object) base.ToString(), (object) this.Slave.Address, (object) this.State.ToString("X2") });
+        return Strings.WordSequence(new object[3]{ base.ToString(), this.Slave.Address, this.State.ToString("X2") });
       }
     }
 
@@ -617,7 +617,7 @@ internal class ProfibusSocketDevice
       
       public override string ToString()
       {
-        return Strings.WordSequence(new object[3]{ (object) base.ToString(), (object) this.Slave.Address, (object) BitConverter.ToString(this.Position) });
+        return Strings.WordSequence(new object[3]{ base.ToString(), this.Slave.Address, BitConverter.ToString(this.Position) });
       }
     }
 
@@ -650,7 +650,7 @@ internal class ProfibusSocketDevice
 
       public override string ToString()
       {
-        return Strings.WordSequence(new object[3]{ (object) base.ToString(), (object) this.Slave.Address, (object) BitConverter.ToString(this.Data) });
+        return Strings.WordSequence(new object[3]{ base.ToString(), this.Slave.Address, BitConverter.ToString(this.Data) });
       }
     }
 
@@ -681,7 +681,7 @@ internal class ProfibusSocketDevice
 
       public override string ToString()
       {
-        return Strings.WordSequence(new object[3]{ (object) base.ToString(), (object) this.Slave.Address, (object) BitConverter.ToString(this.Data) });
+        return Strings.WordSequence(new object[3]{ base.ToString(), this.Slave.Address, BitConverter.ToString(this.Data) });
       }
     }
   }
