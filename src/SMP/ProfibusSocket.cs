@@ -247,7 +247,7 @@ internal class ProfibusSocketDevice
           if (i == 0)
           {
             frame[0] = (byte) (request.Data.Length + 1);
-            frame[1] = (byte) 132;
+            frame[1] = (byte) SmpCmdCode.FRAG_START;
             frame[2] = (byte) request.Command;
             Buffer.BlockCopy(request.Data, i, frame, 3, frame.Length - 3);
             i += frame.Length - 3;
@@ -258,7 +258,7 @@ internal class ProfibusSocketDevice
             // the remaining byte count and the marker is 134. Bytes after the copied data keep
             // what the previous fragment left in the reused array.
             frame[0] = (byte) (request.Data.Length - i);
-            frame[1] = (byte) 134;
+            frame[1] = (byte) SmpCmdCode.FRAG_END;
             Buffer.BlockCopy(request.Data, i, frame, 2, request.Data.Length - i);
             i = request.Data.Length;
           }
@@ -268,7 +268,7 @@ internal class ProfibusSocketDevice
             // fragment, with marker 133 and L - 2 data bytes. ReceiveResponse applies the same
             // count rule to incoming chains.
             frame[0] = (byte) (request.Data.Length - i);
-            frame[1] = (byte) 133;
+            frame[1] = (byte) SmpCmdCode.FRAG_MIDDLE;
             Buffer.BlockCopy(request.Data, i, frame, 2, frame.Length - 2);
             i += frame.Length - 2;
           }
@@ -277,7 +277,7 @@ internal class ProfibusSocketDevice
           // Each fragment except the final one must be acknowledged within 500 ms by a one-byte
           // FRAG_ACK from this slave that echoes the fragment's length byte. Otherwise ErrorInfo
           // is thrown and the rest of the chain is not sent.
-          if (frame[1] != 134)
+          if (frame[1] != (byte) SmpCmdCode.FRAG_END)
           {
             DateTime deadline = DateTime.Now.AddMilliseconds(500.0);
             List<ResponseMessage> deferred = new List<ResponseMessage>();
@@ -331,7 +331,7 @@ internal class ProfibusSocketDevice
             // kept, the one-second expiry starts and the length byte is echoed in a FRAG_ACK. That
             // acknowledgement is a one-byte request, so SendRequest sends it as a single frame
             // without waiting.
-            if (frame[1] == 132)
+            if (frame[1] == (byte) SmpCmdCode.FRAG_START)
             {
               this.FlushFragmentation(device);
               device.Fragments.Add((byte[]) frame.Clone());
@@ -341,7 +341,7 @@ internal class ProfibusSocketDevice
                 frame[0]
               }));
             }
-            else if (frame[1] == 133)
+            else if (frame[1] == (byte) SmpCmdCode.FRAG_MIDDLE)
             {
               // Continuity rule: the previous fragment's length byte minus this one must equal the
               // previous frame's length minus 2. With 16 input bytes and 30 data bytes, the first
@@ -364,7 +364,7 @@ internal class ProfibusSocketDevice
                 this.FlushFragmentation(device);
               }
             }
-            else if (frame[1] == 134)
+            else if (frame[1] == (byte) SmpCmdCode.FRAG_END)
             {
               if (device.Fragments.Count > 0 && device.Fragments[device.Fragments.Count - 1][0] - frame[0] == device.Fragments[device.Fragments.Count - 1].Length - 2)
               {
