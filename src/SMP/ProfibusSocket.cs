@@ -177,12 +177,11 @@ internal class ProfibusSocketDevice
       this.responses = new Queue<ResponseMessage>();
       foreach (ProfibusPortSlave slave in (this.Port as ProfibusPort).Slaves)
       {
-        ProfibusPortSlave item = slave;
         // A slave is accepted only with exactly 8 output bytes, 16 input bytes and a Vendor in the
         // listed set; the frame handling in SendRequest and ReceiveResponse works with these image
         // sizes.
-        if (item.OutputLength == 8 && item.InputLength == 16 && Array.Exists<ushort>(new ushort[4]{2833, 3333, 3475, 3776}, i => i == item.Vendor))
-          this.devices.Add(new ProfibusSocketDevice(item));
+        if (slave.OutputLength == 8 && slave.InputLength == 16 && Array.Exists<ushort>(new ushort[4]{2833, 3333, 3475, 3776}, i => i == slave.Vendor))
+          this.devices.Add(new ProfibusSocketDevice(slave));
       }
       // Throws when no slave qualifies, so later code can rely on at least one device;
       // ReceiveResponse divides by the count.
