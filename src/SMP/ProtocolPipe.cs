@@ -96,27 +96,27 @@ namespace Selvinex.SMP
         }
         while (this.outgoing.Count > 0)
         {
-          RequestMessage request1;
+          RequestMessage request;
           lock (this.outgoing)
-            request1 = this.outgoing.Dequeue();
+            request = this.outgoing.Dequeue();
           try
           {
-            this.Socket.Send(request1);
+            this.Socket.Send(request);
           }
           catch (Exception ex)
           {
             this.OnSocketError(new ProtocolPipe.SocketErrorEvent(this, ex));
             // A query that could not be sent is marked Skip so its caller stops waiting.
-            if (request1 is ProtocolPipeQueryData)
-              (request1 as ProtocolPipeQueryData).State = ProtocolPipeQueryState.Skip;
+            if (request is ProtocolPipeQueryData)
+              (request as ProtocolPipeQueryData).State = ProtocolPipeQueryState.Skip;
           }
         }
         try
         {
-          ResponseMessage response1;
+          ResponseMessage response;
           // Sleeps 0 ms after a response so the socket is drained quickly, and 1 ms when idle; a
           // receive failure backs off for one second.
-          Thread.Sleep(this.Socket.Receive(out response1) ? 0 : 1);
+          Thread.Sleep(this.Socket.Receive(out response) ? 0 : 1);
         }
         catch (Exception ex)
         {
