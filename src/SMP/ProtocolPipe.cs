@@ -165,11 +165,7 @@ namespace Selvinex.SMP
         // Records the counter at send time. The deadline is the request's Processing time plus one
         // second, so 500 ms of processing gives 1.5 s.
         query.Counter = this.counter;
-        ProtocolPipeQueryData pipeQueryData = query;
-        DateTime now = DateTime.Now;
-        int num = query.Processing + 1000;
-        DateTime dateTime = now.AddMilliseconds((double) num);
-        pipeQueryData.Deadline = dateTime;
+        query.Deadline = DateTime.Now.AddMilliseconds((double) (query.Processing + 1000));
         query.State = ProtocolPipeQueryState.Pending;
         lock (this.pending)
         {
