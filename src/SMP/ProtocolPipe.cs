@@ -47,7 +47,7 @@ namespace Selvinex.SMP
     private readonly static LocalizerText TEXT_QUERY_DROPPED = ("The query {0} to the module {1} is dropped", "Die Anfrage {0} zum Modul {1} ist verworfen!");
     private readonly static LocalizerText TEXT_ERROR_RESPONSE = ("The module {0} responds the command {1} with the error {2}!", "Das Modul {0} antwortet auf das Kommando {1} mit dem Fehler {2}!");
 
-    public event Action<ProtocolPipe.SocketErrorEvent> OnSocketError = (Action<ProtocolPipe.SocketErrorEvent>) (a => {});
+    public event Action<ProtocolPipe.SocketErrorEvent> OnSocketError = a => {};
 
     public ProtocolPipe(ProtocolSocket socket)
     {
@@ -76,7 +76,7 @@ namespace Selvinex.SMP
         }
       }
       // From here OnEvent receives the socket's events, and those events drive the query states.
-      this.Socket.Subscribe((IListener) this);
+      this.Socket.Subscribe(this);
       while (!this.Terminating)
       {
         if (this.search)
@@ -129,17 +129,17 @@ namespace Selvinex.SMP
           {
             // Pending queries past their Deadline become Timeout. Then every entry no longer
             // Pending is removed, whatever its final state.
-            this.pending.FindAll((Predicate<ProtocolPipeQueryData>) (i =>
+            this.pending.FindAll(i =>
             {
               if (i.State == ProtocolPipeQueryState.Pending)
                 return i.Deadline < DateTime.Now;
               return false;
-            })).ForEach((Action<ProtocolPipeQueryData>) (i => i.State = ProtocolPipeQueryState.Timeout));
-            this.pending.RemoveAll((Predicate<ProtocolPipeQueryData>) (i => i.State != ProtocolPipeQueryState.Pending));
+            }).ForEach(i => i.State = ProtocolPipeQueryState.Timeout);
+            this.pending.RemoveAll(i => i.State != ProtocolPipeQueryState.Pending);
           }
         }
       }
-      this.Socket.Unsubscribe((IListener) this);
+      this.Socket.Unsubscribe(this);
       if (!this.Socket.Port.Active)
       {
         return;
@@ -165,13 +165,13 @@ namespace Selvinex.SMP
         // Records the counter at send time. The deadline is the request's Processing time plus one
         // second, so 500 ms of processing gives 1.5 s.
         query.Counter = this.counter;
-        query.Deadline = DateTime.Now.AddMilliseconds((double) (query.Processing + 1000));
+        query.Deadline = DateTime.Now.AddMilliseconds(query.Processing + 1000);
         query.State = ProtocolPipeQueryState.Pending;
         lock (this.pending)
         {
           // Only one query per module stays pending: older pending queries to the same address are
           // marked Skip, and their callers get the dropped error.
-          this.pending.FindAll((Predicate<ProtocolPipeQueryData>) (i => i.State == ProtocolPipeQueryState.Pending && i.Address == query.Address)).ForEach((Action<ProtocolPipeQueryData>) (i => i.State = ProtocolPipeQueryState.Skip));
+          this.pending.FindAll(i => i.State == ProtocolPipeQueryState.Pending && i.Address == query.Address).ForEach(i => i.State = ProtocolPipeQueryState.Skip);
           this.pending.Add(query);
         }
       }
@@ -206,7 +206,7 @@ namespace Selvinex.SMP
           }
         }
         lock (this.pending)
-          this.pending.FindAll((Predicate<ProtocolPipeQueryData>) (i => i.State == ProtocolPipeQueryState.Pending)).ForEach((Action<ProtocolPipeQueryData>) (i => i.State = ProtocolPipeQueryState.Skip));
+          this.pending.FindAll(i => i.State == ProtocolPipeQueryState.Pending).ForEach(i => i.State = ProtocolPipeQueryState.Skip);
       }
       else if (e is ProfibusSocket.CounterChangeEvent)
         this.counter = (e as ProfibusSocket.CounterChangeEvent).Counter;
@@ -236,19 +236,19 @@ namespace Selvinex.SMP
     {
       ProtocolPipeQueryData query = new ProtocolPipeQueryData(request);
       lock (this.outgoing)
-        this.outgoing.Enqueue((RequestMessage) query);
+        this.outgoing.Enqueue(query);
       // The loop relies on Ready and Pending ordering below the final states.
       for (; query.State <= ProtocolPipeQueryState.Pending; Thread.Sleep(0))
         if (!this.Running)
-          throw new ErrorInfo(Localizer.GetString(ProtocolPipe.TEXT_NO_MESSAGE_EXCHANGE, new object[1]{ (object) request.Address }), new string[0]);
+          throw new ErrorInfo(Localizer.GetString(ProtocolPipe.TEXT_NO_MESSAGE_EXCHANGE, new object[1]{ request.Address }));
       if (query.State == ProtocolPipeQueryState.Timeout)
       {
-        if ((int) repeat > 0)
-          return this.QueryCommand(request, repeat = (byte)((uint)repeat - 1U));
-        throw new ErrorInfo(Localizer.GetString(ProtocolPipe.TEXT_NO_RESPONSE, new object[2]{ (object) request.Address, (object) request.Command }), new string[0]);
+        if (repeat > 0)
+          return this.QueryCommand(request, repeat = (byte)(repeat - 1));
+        throw new ErrorInfo(Localizer.GetString(ProtocolPipe.TEXT_NO_RESPONSE, new object[2]{ request.Address, request.Command }));
       }
       if (query.State == ProtocolPipeQueryState.Skip)
-        throw new ErrorInfo(Localizer.GetString(ProtocolPipe.TEXT_QUERY_DROPPED, new object[2]{ (object) request.Command, (object) request.Address }), new string[0]);
+        throw new ErrorInfo(Localizer.GetString(ProtocolPipe.TEXT_QUERY_DROPPED, new object[2]{ request.Command, request.Address }));
       return query.Response;
     }
 
@@ -272,13 +272,13 @@ namespace Selvinex.SMP
       ResponseMessage response = this.QueryCommand(request, repeat);
       if (response is ErrorNotification && request.Command != SmpCmdCode.CMD_FAST_STOP)
       {
-        if (request.Command != SmpCmdCode.CMD_HWTEST || request.Data.Length != 2 || (int) BitConverter.ToUInt16(request.Data, 0) != (int) ushort.MaxValue)
+        if (request.Command != SmpCmdCode.CMD_HWTEST || request.Data.Length != 2 || BitConverter.ToUInt16(request.Data, 0) != ushort.MaxValue)
           throw new ErrorInfo(Localizer.GetString(ProtocolPipe.TEXT_ERROR_RESPONSE, new object[3]
           {
-            (object) request.Address,
-            (object) request.Command,
-            (object) (response as ErrorNotification).Error
-          }), new string[0]);
+            request.Address,
+            request.Command,
+            (response as ErrorNotification).Error
+          }));
       }
       return response;
     }
@@ -320,7 +320,7 @@ namespace Selvinex.SMP
 
       public override string ToString()
       {
-        return Strings.WordSequence(new object[2]{ (object) base.ToString(), (object) this.Fault.Message });
+        return Strings.WordSequence(new object[2]{ base.ToString(), this.Fault.Message });
       }
     }
   }
