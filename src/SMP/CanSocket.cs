@@ -147,14 +147,14 @@ namespace Selvinex.SMP
 					var frames = this.buffer[(byte)frame.Identifier];
 					// An initial fragment always restarts reassembly for this address, and any
 					// unfinished earlier reply is reported as fragmentation trash.
-					if (frame.Data[1] == 132)
+					if (frame.Data[1] == (byte)SmpCmdCode.FRAG_START)
 					{
 						// *** LONG/INCOMPLETE - INITIAL FRAME ***
 						this.FlushFragmentation(frames);
 						frames.Add(frame);
 						this.expiration = DateTime.Now.AddSeconds(1);
 					}
-					else if (frame.Data[1] == 133)
+					else if (frame.Data[1] == (byte)SmpCmdCode.FRAG_MIDDLE)
 					{
 						// *** LONG/INCOMPLETE - DUMMY FRAME ***
 						if (frames.Count > 0 && frames[frames.Count - 1].Data[0] - frame.Data[0] == frames[frames.Count - 1].Data.Length - 2)
@@ -175,7 +175,7 @@ namespace Selvinex.SMP
 							this.FlushFragmentation(frames);
 						}
 					}
-					else if (frame.Data[1] == 134)
+					else if (frame.Data[1] == (byte)SmpCmdCode.FRAG_END)
 					{
 						// *** LONG/COMPLETE - FINAL FRAME ***
 						if (frames.Count > 0 && frames[frames.Count - 1].Data[0] - frame.Data[0] == frames[frames.Count - 1].Data.Length - 2 && CanSocket.ConsistentFragmentation(frames, frame))
@@ -369,7 +369,7 @@ namespace Selvinex.SMP
 						// The initial frame's count includes the command byte, which the receiver
 						// subtracts again when sizing its buffer.
 						frame.Data[0] = (byte)(request.Data.Length + 1);
-						frame.Data[1] = 0x84;
+						frame.Data[1] = (byte)SmpCmdCode.FRAG_START;
 						frame.Data[2] = (byte)request.Command;
 						Buffer.BlockCopy(request.Data, offset, frame.Data, 3, frame.Data.Length - 3);
 						offset += frame.Data.Length - 3;
@@ -381,7 +381,7 @@ namespace Selvinex.SMP
 						// A middle frame counts the bytes still to send, starting with its own,
 						// and carries no command byte.
 						frame.Data[0] = (byte)(request.Data.Length - offset);
-						frame.Data[1] = 0x85;
+						frame.Data[1] = (byte)SmpCmdCode.FRAG_MIDDLE;
 						Buffer.BlockCopy(request.Data, offset, frame.Data, 2, frame.Data.Length - 2);
 						offset += frame.Data.Length - 2;
 					}
@@ -390,7 +390,7 @@ namespace Selvinex.SMP
 						// *** FINAL FRAME ***
 						frame = new CanFrame(identifier, request.Data.Length - offset + 2);
 						frame.Data[0] = (byte)(request.Data.Length - offset);
-						frame.Data[1] = 0x86;
+						frame.Data[1] = (byte)SmpCmdCode.FRAG_END;
 						Buffer.BlockCopy(request.Data, offset, frame.Data, 2, request.Data.Length - offset);
 						// Setting offset to the full length ends the do-while after the final
 						// frame.

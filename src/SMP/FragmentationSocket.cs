@@ -39,17 +39,17 @@ namespace Selvinex.SMP
             // second-byte checks.
             if (data.Length >= 3 && data[0] == 0x02) { return true; }
 
-            if (data[1] == 132)
+            if (data[1] == (byte)SmpCmdCode.FRAG_START)
             {
                 // For 132, a 10-byte array passes only if limit is 10 and the first byte is at
                 // least 10.
                 return data[0] >= data.Length && data.Length == limit;
             }
-            else if (data[1] == 133)
+            else if (data[1] == (byte)SmpCmdCode.FRAG_MIDDLE)
             {
                 return data[0] >= data.Length - 1 && data.Length == limit;
             }
-            else if (data[1] == 134)
+            else if (data[1] == (byte)SmpCmdCode.FRAG_END)
             {
                 // For 134, the first byte may be at most the length minus 2; for a 5-byte array
                 // that means at most 3.
