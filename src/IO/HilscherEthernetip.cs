@@ -84,17 +84,7 @@ namespace Selvinex.IO
             // A failure after the driver was opened closes the handles opened so far again.
             Cifx32dll.Assert(Cifx32dll.xDriverOpen(out dhandle));
             chandle = IntPtr.Zero;
-            try
-            {
-                return OpenChannel();
-            }
-            catch
-            {
-                if (chandle != IntPtr.Zero)
-                    Cifx32dll.xChannelClose(chandle);
-                Cifx32dll.xDriverClose(dhandle);
-                throw;
-            }
+            return Cifx32dll.CloseOnFailure(dhandle, () => chandle, OpenChannel);
         }
 
         private CyclicPortSlave[] OpenChannel()
@@ -175,14 +165,7 @@ namespace Selvinex.IO
             }
             finally
             {
-                try
-                {
-                    Cifx32dll.Assert(Cifx32dll.xChannelClose(chandle));
-                }
-                finally
-                {
-                    Cifx32dll.Assert(Cifx32dll.xDriverClose(dhandle));
-                }
+                Cifx32dll.Close(chandle, dhandle);
             }
         }
 

@@ -125,17 +125,7 @@ namespace Selvinex.IO
             // handles opened so far are closed again.
             Cifx32dll.Assert(Cifx32dll.xDriverOpen(out dhandle));
             chandle = IntPtr.Zero;
-            try
-            {
-                return OpenChannel();
-            }
-            catch
-            {
-                if (chandle != IntPtr.Zero)
-                    Cifx32dll.xChannelClose(chandle);
-                Cifx32dll.xDriverClose(dhandle);
-                throw;
-            }
+            return Cifx32dll.CloseOnFailure(dhandle, () => chandle, OpenChannel);
         }
         private CyclicPortSlave[] OpenChannel()
         {
@@ -327,14 +317,7 @@ namespace Selvinex.IO
             }
             finally
             {
-                try
-                {
-                    Cifx32dll.Assert(Cifx32dll.xChannelClose(chandle));
-                }
-                finally
-                {
-                    Cifx32dll.Assert(Cifx32dll.xDriverClose(dhandle));
-                }
+                Cifx32dll.Close(chandle, dhandle);
             }
         }
         protected override void SendData(CyclicPortSlave slave, byte[] data)

@@ -61,6 +61,41 @@ namespace Selvinex.Wrapping
             if (code != Cifx32dllReturnCode.Ok)
                 throw new ErrorInfo(Localizer.GetString(code));
         }
+
+        /// <summary>
+        /// Runs the rest of an opening on an opened driver. If it throws, the channel (where
+        /// channel gives one) and the driver are closed again before the error goes on.
+        /// </summary>
+        public static T CloseOnFailure<T>(IntPtr driver, Func<IntPtr> channel, Func<T> open)
+        {
+            try
+            {
+                return open();
+            }
+            catch
+            {
+                if (channel() != IntPtr.Zero)
+                    xChannelClose(channel());
+                xDriverClose(driver);
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Closes a channel, then its driver; the driver is closed even if closing the channel
+        /// throws.
+        /// </summary>
+        public static void Close(IntPtr channel, IntPtr driver)
+        {
+            try
+            {
+                Assert(xChannelClose(channel));
+            }
+            finally
+            {
+                Assert(xDriverClose(driver));
+            }
+        }
     }
 
     /// <summary>
