@@ -113,12 +113,10 @@ namespace Selvinex.IO
             Cif32dllDpmSetup dpmSetup = new Cif32dllDpmSetup() { Mode = Cif32dllProcessMode.BufferedTransferHostControlled, Watchdog = 1000 };
             Cif32dll.Assert(Cif32dll.DevPutTaskParameter(Card, 2, (UInt16)Marshal.SizeOf(typeof(Cif32dllDpmSetup)), ref dpmSetup));
 
-            // The 8-second deadline is taken before the reset, which may itself wait up to 8000
-            // ms. If the reset uses the whole time, the loop throws on its first pass without
-            // reading the state.
-            DateTime deadline = DateTime.Now.AddSeconds(8);
-
             Cif32dll.Assert(Cif32dll.DevReset(Card, Cif32dllResetMode.Warm, 8000));
+
+            // The 8-second deadline starts after the reset, which may itself wait up to 8000 ms.
+            DateTime deadline = DateTime.Now.AddSeconds(8);
 
             // Reads task 2 state every 100 ms until the master reports Operate.
             do

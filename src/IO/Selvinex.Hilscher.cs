@@ -79,10 +79,10 @@ namespace Selvinex.IO
 			setup.Mode = Cif32dllProcessMode.BufferedTransferHostControlled;
 			setup.Watchdog = 1000;
 			Cif32dll.Assert(Cif32dll.DevPutTaskParameter(Card, 2, (UInt16)Marshal.SizeOf(typeof(Cif32dllDpmSetup)), ref setup));
-			// The wait deadline is taken before the reset call, so time spent inside the reset
-			// counts against the eight seconds.
-			DateTime timeout = DateTime.Now.AddSeconds(8);
 			Cif32dll.Assert(Cif32dll.DevReset(Card, Cif32dllResetMode.Warm, 8000));
+			// The wait deadline starts after the reset call, so time spent inside the reset
+			// does not count against the eight seconds.
+			DateTime timeout = DateTime.Now.AddSeconds(8);
 			// Polls every 100 ms until the task reports Operate, otherwise throws a
 			// TimeoutException.
 			do

@@ -405,10 +405,11 @@ namespace Selvinex.SMP
 
 		/// <summary>
 		/// Bits 0 to 3 hold EncCountsErrorControl, TargetPosErrorControl, ConstantSpeed and
-		/// CoordinatedReset, from bit 0 upward; bit 10 holds ActiveExternAdditionSlaveCurrent.
+		/// CoordinatedReset, from bit 0 upward; bits 4 to 6 hold PauseType; bits 8 to 10 hold
+		/// UseSlaveCurrent, UseSlaveCurrentM and ActiveExternAdditionSlaveCurrent.
 		/// </summary>
 		private ushort Flags;							// PUSE_BITS 0x001A
-		public Selvinex.SMP.SmpMasterSlaveMotionType PauseType { get { return (Selvinex.SMP.SmpMasterSlaveMotionType)((Flags >> 7) & 7); } set { Flags = (ushort)((Flags & ~(7 << 7)) | (((int)value) & 7) << 7); } }
+		public Selvinex.SMP.SmpMasterSlaveMotionType PauseType { get { return (Selvinex.SMP.SmpMasterSlaveMotionType)((Flags >> 4) & 7); } set { Flags = (ushort)((Flags & ~(7 << 4)) | (((int)value) & 7) << 4); } }
 		public bool ActiveExternAdditionSlaveCurrent { get { return (Flags & 0x0400) != 0; } set { Flags = (ushort)(value ? Flags | 0x0400 : Flags & ~0x0400); } }
 		public bool UseSlaveCurrentM { get { return (Flags & 0x0200) != 0; } set { Flags = (ushort)(value ? Flags | 0x0200 : Flags & ~0x0200); } }
 		public bool UseSlaveCurrent { get { return (Flags & 0x0100) != 0; } set { Flags = (ushort)(value ? Flags | 0x0100 : Flags & ~0x0100); } }
