@@ -11,13 +11,14 @@ namespace Selvinex.SMP
 
     /// <summary>
     /// Gear-dependent parameters are rescaled by old/new ratio, e.g. 2 to 4 halves them. Skipped
-    /// when either ratio is not positive, it is unchanged, or units are internal.
+    /// when either ratio is not positive, it is unchanged, there is no configuration, or units are
+    /// internal.
     /// </summary>
     protected override void SetNumericValue(double value)
     {
       if (IsValid && NumericValue > 0 && value > 0 && NumericValue != value && !IsIrrelevant)
       {
-        if (Configuration == null || !Configuration.UnitSystem.IsValid || Configuration.UnitSystem.Type != SmpUnitType.UNIT_INTERN)
+        if (Configuration != null && (!Configuration.UnitSystem.IsValid || Configuration.UnitSystem.Type != SmpUnitType.UNIT_INTERN))
         {
           AdjustParameters(NumericValue, value);
         }
